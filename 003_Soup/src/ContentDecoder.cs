@@ -1,0 +1,96 @@
+using System;
+
+namespace Soup;
+
+/// <summary>
+/// Marked unsupported on macOS and Windows, so the platform analyzer warns callers that target
+/// those systems.
+/// </summary>
+[global::System.Runtime.Versioning.UnsupportedOSPlatform("OSX")]
+[global::System.Runtime.Versioning.UnsupportedOSPlatform("Windows")]
+[GObject.HandleAttribute<Soup.Internal.ContentDecoderHandle>]
+public sealed class ContentDecoder : GObject.Object, Soup.SessionFeature, GObject.NativeObject, GObject.GTypeProvider, System.IDisposable, GObject.InstanceFactory
+{
+    /// <summary>
+    /// Wraps an existing handle and leaves its reference count alone. The caller decides how that
+    /// reference is owned.
+    /// </summary>
+    protected internal ContentDecoder(Soup.Internal.ContentDecoderHandle handle) : base((GObject.Internal.ObjectHandle) handle)
+    {
+    }
+
+    [System.Obsolete("Regular C# constructors on native classes will be removed in a future version. Please see the linked documentation for more details. It contains scenarios and possible solutions to prepare for the upcoming changes.", DiagnosticId = "GirCore1007", UrlFormat = "https://gircore.github.io/docs/integration/diagnostic/1007.html")]
+    public ContentDecoder(params GObject.ConstructArgument[] constructArguments) : this(CreateLegacy(constructArguments)) { }
+
+    ///<summary>This constructor is a workaround to keep legacy APIs alive. Do not use it.</summary>
+    [System.Obsolete("This constructor is a workaround to keep legacy APIs alive. Do not use it.")]
+    protected ContentDecoder(GObject.CreationData data) : base(data)
+    {
+    }
+
+    public static new ContentDecoder NewWithProperties(GObject.ConstructArgument[] constructArguments)
+    {
+        var quarkHandle = GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments);
+        return CreateInstance(quarkHandle);
+    }
+
+///<summary>
+///<para>If the `HANDLE_OWNERSHIP` flag is used, `ptr` is owned by the instance and reused. This is more likely to be a bug so 
+/// a warning is printed when this is used. For more information see the section "Handling native constructors"
+/// in: https://gircore.github.io/docs/integration/natives</para>
+///</summary>
+    public static new ContentDecoder NewFromPointer(nint ptr, bool ownsHandle)
+    {
+        return (ContentDecoder) GObject.Internal.InstanceWrapper.WrapHandle<ContentDecoder>(ptr, ownsHandle);
+    }
+
+
+    /// <summary>
+    /// Wraps a freshly constructed pointer. The toggle reference must exist before the construction
+    /// reference is dropped, or the object could be freed.
+    /// </summary>
+    private static ContentDecoder CreateInstance(nint ptr)
+    {
+        var handle = new Soup.Internal.ContentDecoderHandle(ptr);
+        var instance = new ContentDecoder(handle);
+        GObject.Internal.InstanceCache.AddToggleRef(instance);
+        // After this, the toggle reference ties the native object's lifetime to the managed
+        // wrapper.
+        GObject.Internal.Object.Unref(ptr);
+    
+        return instance;
+    }
+
+    /// <summary>
+    /// The reference bookkeeping is deferred to Setup, since the wrapper is created only after this
+    /// returns.
+    /// </summary>
+    private static GObject.CreationData CreateLegacy(GObject.ConstructArgument[] arguments)
+    {
+        var handle = new Soup.Internal.ContentDecoderHandle(GObject.Internal.Object.NewWithProperties(GetGType(), arguments));
+        var data = new GObject.CreationData()
+        {
+            Handle = handle,
+            Setup = obj =>
+            {
+                GObject.Internal.InstanceCache.AddToggleRef(obj);
+                GObject.Internal.Object.Unref(obj.Handle.DangerousGetHandle());
+            }
+        };
+        
+        return data;
+    }
+
+    public new static GObject.Type GetGType() => (GObject.Type)Soup.Internal.ContentDecoder.GetGType();
+    /// <summary>
+    /// Unlike CreateInstance, no reference is dropped after the toggle reference is added.
+    /// </summary>
+    static object GObject.InstanceFactory.Create(nint ptr, bool ownedRef)
+    {
+        var handle = new Soup.Internal.ContentDecoderHandle(ptr);
+        var obj = new global::Soup.ContentDecoder(handle);
+        GObject.Internal.InstanceCache.AddToggleRef(obj);
+
+        return obj;
+    }
+}
