@@ -6,4 +6,4 @@ namespace BrareRio.Linux.Engine;
 
 [JsonSourceGenerationOptions(DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull)]
 [JsonSerializable(typeof(SyncedFoldersPayload))]
-internal sealed partial class FullCopyJson;
+internal sealed partial class FullCopyJson : JsonSerializerContext;

@@ -1,3 +1,4 @@
+using BrareRio.Core.Api;
 using BrareRio.Core.Index;
 
 namespace BrareRio.Linux.Engine;

@@ -105,5 +105,5 @@ public sealed record StatusPayload
  [System.Text.Json.Serialization.JsonPropertyName("downloads_suspended")]
  public bool DownloadsSuspended { get; init; }
  [System.Text.Json.Serialization.JsonPropertyName("service_status")]
- public BrareRio.Linux.Core.PublicServiceStatus ServiceStatus { get; init; }
+ public PublicServiceStatus ServiceStatus { get; init; }
 }

@@ -9,6 +9,7 @@ using BrareRio.Core.Engine;
 using BrareRio.Core.Index;
 using BrareRio.Linux.Engine.CloudFiles;
 using BrareRio.Linux.Engine.FullCopy;
+using ActivityKind = BrareRio.Core.Index.ActivityKind;
 
 namespace BrareRio.Linux.Engine;
 

@@ -17,6 +17,8 @@ using BrareRio.Core.Index;
 using BrareRio.Core.Transfer;
 using BrareRio.Linux.Engine.CloudFiles;
 using BrareRio.Linux.Engine.FullCopy;
+using BrareRio.Linux.Sync;
+using ActivityKind = BrareRio.Core.Index.ActivityKind;
 namespace BrareRio.Linux.Engine;
 /// <summary>
 /// Sends this machine's own changes up, operation by operation.

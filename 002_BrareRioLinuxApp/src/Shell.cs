@@ -17,7 +17,7 @@ internal sealed partial class Shell : IDisposable
     public const string Background = "background";
 
     private const uint BeatMilliseconds = 2000;
-    private static readonly TimeSpan Slept = TimeSpan.FromSeconds(20);
+    private static readonly System.TimeSpan Slept = System.TimeSpan.FromSeconds(20);
 
     private readonly CancellationTokenSource _stopping = new();
     private readonly Gtk.Application _app;
