@@ -338,7 +338,7 @@ public sealed class DeletionGate : IDisposable
             // This returns 501 at most, the first count past the cap, which Settle's held > 500
             // test catches.
             if (seen.Count > 500) { return seen.Count; } // already too many
-            if (entry.Kind != EntryKind.Directory) { continue; }
+            if (entry.Kind != EntryKind.Folder) { continue; }
             // Only children known to disk are counted.
             foreach (var child in _index.Children(entry.EntryId)) { if (child.KnownToDisk) { queue.Enqueue(child); } }
         }
