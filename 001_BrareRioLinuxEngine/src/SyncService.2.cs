@@ -816,7 +816,7 @@ public sealed partial class SyncService : IDisposable
         }
 
         // A directory is left for the sweep.
-        if (entry.Kind == EntryKind.Directory)
+        if (entry.Kind == EntryKind.Folder)
         {
             // A directory that is not on disk keeps its failed state until the sweep reaches it.
             return;
