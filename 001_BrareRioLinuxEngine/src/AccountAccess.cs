@@ -166,20 +166,20 @@ public static class AccountAccess
 
     static readonly IReadOnlySet<OperationKind> BringsBytes = new HashSet<OperationKind>
     {
-        OperationKind.UploadFile,
+        OperationKind.Upload,
     };
 
     static readonly IReadOnlySet<OperationKind> Writes = new HashSet<OperationKind>
     {
-        OperationKind.UploadFile,
-        OperationKind.MoveEntry,
-        OperationKind.RenameEntry,
+        OperationKind.Upload,
+        OperationKind.Move,
+        OperationKind.Rename,
         OperationKind.CreateFolder,
     };
 
     static readonly IReadOnlySet<OperationKind> ChangesTheDrive = new HashSet<OperationKind>(Writes)
     {
-        OperationKind.DeleteEntry,
+        OperationKind.Trash,
     };
 
     static readonly IReadOnlySet<OperationKind> Everything = new HashSet<OperationKind>(Enum.GetValues<OperationKind>());

@@ -282,7 +282,7 @@ public sealed class SyncPlanner
                 // Weighed already: the walk decided on these as a whole.
                 if (entry is not null && weighed)
                 {
-                    Queue(OperationKind.Delete, entry, "{}", tally);
+                    Queue(OperationKind.Trash, entry, "{}", tally);
                     break;
                 }
                 if (entry is not null && _deletions is not null)
@@ -304,7 +304,7 @@ public sealed class SyncPlanner
                         {
                             // The entry is skipped with no delete queued and nothing counted.
                             if (inFlight.KeepsWhatTheDiskHas(entry)) { break; }
-                            Queue(OperationKind.Delete, entry, "{}", tally);
+                            Queue(OperationKind.Trash, entry, "{}", tally);
                         }
                     }
                 }
@@ -342,7 +342,7 @@ public sealed class SyncPlanner
                 break;
             case SyncAction.Error:
                 if (entry is null) { break; }
-                _index.SetSyncState(entry.EntryId, SyncState.Error, decision.ErrorCode);
+                _index.SetSyncState(entry.EntryId, SyncState.Failed, decision.ErrorCode);
                 tally.Conflict();
                 break;
             case SyncAction.MarkChanged:
@@ -578,7 +578,7 @@ public sealed class SyncPlanner
             foreach (var (nestedId, _, _) in inFlight.MovesInto(to).ToList())
             {
                 QueuedMoves.Drop(_index, nestedId);
-                _index.SetSyncState(nestedId, SyncState.Unchanged);
+                _index.SetSyncState(nestedId, SyncState.Synced);
             }
         }
     }

@@ -720,7 +720,7 @@ public sealed partial class SyncService : IDisposable
 
         // A successful upload that created or updated a file is what makes the account worth
         // reading again.
-        if (line is { Direction: ActivityDirection.Uploaded, Succeeded: true, Kind: ActivityKind.Create or ActivityKind.Update })
+        if (line is { Direction: ActivityDirection.Upload, Succeeded: true, Kind: ActivityKind.Added or ActivityKind.Updated })
         {
             _uploadedSinceAccount = true;
         }

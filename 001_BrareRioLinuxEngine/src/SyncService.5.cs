@@ -123,7 +123,7 @@ public sealed partial class SyncService : IDisposable
             var entry = owner._index?.Find(id);
             if (entry is null) return;
 
-            owner.Remember(new() { At = end, Direction = ActivityDirection.Download, Kind = ActivityKind.Hydrated, EntryId = id, Name = entry.Name, Path = entry.SyncedPath ?? entry.RemotePath ?? entry.Name, Size = request.FileSize });
+            owner.Remember(new() { At = end, Direction = ActivityDirection.Down, Kind = ActivityKind.Hydrated, EntryId = id, Name = entry.Name, Path = entry.SyncedPath ?? entry.RemotePath ?? entry.Name, Size = request.FileSize });
         }
 
         private void Failed(HydrationRequest request, HydrationOutcome outcome)

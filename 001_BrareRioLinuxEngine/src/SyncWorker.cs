@@ -449,9 +449,9 @@ public sealed class SyncWorker : IDisposable
 		}
 		ActivityKind? activityKind = operation.Kind switch
 		{
-			OperationKind.Upload => (!(indexedEntry?.KnownToDisk == true)) ? ActivityKind.Added : ActivityKind.Changed, 
+			OperationKind.Upload => (!(indexedEntry?.KnownToDisk == true)) ? ActivityKind.Added : ActivityKind.Updated, 
 			OperationKind.CreateFolder => ActivityKind.FolderMade, 
-			OperationKind.Move => ActivityKind.Moved, 
+			OperationKind.Move => ActivityKind.Relocated, 
 			OperationKind.Rename => ActivityKind.Renamed, 
 			OperationKind.Trash => ActivityKind.Trashed, 
 			_ => null, 
@@ -537,7 +537,7 @@ public sealed class SyncWorker : IDisposable
 		{
 			_index.Forget(indexedEntry.EntryId);
 		}
-		return Line((indexedEntry != null && indexedEntry.KnownToDisk) ? ActivityKind.Changed : ActivityKind.Added, outcome.EntryId, path, diskItem.Size);
+		return Line((indexedEntry != null && indexedEntry.KnownToDisk) ? ActivityKind.Updated : ActivityKind.Added, outcome.EntryId, path, diskItem.Size);
 	}
 	private async Task<ActivityRecord?> MakeFolderAsync(Operation operation, CancellationToken cancellationToken)
 	{
@@ -602,7 +602,7 @@ public sealed class SyncWorker : IDisposable
 		Settle(entry, fresh, target, entry.ContentHash, null, claim: false);
 		MovedHere.Agree(_index, entry, target);
 		// When both parent and name changed, the activity is reported as Moved.
-		return Line(flag ? ActivityKind.Moved : ActivityKind.Renamed, id, target, (entry.Kind == EntryKind.File) ? new long?(entry.Size) : null);
+		return Line(flag ? ActivityKind.Relocated : ActivityKind.Renamed, id, target, (entry.Kind == EntryKind.File) ? new long?(entry.Size) : null);
 	}
 	private async Task<ActivityRecord?> TrashAsync(Operation operation, CancellationToken cancellationToken)
 	{

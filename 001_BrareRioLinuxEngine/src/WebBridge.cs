@@ -371,7 +371,7 @@ public sealed class WebBridge
                 Direction = line.Direction switch
                 {
                     ActivityDirection.Upload => "up",
-                    ActivityDirection.Download => "down",
+                    ActivityDirection.Down => "down",
                     _ => "local",
                 },
                 Kind = BrareRio.Core.Index.LocalIndex.Text(line.Kind),

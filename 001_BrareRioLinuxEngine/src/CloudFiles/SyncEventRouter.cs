@@ -62,7 +62,7 @@ public sealed class SyncEventRouter : ISyncRootEvents
 
         // The copy already stands where the user put it; mark it pending until the move
         // lands on the account.
-        _index.SetSyncState(entry.EntryId, SyncState.PendingUpload);
+        _index.SetSyncState(entry.EntryId, SyncState.Pending);
         // Only a queued rename wakes the worker. Proposals and withdrawals go to the gate alone.
         _woke?.Invoke();
     }
@@ -75,7 +75,7 @@ public sealed class SyncEventRouter : ISyncRootEvents
         var entry = Resolve(notice);
         // An entry that cannot be resolved is never dehydrated.
         return entry is not null
-            && entry.SyncState is SyncState.InSync
+            && entry.SyncState is SyncState.Synced
             && entry.RemoteAlive
             && entry.KnownToDisk
             && !entry.RemoteChanged;

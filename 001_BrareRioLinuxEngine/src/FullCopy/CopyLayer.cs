@@ -58,7 +58,7 @@ public sealed class CopyLayer(ConfinedRoot root, PendingWork work, CopySelection
         if (Excludes(entry)) return;
 
         work.Enqueue(
-            OperationKind.DownloadContent,
+            OperationKind.Download,
             entry.EntryId,
             JsonSerializer.Serialize(new WorkPayload { Path = relativePath }, WorkJson.Default.WorkPayload));
     }
