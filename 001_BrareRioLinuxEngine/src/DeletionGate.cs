@@ -230,7 +230,7 @@ public sealed class DeletionGate : IDisposable
             // is the only one left for it.
             _work.Cancel(entry.EntryId);
             _work.Enqueue(OperationKind.LocalDelete, entry.EntryId);
-            _index.SetSyncState(entry.EntryId, SyncState.Pending);
+            _index.SetSyncState(entry.EntryId, SyncState.PendingUpload);
         }
         // This is woken once, after the whole batch is queued.
         _woke();

@@ -342,7 +342,7 @@ public sealed class SyncPlanner
                 break;
             case SyncAction.Error:
                 if (entry is null) { break; }
-                _index.SetSyncState(entry.EntryId, SyncState.Failed, decision.ErrorCode);
+                _index.SetSyncState(entry.EntryId, SyncState.Error, decision.ErrorCode);
                 tally.Conflict();
                 break;
             case SyncAction.MarkChanged:

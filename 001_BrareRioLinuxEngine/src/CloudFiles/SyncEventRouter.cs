@@ -62,7 +62,7 @@ public sealed class SyncEventRouter : ISyncRootEvents
 
         // The copy already stands where the user put it; mark it pending until the move
         // lands on the account.
-        _index.SetSyncState(entry.EntryId, SyncState.Pending);
+        _index.SetSyncState(entry.EntryId, SyncState.PendingUpload);
         // Only a queued rename wakes the worker. Proposals and withdrawals go to the gate alone.
         _woke?.Invoke();
     }

@@ -10,7 +10,7 @@ public enum ActivityKind { Added, Updated, FolderMade, Renamed, Relocated, Trash
 public enum ActivityDirection { Upload, Down, Conflict }
 
 /// <summary>Where an entry stands between this machine and the drive.</summary>
-public enum SyncState { Synced, Queued, Pending, Retrying, Failed, Conflict, RelayFailed, Unsyncable, AccessRefused, QuotaRefused }
+public enum SyncState { Synced, Queued, Pending, PendingUpload, Retrying, Failed, Error, Conflict, RelayFailed, Unsyncable, AccessRefused, QuotaRefused }
 
 /// <summary>Whether the entry still exists on the drive.</summary>
 public enum RemoteState { Present, Trashed, Purged }

@@ -192,12 +192,12 @@ public sealed class LocalIndex : IDisposable
         "parent_id IS NOT NULL AND NOT EXISTS (SELECT 1 FROM entries p WHERE p.entry_id = e.parent_id)");
 
     public IEnumerable<IndexProblem> Problems() =>
-        Where("sync_state IN ('failed', 'conflict', 'relay_failed', 'unsyncable')").Select(e => new IndexProblem(e));
+        Where("sync_state IN ('failed', 'error', 'conflict', 'relay_failed', 'unsyncable')").Select(e => new IndexProblem(e));
 
     public SyncTally Tally() => First("""
         SELECT (SELECT count(*) FROM operations WHERE given_up = 0 AND postponed = 0),
                (SELECT count(*) FROM entries WHERE remote_state = 'present' AND synced_path IS NULL AND parent_id IS NOT NULL),
-               (SELECT count(*) FROM entries WHERE sync_state IN ('failed', 'conflict', 'relay_failed')),
+               (SELECT count(*) FROM entries WHERE sync_state IN ('failed', 'error', 'conflict', 'relay_failed')),
                (SELECT count(*) FROM entries WHERE sync_state = 'unsyncable'),
                (SELECT count(*) FROM operations WHERE given_up = 0 AND postponed = 1)
         """, r => new SyncTally
