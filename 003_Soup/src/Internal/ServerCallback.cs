@@ -10,7 +10,6 @@ namespace Soup.Internal
 	/// Path is never null here. query may be zero, which the handlers turn into a null table.
 	/// </summary>
 	[UnmanagedFunctionPointerAttribute(CallingConvention.Cdecl)]
-	[System.Runtime.Versioning.UnsupportedOSPlatform("OSX"), System.Runtime.Versioning.UnsupportedOSPlatform("Windows")]
 	public delegate void ServerCallback(nint server, nint msg, GLib.Internal.NonNullableUtf8StringHandle path, nint query, nint userData);
 	#endregion
 	#endregion

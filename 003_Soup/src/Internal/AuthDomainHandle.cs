@@ -1,0 +1,11 @@
+namespace Soup.Internal
+{
+	using System;
+
+	public class AuthDomainHandle : GObject.Internal.ObjectHandle
+	{
+		public AuthDomainHandle(IntPtr handle) : base(handle)
+		{
+		}
+	}
+}

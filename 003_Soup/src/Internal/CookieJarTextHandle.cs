@@ -1,0 +1,11 @@
+namespace Soup.Internal
+{
+	using System;
+
+	public class CookieJarTextHandle : CookieJarHandle
+	{
+		public CookieJarTextHandle(IntPtr handle) : base(handle)
+		{
+		}
+	}
+}
