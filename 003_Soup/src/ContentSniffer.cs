@@ -7,7 +7,7 @@ namespace Soup;
 [System.Runtime.Versioning.UnsupportedOSPlatform("OSX")]
 [System.Runtime.Versioning.UnsupportedOSPlatform("Windows")]
 [GObject.Handle<Soup.Internal.ContentSnifferHandle>]
-public sealed class ContentSniffer : GObject.Object, Soup.SessionFeature
+public sealed class ContentSniffer : GObject.Object, Soup.SessionFeature, GObject.GTypeProvider, GObject.InstanceFactory
 {
     protected internal ContentSniffer(Soup.Internal.ContentSnifferHandle handle)  : base(handle)
     {

@@ -7,7 +7,7 @@ namespace Soup;
 [System.Runtime.Versioning.UnsupportedOSPlatform("OSX")]
 [System.Runtime.Versioning.UnsupportedOSPlatform("Windows")]
 [GObject.Handle<Soup.Internal.CookieJarHandle>]
-public class CookieJar : GObject.Object, Soup.SessionFeature
+public class CookieJar : GObject.Object, Soup.SessionFeature, GObject.GTypeProvider, GObject.InstanceFactory
 {
     protected internal CookieJar(Soup.Internal.CookieJarHandle handle)  : base(handle)
     {

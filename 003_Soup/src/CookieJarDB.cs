@@ -7,7 +7,7 @@ namespace Soup;
 [System.Runtime.Versioning.UnsupportedOSPlatform("OSX")]
 [System.Runtime.Versioning.UnsupportedOSPlatform("Windows")]
 [GObject.Handle<Soup.Internal.CookieJarDBHandle>]
-public sealed class CookieJarDB : Soup.CookieJar, Soup.SessionFeature
+public sealed class CookieJarDB : Soup.CookieJar, Soup.SessionFeature, GObject.GTypeProvider, GObject.InstanceFactory
 {
     protected internal CookieJarDB(Soup.Internal.CookieJarDBHandle handle)  : base(handle)
     {

@@ -7,7 +7,7 @@ namespace Soup;
 [System.Runtime.Versioning.UnsupportedOSPlatform("OSX")]
 [System.Runtime.Versioning.UnsupportedOSPlatform("Windows")]
 [GObject.Handle<Soup.Internal.CookieJarTextHandle>]
-public sealed class CookieJarText : Soup.CookieJar, Soup.SessionFeature
+public sealed class CookieJarText : Soup.CookieJar, Soup.SessionFeature, GObject.GTypeProvider, GObject.InstanceFactory
 {
     protected internal CookieJarText(Soup.Internal.CookieJarTextHandle handle)  : base(handle)
     {

@@ -1,0 +1,36 @@
+namespace Soup;
+
+[global::System.Runtime.Versioning.UnsupportedOSPlatform("OSX")]
+[global::System.Runtime.Versioning.UnsupportedOSPlatform("Windows")]
+public sealed class AuthDomainBasicClass
+{
+    /// <summary>
+    /// Owned handle to the native class structure. Equality and hashing use it.
+    /// </summary>
+    public Soup.Internal.AuthDomainBasicClassOwnedHandle Handle { get; }
+
+    public AuthDomainBasicClass(Soup.Internal.AuthDomainBasicClassOwnedHandle handle)
+    {
+        Handle = handle;
+    }
+
+    public AuthDomainBasicClass() : this(Soup.Internal.AuthDomainBasicClassOwnedHandle.Create()) {}
+    public bool Equals(AuthDomainBasicClass other)
+    {
+        if (other == null) return false;
+        if (ReferenceEquals(this, other)) return true;
+        // Wrappers sharing one handle compare equal, even when they are different objects.
+        return Handle.Equals(other.Handle);
+    }
+
+    public override bool Equals(object? obj)
+    {
+        if (ReferenceEquals(this, obj)) return true;
+        return obj is AuthDomainBasicClass other && Equals(other);
+    }
+
+    /// <summary>
+    /// Hashes the handle to stay consistent with Equals.
+    /// </summary>
+    public override int GetHashCode() => Handle.GetHashCode();
+}
