@@ -53,7 +53,7 @@ public sealed class ServerMessage : GObject.Object, GObject.GTypeProvider, GObje
     {
         // ownsHandle states whether the caller's reference passes to the wrapper; pass false for a
         // pointer that is only borrowed.
-        return GObject.Internal.InstanceWrapper.WrapHandle<ServerMessage>(ptr, ownsHandle);
+        return (ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<ServerMessage>(ptr, ownsHandle);
     }
 
     private static ServerMessage CreateInstance(IntPtr ptr)
@@ -130,7 +130,7 @@ public sealed class ServerMessage : GObject.Object, GObject.GTypeProvider, GObje
         var _result = Soup.Internal.ServerMessage.GetLocalAddress(Handle.DangerousGetHandle());
         // Passing false means the message keeps its reference and the wrapper takes none from this
         // call. The result is null while the local address is not yet known.
-        return GObject.Internal.InstanceWrapper.WrapNullableHandle<Gio.SocketAddress>(_result, false)!;
+        return (Gio.SocketAddress) GObject.Internal.InstanceWrapper.WrapNullableHandle<Gio.SocketAddress>(_result, false)!;
     }
 
     /// <summary>
@@ -167,7 +167,7 @@ public sealed class ServerMessage : GObject.Object, GObject.GTypeProvider, GObje
     {
         var _result = Soup.Internal.ServerMessage.GetRemoteAddress(Handle.DangerousGetHandle());
         // Same ownership as in GetLocalAddress; a null pointer yields null.
-        return GObject.Internal.InstanceWrapper.WrapNullableHandle<Gio.SocketAddress>(_result, false)!;
+        return (Gio.SocketAddress) GObject.Internal.InstanceWrapper.WrapNullableHandle<Gio.SocketAddress>(_result, false)!;
     }
 
     /// <summary>
@@ -229,7 +229,7 @@ public sealed class ServerMessage : GObject.Object, GObject.GTypeProvider, GObje
     {
         var _result = Soup.Internal.ServerMessage.GetSocket(Handle.DangerousGetHandle());
         // Same ownership as in GetLocalAddress; a null pointer yields null.
-        return GObject.Internal.InstanceWrapper.WrapNullableHandle<Gio.Socket>(_result, false)!;
+        return (Gio.Socket) GObject.Internal.InstanceWrapper.WrapNullableHandle<Gio.Socket>(_result, false)!;
     }
 
     /// <summary>
@@ -257,7 +257,7 @@ public sealed class ServerMessage : GObject.Object, GObject.GTypeProvider, GObje
     {
         var _result = Soup.Internal.ServerMessage.GetTlsPeerCertificate(Handle.DangerousGetHandle());
         // Same ownership as in GetLocalAddress; null when the peer presented no certificate.
-        return GObject.Internal.InstanceWrapper.WrapNullableHandle<Gio.TlsCertificate>(_result, false)!;
+        return (Gio.TlsCertificate) GObject.Internal.InstanceWrapper.WrapNullableHandle<Gio.TlsCertificate>(_result, false)!;
     }
 
     /// <summary>
@@ -398,7 +398,7 @@ public sealed class ServerMessage : GObject.Object, GObject.GTypeProvider, GObje
     {
         var _result = Soup.Internal.ServerMessage.StealConnection(Handle.DangerousGetHandle());
         // Passing true hands the stream's ownership to the caller, who must close it from now on.
-        return GObject.Internal.InstanceWrapper.WrapHandle<Gio.IOStream>(_result, true)!;
+        return (Gio.IOStream) GObject.Internal.InstanceWrapper.WrapHandle<Gio.IOStream>(_result, true)!;
     }
 
     /// <summary>

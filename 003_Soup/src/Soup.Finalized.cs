@@ -176,7 +176,7 @@ namespace Soup
 					// The return value is the byte count written into the span. The span length is
 					// passed as nuint, so the native side never writes more than buffer.Length
 					// bytes.
-					var result = Gio.Internal.PollableInputStream.ReadNonblocking((this as GObject.Object).Handle.DangerousGetHandle(), bufferPtr, (nuint)buffer.Length, (cancellable is null) ? IntPtr.Zero : ((global::System.Runtime.InteropServices.SafeHandle)cancellable.Handle).DangerousGetHandle(), out var error);
+					var result = Gio.Internal.PollableInputStream.ReadNonblocking((this as GObject.Object).Handle.DangerousGetHandle(), ref *bufferPtr, (nuint)buffer.Length, (cancellable is null) ? IntPtr.Zero : ((global::System.Runtime.InteropServices.SafeHandle)cancellable.Handle).DangerousGetHandle(), out var error);
 					// A valid error handle means the native call set a GError. It is thrown, so a
 					// returned count always comes from a read that reported no error.
 					return !error.IsInvalid ? throw new GLib.GException(error) : result;
@@ -210,7 +210,7 @@ namespace Soup
 			// The wrapper takes over the returned stream's reference (owned = true). A zero
 			// pointer, meaning no further part, becomes null rather than an exception. Only a
 			// reported GError throws.
-			return !error.IsInvalid ? throw new GLib.GException(error) : GObject.Internal.InstanceWrapper.WrapNullableHandle<Gio.InputStream>(result, true);
+			return !error.IsInvalid ? throw new GLib.GException(error) : (Gio.InputStream) GObject.Internal.InstanceWrapper.WrapNullableHandle<Gio.InputStream>(result, true);
 		}
 	
 		public Gio.InputStream NextPartFinish(Gio.AsyncResult result)
@@ -218,7 +218,7 @@ namespace Soup
 			var _result = Soup.Internal.MultipartInputStream.NextPartFinish((this as GObject.Object).Handle.DangerousGetHandle(), ((global::System.Runtime.InteropServices.SafeHandle)((GObject.Object)result).Handle).DangerousGetHandle(), out var error);
 			// This follows the same rule as NextPart: an error throws, a zero pointer becomes
 			// null, and the wrapper owns any stream it returns.
-			return !error.IsInvalid ? throw new GLib.GException(error) : GObject.Internal.InstanceWrapper.WrapNullableHandle<Gio.InputStream>(_result, true);
+			return !error.IsInvalid ? throw new GLib.GException(error) : (Gio.InputStream) GObject.Internal.InstanceWrapper.WrapNullableHandle<Gio.InputStream>(_result, true);
 		}
 	}
 
@@ -485,13 +485,13 @@ namespace Soup
 		{
 			// owned = false, so the wrapper does not take over a reference. A zero pointer comes
 			// back as null despite the non-nullable return type.
-			var result = GObject.Internal.InstanceWrapper.WrapNullableHandle<Gio.TlsCertificate>(Soup.Internal.Server.GetTlsCertificate((this as GObject.Object).Handle.DangerousGetHandle()), false);
+			var result = (Gio.TlsCertificate) GObject.Internal.InstanceWrapper.WrapNullableHandle<Gio.TlsCertificate>(Soup.Internal.Server.GetTlsCertificate((this as GObject.Object).Handle.DangerousGetHandle()), false);
 			return result;
 		}
 		public Gio.TlsDatabase GetTlsDatabase()
 		{
 			// This follows the same ownership and null rule as GetTlsCertificate.
-			var result = GObject.Internal.InstanceWrapper.WrapNullableHandle<Gio.TlsDatabase>(Soup.Internal.Server.GetTlsDatabase((this as GObject.Object).Handle.DangerousGetHandle()), false);
+			var result = (Gio.TlsDatabase) GObject.Internal.InstanceWrapper.WrapNullableHandle<Gio.TlsDatabase>(Soup.Internal.Server.GetTlsDatabase((this as GObject.Object).Handle.DangerousGetHandle()), false);
 			return result;
 		}
 		public GLib.SList GetUris()

@@ -72,8 +72,8 @@ namespace Soup.Internal
                {
                    try
                    {
-                       Soup.AuthDomain domainOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
-                       Soup.ServerMessage msgOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
+                       Soup.AuthDomain domainOwnedManaged = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
+                       Soup.ServerMessage msgOwnedManaged = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
                        string usernameManaged = username.ConvertToString();
                        string raw_ret = managedCallback(domainOwnedManaged, msgOwnedManaged, usernameManaged);
                        // The delegate returns IntPtr, not string, so the UTF-8 copy goes out as
@@ -130,8 +130,8 @@ namespace Soup.Internal
                {
                    try
                    {
-                       Soup.AuthDomain domainOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
-                       Soup.ServerMessage msgOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
+                       Soup.AuthDomain domainOwnedManaged = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
+                       Soup.ServerMessage msgOwnedManaged = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
                        string usernameManaged = username.ConvertToString();
                        string raw_ret = managedCallback(domainOwnedManaged, msgOwnedManaged, usernameManaged);
                        IntPtr raw_ret_ = GLib.Internal.StringHelper.StringToPtrUtf8(raw_ret);
@@ -182,8 +182,8 @@ namespace Soup.Internal
                {
                    try
                    {
-                       Soup.AuthDomain domainOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
-                       Soup.ServerMessage msgOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
+                       Soup.AuthDomain domainOwnedManaged = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
+                       Soup.ServerMessage msgOwnedManaged = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
                        string usernameManaged = username.ConvertToString();
                        string raw_ret = managedCallback(domainOwnedManaged, msgOwnedManaged, usernameManaged);
                        // Freed once the managed callback returns; only locals are used after this.
@@ -253,8 +253,8 @@ namespace Soup.Internal
                {
                    try
                    {
-                       Soup.AuthDomain domainOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
-                       Soup.ServerMessage msgOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
+                       Soup.AuthDomain domainOwnedManaged = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
+                       Soup.ServerMessage msgOwnedManaged = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
                        string usernameManaged = username.ConvertToString();
                        string raw_ret = managedCallback(domainOwnedManaged, msgOwnedManaged, usernameManaged);
                        IntPtr raw_ret_ = GLib.Internal.StringHelper.StringToPtrUtf8(raw_ret);

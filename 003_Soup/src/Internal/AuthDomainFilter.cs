@@ -49,8 +49,8 @@ namespace Soup.Internal
                {
                    try
                    {
-                       Soup.AuthDomain domainOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
-                       Soup.ServerMessage msgOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
+                       Soup.AuthDomain domainOwnedManaged = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
+                       Soup.ServerMessage msgOwnedManaged = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
                        // By default, bool is marshalled as a 4-byte BOOL, which matches gboolean's
                        // int width: true becomes 1 and false becomes 0.
                        bool raw_ret = managedCallback(domainOwnedManaged, msgOwnedManaged);
@@ -97,8 +97,8 @@ namespace Soup.Internal
                {
                    try
                    {
-                       Soup.AuthDomain domainOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
-                       Soup.ServerMessage msgOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
+                       Soup.AuthDomain domainOwnedManaged = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
+                       Soup.ServerMessage msgOwnedManaged = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
                        bool raw_ret = managedCallback(domainOwnedManaged, msgOwnedManaged);
                        bool raw_ret_ = raw_ret;
                        return raw_ret_;
@@ -141,8 +141,8 @@ namespace Soup.Internal
                {
                    try
                    {
-                       Soup.AuthDomain domainOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
-                       Soup.ServerMessage msgOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
+                       Soup.AuthDomain domainOwnedManaged = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
+                       Soup.ServerMessage msgOwnedManaged = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
                        bool raw_ret = managedCallback(domainOwnedManaged, msgOwnedManaged);
                        bool raw_ret_ = raw_ret;
                        // Unroots the handler after the first successful call. An exception skips
@@ -202,8 +202,8 @@ namespace Soup.Internal
                {
                    try
                    {
-                       Soup.AuthDomain domainOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
-                       Soup.ServerMessage msgOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
+                       Soup.AuthDomain domainOwnedManaged = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
+                       Soup.ServerMessage msgOwnedManaged = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
                        bool raw_ret = managedCallback(domainOwnedManaged, msgOwnedManaged);
                        bool raw_ret_ = raw_ret;
                        return raw_ret_;

@@ -70,8 +70,8 @@ namespace Soup.Internal
                {
                    try
                    {
-                       Soup.AuthDomain domainOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
-                       Soup.ServerMessage msgOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
+                       Soup.AuthDomain domainOwnedManaged = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
+                       Soup.ServerMessage msgOwnedManaged = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
                        // The native username handle is converted once, before the user callback
                        // runs.
                        string usernameManaged = username.ConvertToString();
@@ -127,8 +127,8 @@ namespace Soup.Internal
                {
                    try
                    {
-                       Soup.AuthDomain domainOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
-                       Soup.ServerMessage msgOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
+                       Soup.AuthDomain domainOwnedManaged = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
+                       Soup.ServerMessage msgOwnedManaged = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
                        // Same conversion as the call-scoped handler. Only the lifetime differs.
                        string usernameManaged = username.ConvertToString();
                        bool raw_ret = managedCallback(domainOwnedManaged, msgOwnedManaged, usernameManaged);
@@ -179,8 +179,8 @@ namespace Soup.Internal
                {
                    try
                    {
-                       Soup.AuthDomain domainOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
-                       Soup.ServerMessage msgOwnedManaged = GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
+                       Soup.AuthDomain domainOwnedManaged = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain>(domain, false);
+                       Soup.ServerMessage msgOwnedManaged = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
                        string usernameManaged = username.ConvertToString();
                        bool raw_ret = managedCallback(domainOwnedManaged, msgOwnedManaged, usernameManaged);
                        bool raw_ret_ = raw_ret;

@@ -2,7 +2,7 @@ namespace Soup.Internal
 {
 	using System;
 
-	public class MultipartInputStreamHandle : GObject.Internal.ObjectHandle
+	public class MultipartInputStreamHandle : Gio.Internal.FilterInputStreamHandle
 	{
 		public MultipartInputStreamHandle(IntPtr handle) : base(handle)
 		{

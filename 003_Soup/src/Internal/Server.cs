@@ -204,8 +204,8 @@ namespace Soup.Internal {
 			gch = System.Runtime.InteropServices.GCHandle.Alloc (this);
 			NativeCallback = delegate (nint server, nint msg, GLib.Internal.NonNullableUtf8StringHandle path, nint query, nint userData) {
 				try {
-					Soup.Server server_managed = GObject.Internal.InstanceWrapper.WrapHandle<Soup.Server>(server, false);
-					Soup.ServerMessage msg_managed = GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
+					Soup.Server server_managed = (Soup.Server) GObject.Internal.InstanceWrapper.WrapHandle<Soup.Server>(server, false);
+					Soup.ServerMessage msg_managed = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
 					string path_managed = path.ConvertToString();
 					// A zero query pointer becomes null. Otherwise the table is borrowed from
 					// native code, so it is wrapped through FromUnowned instead of being taken
@@ -242,8 +242,8 @@ namespace Soup.Internal {
 			this.managedCallback = managed;
 			NativeCallback = delegate (nint server, nint msg, GLib.Internal.NonNullableUtf8StringHandle path, nint query, nint userData) {
 				try {
-					Soup.Server server_managed = GObject.Internal.InstanceWrapper.WrapHandle<Soup.Server>(server, false);
-					Soup.ServerMessage msg_managed = GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
+					Soup.Server server_managed = (Soup.Server) GObject.Internal.InstanceWrapper.WrapHandle<Soup.Server>(server, false);
+					Soup.ServerMessage msg_managed = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
 					string path_managed = path.ConvertToString();
 					GLib.HashTable query_managed = query == IntPtr.Zero ? null : new GLib.HashTable(GLib.Internal.HashTableOwnedHandle.FromUnowned(query));
 
@@ -275,8 +275,8 @@ namespace Soup.Internal {
 			gch = System.Runtime.InteropServices.GCHandle.Alloc (this);
 			NativeCallback = delegate (nint server, nint msg, GLib.Internal.NonNullableUtf8StringHandle path, nint query, nint userData) {
 				try {
-					Soup.Server server_managed = GObject.Internal.InstanceWrapper.WrapHandle<Soup.Server>(server, false);
-					Soup.ServerMessage msg_managed = GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
+					Soup.Server server_managed = (Soup.Server) GObject.Internal.InstanceWrapper.WrapHandle<Soup.Server>(server, false);
+					Soup.ServerMessage msg_managed = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
 					string path_managed = path.ConvertToString();
 					GLib.HashTable query_managed = query == IntPtr.Zero ? null : new GLib.HashTable(GLib.Internal.HashTableOwnedHandle.FromUnowned(query));
 
@@ -321,8 +321,8 @@ namespace Soup.Internal {
 			gch = System.Runtime.InteropServices.GCHandle.Alloc (this);
 			NativeCallback = delegate (nint server, nint msg, GLib.Internal.NonNullableUtf8StringHandle path, nint query, nint userData) {
 				try {
-					Soup.Server server_managed = GObject.Internal.InstanceWrapper.WrapHandle<Soup.Server>(server, false);
-					Soup.ServerMessage msg_managed = GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
+					Soup.Server server_managed = (Soup.Server) GObject.Internal.InstanceWrapper.WrapHandle<Soup.Server>(server, false);
+					Soup.ServerMessage msg_managed = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage>(msg, false);
 					string path_managed = path.ConvertToString();
 					GLib.HashTable query_managed = query == IntPtr.Zero ? null : new GLib.HashTable(GLib.Internal.HashTableOwnedHandle.FromUnowned(query));
 
