@@ -1,5 +1,3 @@
-using BrareRio.Core.Updates;
-
 namespace BrareRio.Linux.Engine;
 
 /// <summary>
