@@ -186,12 +186,12 @@ public sealed class DeletionGate : IDisposable
             if (verdict == Verdict.Later) { waitingLonger[entryId] = seenAt; continue; }
             if (verdict != Verdict.Proven || entry is null) { continue; }
 
-            // The entry is judged as if nothing were on disk. Returned entries go to the
-            // reconsider callback instead of being deleted, and any action other than Apply or
-            // Returned drops the entry.
+            // The entry is judged as if nothing were on disk. Entries coming back (MarkChanged) go
+            // to the reconsider callback instead of being deleted, and any action other than
+            // QueueRemoteDelete or MarkChanged drops the entry.
             var action = _reconciler.Decide(null, entry).Action;
-            if (action == SyncAction.Returned) { returning.Add(entry.EntryId); continue; }
-            if (action == SyncAction.Apply) { proven.Add(entry); }
+            if (action == SyncAction.MarkChanged) { returning.Add(entry.EntryId); continue; }
+            if (action == SyncAction.QueueRemoteDelete) { proven.Add(entry); }
         }
 
         KeepForLater(waitingLonger);

@@ -1342,6 +1342,8 @@ public sealed class WebBridge
                 UpdateState.UpToDate => "up_to_date",
                 UpdateState.Available => "available",
                 UpdateState.Required => "required",
+                // Installed beside the running one: staged, for the page to offer the restart.
+                UpdateState.UpdateInstalled => "staged",
                 _ => "failed",
             },
             Code = result.Code,

@@ -70,7 +70,7 @@ internal sealed partial class Shell : IDisposable
 
     /// <summary>The identity this window was launched under; a dev client keeps its own state beside the real one.</summary>
     public static string AppId =>
-        Installation.Current.Channel != ClientChannel.Release ? "com.brarerio.Drive.Devel" : "com.brarerio.Drive";
+        Installation.Current.Channel != ClientChannel.Production ? "com.brarerio.Drive.Devel" : "com.brarerio.Drive";
     public static bool Development => Installation.Current.Channel == ClientChannel.Development;
 
     public int Run(string[] args)
@@ -214,7 +214,7 @@ internal sealed partial class Shell : IDisposable
     private static async System.Threading.Tasks.Task StartWithSessionOnceAsync()
     {
         // Non-release builds never register themselves to start at login.
-        if (Installation.Current.Channel != ClientChannel.Release)
+        if (Installation.Current.Channel != ClientChannel.Production)
             return;
 
         // The mark is written whether the user accepted or refused, so the offer is made once per
