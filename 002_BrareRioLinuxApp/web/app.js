@@ -45,8 +45,7 @@ const S = {
   download_limit_kbps: ['Download limit (KB/s, 0 = none)', 'Limite de réception (Ko/s, 0 = aucune)'],
   language: ['Language', 'Langue'], auto: ['Automatic', 'Automatique'], exclusions: ['Names never synced (one per line)', 'Noms jamais synchronisés (un par ligne)'],
   save: ['Save', 'Enregistrer'], folders: ['Synced folders', 'Dossiers synchronisés'], full_copy: ['The whole drive is kept on this computer.', 'Tout le drive est gardé sur cet ordinateur.'],
-  free: ['free', 'libres'], selected: ['selected', 'sélectionnés'], inherited: ['(from its parent)', '(hérité)'], expand: ['Show subfolders', 'Voir les sous-dossiers'],
-  space: ['Space on this computer', 'Place sur cet ordinateur'], measure: ['Measure', 'Mesurer'], free_space: ['Free up space', 'Libérer de la place'],
+  free: ['free', 'libres'], selected: ['selected', 'sélectionnés'], inherited: ['(from its parent)', '(hérité)'],   space: ['Space on this computer', 'Place sur cet ordinateur'], measure: ['Measure', 'Mesurer'], free_space: ['Free up space', 'Libérer de la place'],
   downloaded: ['downloaded', 'téléchargés'], pinned: ['kept on this computer', 'gardés sur cet ordinateur'], freed: ['freed', 'libérés'], skipped: ['skipped', 'ignorés'],
   // account
   plan: ['Plan', 'Offre'], quota: ['Storage', 'Stockage'], of: ['of', 'sur'], device: ['This computer', 'Cet ordinateur'], folder: ['Folder', 'Dossier'],
@@ -156,7 +155,7 @@ const U = {
   required: ['A new version is required.', 'Une nouvelle version est nécessaire.'], failed: ['The update check failed.', 'La recherche de mise à jour a échoué.'],
 };
 
-let L = 0, st = null, setup = null, seq = 0, snoozed = false;
+let L = 0, st = null, setup = null, seq = 0, snoozed = false, note = [''];
 const waiting = new Map();
 const data = { activity: [], problems: [], transfers: [], backups: null, estimates: {}, pick: null, links: null, settings: null,
   folders: null, sub: {}, open: new Set(), space: null, freed: null, avatar: null, update: null };
@@ -221,11 +220,14 @@ async function run(kind, payload, b) {
   return r;
 }
 
+// The last reply's words, shown under the header and in the overlay while it is up.
 function say(text, bad) {
-  const n = $('note');
-  n.textContent = text;
-  n.className = bad ? 'bad' : '';
-  n.hidden = !text;
+  if (text !== undefined) note = [text, bad];
+  document.querySelectorAll('.note').forEach(n => {
+    n.textContent = note[0];
+    n.className = 'note' + (note[1] ? ' bad' : '');
+    n.hidden = !note[0];
+  });
 }
 
 // ---- State from the host ----
@@ -303,7 +305,7 @@ function show() {
 
 function paint(part) {
   document.querySelectorAll(`[data-part="${part}"]`).forEach(el => {
-    const h = PARTS[part]();
+    const h = PARTS[part](!!el.closest('#setup'));
     el.hidden = !h;
     el.innerHTML = h;
   });
@@ -363,7 +365,7 @@ function folderTree(p) {
   if (!p) return `<p class="mute">${t('loading')}</p>`;
   return `<ul class="tree">${(p.folders || []).map(f => `<li><label><input type="checkbox" data-chg="folder" data-arg="${esc(f.id)}"${f.checked ? ' checked' : ''}> ${esc(f.name)}`
     + ` <small>${size(f.bytes)}, ${num(f.files)} ${t('files')}${f.inherited ? ' ' + t('inherited') : ''}</small></label>`
-    + (f.has_folders ? (data.open.has(f.id) ? folderTree(data.sub[f.id]) : btn('expand', t('expand'), f.id)) : '') + '</li>').join('')}</ul>`;
+    + (f.has_folders ? (data.open.has(f.id) ? folderTree(data.sub[f.id]) : ' ' + btn('expand', '▸', f.id, 'small')) : '') + '</li>').join('')}</ul>`;
 }
 
 const PARTS = {
@@ -429,10 +431,10 @@ const PARTS = {
     if (p) h += `<p>${esc(p.name)} <small>${esc(p.path)}</small><br><small>${estimateText(p.estimate)}</small></p><div class="row">${btn('backup-add-picked', t('add_picked'), undefined, 'main')}</div>`;
     return h;
   },
-  suggestions() {
+  suggestions(inSetup) {
     const b = data.backups;
     if (!b || !(b.suggestions || []).length) return '';
-    return `<h2>${t('suggestions')}</h2><ul class="list">${b.suggestions.map(k => `<li><span class="grow">${esc(k.name)} <small>${esc(k.path)}</small>`
+    return `${inSetup ? '' : '<h2>' + t('suggestions') + '</h2>'}<ul class="list">${b.suggestions.map(k => `<li><span class="grow">${esc(k.name)} <small>${esc(k.path)}</small>`
       + `${data.estimates['k' + k.key] ? '<br><small>' + estimateText(data.estimates['k' + k.key]) + '</small>' : ''}</span>`
       + (k.added ? `<small class="ok">${t('added')}</small>` : btn('setup-estimate', t('estimate'), k.key) + btn('backup-add', t('add'), k.key)) + '</li>').join('')}</ul>`;
   },
@@ -454,9 +456,9 @@ const PARTS = {
       + ['upload_limit_kbps', 'download_limit_kbps'].map(f => `<label>${t(f)} <input type="number" min="0" step="1" id="f-${f}" value="${Number(s[f]) || 0}"></label>`).join('')
       + `<label>${t('exclusions')}<textarea id="f-exclusions">${esc((s.exclusions || []).join('\n'))}</textarea></label><div class="row">${btn('save-settings', t('save'), undefined, 'main')}</div>`;
   },
-  folders() {
+  folders(inSetup) {
     const p = data.folders;
-    let h = `<h2>${t('folders')}</h2>`;
+    let h = inSetup ? '' : `<h2>${t('folders')}</h2>`;
     if (p) {
       if (p.full_copy) h += `<p>${t('full_copy')}</p>`;
       h += `<p class="mute">${p.free_bytes != null ? size(p.free_bytes) + ' ' + t('free') : ''}${p.selected_bytes != null ? ' · ' + size(p.selected_bytes) + ' ' + t('selected') : ''}</p>`;
@@ -526,8 +528,9 @@ function drawSetup() {
     if (p.folders_pending) h += `<h3>${t('choose_folders')}</h3><div data-part="folders"></div><div class="row">${btn('setup-folders', t('continue'), undefined, 'main')}</div>`;
     else h += `<h3>${t('backup_t')}</h3><div data-part="suggestions"></div><div class="row">${p.reminded ? '' : btn('setup-reminded', t('remind'))}${btn('setup-done', t('finish'), undefined, 'main')}</div>`;
   }
-  $('setup-box').innerHTML = h;
+  $('setup-box').innerHTML = '<p class="note" hidden></p>' + h;
   ['folders', 'suggestions'].forEach(paint);
+  say();
 }
 
 // ---- Controls ----
@@ -571,7 +574,7 @@ const ACT = {
     if (r && r.ok) { say(t('done')); fetchLinks(); } else say(httpWords(r ? r.status : 502), true);
   },
 };
-for (const k of simple) if (!ACT[k]) ACT[k] = async (a, b) => { if (await run(k, undefined, b)) say(t('done')); };
+for (const k of simple) ACT[k] = async (a, b) => { const r = await run(k, undefined, b); if (r && !(r.payload && r.payload.cancelled)) say(t('done')); };
 
 const CHG = {
   async set(f, el) { if (!await run('set-settings', { [f]: el.type === 'checkbox' ? el.checked : el.value })) paint('settings'); },
