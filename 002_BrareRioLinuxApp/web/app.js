@@ -238,20 +238,24 @@ function onStatus(s) {
   st = s; L = lang;
   document.documentElement.lang = loc();
   if (setup && setup.pending) ask('setup').then(r => r.payload && onSetup(r.payload));
-  refetch('activity_seq', 'activity', () => fetchActivity());
-  refetch('problems_key', 'activity', () => fetchProblems(), 'long_paths_key');
-  refetch('avatar_key', 'account', () => fetchAvatar());
-  if (first || changed) show(); else { header(); ['status', 'held', 'account', 'about'].forEach(paint); }
+  // A full redraw fetches everything anyway; otherwise only the lists whose key moved.
+  const whole = first || changed;
+  refetch(whole, 'activity_seq', 'activity', fetchActivity);
+  refetch(whole, 'problems_key', 'activity', fetchProblems, 'long_paths_key');
+  refetch(whole, 'avatar_key', 'account', fetchAvatar);
+  if (whole) show(); else { header(); ['banner', 'status', 'held', 'account', 'about'].forEach(paint); }
 }
 
 // Refetches a list when its key moved, but only while the view that shows it is up.
-function refetch(key, on, go, other) {
+function refetch(whole, key, on, go, other) {
   const v = String(st[key]) + (other ? '/' + st[other] : '');
-  if (keys[key] !== undefined && keys[key] !== v && current() === on) go();
+  if (!whole && keys[key] !== v && current() === on) go();
   keys[key] = v;
 }
 
 function onSetup(p) {
+  // A reminder asked for earlier leaves the page open behind a button, unless folders still hold the downloads back.
+  if (!setup && p.reminded && !p.folders_pending) snoozed = true;
   setup = p;
   if (!p.pending) snoozed = false;
   if (p.pending && (p.folders_pending) && !data.folders) fetchFolders();
