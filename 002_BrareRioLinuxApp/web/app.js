@@ -156,6 +156,7 @@ const U = {
 };
 
 let L = 0, st = null, setup = null, seq = 0, snoozed = false, note = [''];
+const kept = { hours: 1, erase: false };
 const waiting = new Map();
 const data = { activity: [], problems: [], transfers: [], backups: null, estimates: {}, pick: null, links: null, settings: null,
   folders: null, sub: {}, open: new Set(), space: null, freed: null, avatar: null, update: null };
@@ -259,7 +260,7 @@ function onSetup(p) {
   setup = p;
   if (!p.pending) snoozed = false;
   if (p.pending && (p.folders_pending) && !data.folders) fetchFolders();
-  if (p.pending && (p.phase === 'ready' || p.phase === 'preparing') && !data.backups) run('backups');
+  if (p.pending && (p.phase === 'ready' || p.phase === 'preparing') && !data.backups) ask('backups').then(r => r.payload && onBackups(r.payload));
   if (p.cancelled) say(t('cancelled'));
   drawSetup();
   paint('status');
@@ -398,7 +399,7 @@ const PARTS = {
     h += '<div class="row">';
     if (s.activity === 'signed-out') h += btn('sign-in', t('sign_in'), undefined, 'main');
     else if (s.paused) h += btn('resume', t('resume'), undefined, 'main');
-    else h += btn('pause', t('pause')) + ` ${t('for_h')} <select id="hours">${[1, 2, 4, 8, 24].map(n => `<option>${n}</option>`).join('')}</select> ${t('hours')}`;
+    else h += btn('pause', t('pause')) + ` ${t('for_h')} <select data-chg="keep" data-arg="hours">${[1, 2, 4, 8, 24].map(n => `<option${kept.hours == n ? ' selected' : ''}>${n}</option>`).join('')}</select> ${t('hours')}`;
     if (s.root) h += btn('open-folder', t('open_folder'));
     if (setup && setup.pending && snoozed) h += btn('unsnooze', t('finish_setup'));
     return h + '</div>';
@@ -493,7 +494,7 @@ const PARTS = {
     if (s.awaiting_browser) h += btn('cancel-sign-in', t('cancel_sign_in'));
     if (s.account_url) h += btn('open-url', t('manage'), s.account_url);
     h += '</div>';
-    if (s.activity !== 'signed-out') h += `<label><input type="checkbox" id="erase"> ${t('erase')}</label><div class="row">${btn('sign-out', t('sign_out'))}</div>`;
+    if (s.activity !== 'signed-out') h += `<label><input type="checkbox" data-chg="keep" data-arg="erase"${kept.erase ? ' checked' : ''}> ${t('erase')}</label><div class="row">${btn('sign-out', t('sign_out'))}</div>`;
     return h;
   },
   about() {
@@ -543,11 +544,11 @@ const simple = ['sign-in', 'cancel-sign-in', 'resume', 'confirm-deletions', 'res
   'setup-sign-in', 'setup-cancel-sign-in', 'setup-switch-account', 'setup-default-location', 'setup-pick-location', 'setup-location', 'setup-folders'];
 
 const ACT = {
-  async pause(a, b) { await run('pause', { hours: Number(($('hours') || {}).value || 1) }, b); },
+  async pause(a, b) { await run('pause', { hours: Number(kept.hours) }, b); },
   async retry(id, b) { if (await run('retry', { id }, b)) { say(t('done')); fetchProblems(); } },
   async 'open-folder'(path, b) { await run('open-folder', path ? { path } : undefined, b); },
   async 'open-url'(url, b) { await run('open-url', { url }, b); },
-  async 'sign-out'(a, b) { await run('sign-out', { erase: !!($('erase') && $('erase').checked) }, b); },
+  async 'sign-out'(a, b) { if (await run('sign-out', { erase: kept.erase }, b)) kept.erase = false; },
   async 'backup-add'(key, b) { if (await run('backup-add', { key }, b)) say(t('done')); },
   async 'backup-remove'(id, b) { await run('backup-remove', { id: Number(id) }, b); },
   async 'backup-estimate'(id, b) { const r = await run('backup-estimate', { id: Number(id) }, b); if (r) { data.estimates['b' + id] = r.payload; paint('backups'); } },
@@ -581,6 +582,8 @@ const ACT = {
 for (const k of simple) ACT[k] = async (a, b) => { const r = await run(k, undefined, b); if (r && !(r.payload && r.payload.cancelled)) say(t('done')); };
 
 const CHG = {
+  // Choices a status push redraws over are kept here.
+  keep(k, el) { kept[k] = el.type === 'checkbox' ? el.checked : el.value; },
   async set(f, el) { if (!await run('set-settings', { [f]: el.type === 'checkbox' ? el.checked : el.value })) paint('settings'); },
   'backup-toggle'(id, el) { run('backup-toggle', { id: Number(id), enabled: el.checked }); },
   async folder(id, el) {
