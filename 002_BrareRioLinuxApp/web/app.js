@@ -189,7 +189,8 @@ function duration(s) {
 
 function ask(kind, payload) {
   return new Promise(resolve => {
-    const id = ++seq;
+    // A string: the host reads the id as one and echoes it unchanged.
+    const id = 'm' + ++seq;
     waiting.set(id, resolve);
     window.chrome.webview.postMessage(payload === undefined ? { id, kind } : { id, kind, payload });
   });
