@@ -1,0 +1,3 @@
+namespace GLib;
+
+internal static class AbiStructExtension { }

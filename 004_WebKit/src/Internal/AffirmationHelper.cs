@@ -1,0 +1,3 @@
+namespace GObject.Internal;
+
+internal static class AffirmationHelper { }

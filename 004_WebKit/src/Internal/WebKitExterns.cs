@@ -1,0 +1,3 @@
+namespace WebKit.Internal;
+
+internal static class WebKitExterns { }
