@@ -76,7 +76,7 @@ public sealed class FindController : global::GObject.Object, global::GObject.GTy
 	/// </summary>
 	private static global::WebKit.FindController CreateInstance(nint ptr)
 	{
-		var target = new global::WebKit.FindController(new( ptr ));
+		var target = new global::WebKit.FindController(new global::WebKit.Internal.FindControllerHandle(ptr));
 		// The toggle reference must be added before the creation reference is dropped. In the
 		// other order the count could reach zero and free the object while the wrapper still
 		// points at it.
@@ -120,7 +120,7 @@ public sealed class FindController : global::GObject.Object, global::GObject.GTy
 	/// </summary>
 	static object global::GObject.InstanceFactory.Create(nint ptr, bool x)
 	{
-		var target = new global::WebKit.FindController(new( ptr ));
+		var target = new global::WebKit.FindController(new global::WebKit.Internal.FindControllerHandle(ptr));
 		global::GObject.Internal.InstanceCache.AddToggleRef(target);
 		return target;
 	}

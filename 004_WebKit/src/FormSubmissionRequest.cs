@@ -67,7 +67,7 @@ public sealed class FormSubmissionRequest : global::GObject.Object, global::GObj
 
 	private static global::WebKit.FormSubmissionRequest CreateInstance(nint ptr)
 	{
-		var target = new global::WebKit.FormSubmissionRequest(new( ptr ));
+		var target = new global::WebKit.FormSubmissionRequest(new global::WebKit.Internal.FormSubmissionRequestHandle(ptr));
 		// The toggle reference comes first and the creation reference is dropped second, so the
 		// count never reaches zero in between.
 		global::GObject.Internal.InstanceCache.AddToggleRef(target);
@@ -107,7 +107,7 @@ public sealed class FormSubmissionRequest : global::GObject.Object, global::GObj
 	/// </summary>
 	static object global::GObject.InstanceFactory.Create(nint ptr, bool x)
 	{
-		var target = new global::WebKit.FormSubmissionRequest(new( ptr ));
+		var target = new global::WebKit.FormSubmissionRequest(new global::WebKit.Internal.FormSubmissionRequestHandle(ptr));
 		global::GObject.Internal.InstanceCache.AddToggleRef(target);
 		return target;
 	}

@@ -66,7 +66,7 @@ public sealed class GeolocationManager : global::GObject.Object, global::GObject
 
 	private static global::WebKit.GeolocationManager CreateInstance(nint ptr)
 	{
-		var target = new global::WebKit.GeolocationManager(new( ptr ));
+		var target = new global::WebKit.GeolocationManager(new global::WebKit.Internal.GeolocationManagerHandle(ptr));
 		// The toggle reference must exist before the creation reference is dropped, or the object
 		// could be freed in between.
 		global::GObject.Internal.InstanceCache.AddToggleRef(target);
@@ -103,7 +103,7 @@ public sealed class GeolocationManager : global::GObject.Object, global::GObject
 	static object global::GObject.InstanceFactory.Create(nint ptr, bool x)
 	{
 		// Unlike CreateInstance, this path drops no reference after adding the toggle reference.
-		var target = new global::WebKit.GeolocationManager(new( ptr ));
+		var target = new global::WebKit.GeolocationManager(new global::WebKit.Internal.GeolocationManagerHandle(ptr));
 		global::GObject.Internal.InstanceCache.AddToggleRef(target);
 		return target;
 	}

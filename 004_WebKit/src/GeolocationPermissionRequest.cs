@@ -66,7 +66,7 @@ public sealed class GeolocationPermissionRequest : global::GObject.Object, globa
 
 	private static global::WebKit.GeolocationPermissionRequest CreateInstance(nint ptr)
 	{
-		var target = new global::WebKit.GeolocationPermissionRequest(new( ptr ));
+		var target = new global::WebKit.GeolocationPermissionRequest(new global::WebKit.Internal.GeolocationPermissionRequestHandle(ptr));
 		// The toggle reference is added before the creation reference is dropped, so the count
 		// never reaches zero while the wrapper exists.
 		global::GObject.Internal.InstanceCache.AddToggleRef(target);
@@ -103,7 +103,7 @@ public sealed class GeolocationPermissionRequest : global::GObject.Object, globa
 	static object global::GObject.InstanceFactory.Create(nint ptr, bool x)
 	{
 		// Unlike CreateInstance, no reference is dropped after the toggle reference is added.
-		var target = new global::WebKit.GeolocationPermissionRequest(new( ptr ));
+		var target = new global::WebKit.GeolocationPermissionRequest(new global::WebKit.Internal.GeolocationPermissionRequestHandle(ptr));
 		global::GObject.Internal.InstanceCache.AddToggleRef(target);
 		return target;
 	}

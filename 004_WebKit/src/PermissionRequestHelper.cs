@@ -24,7 +24,7 @@ public sealed class PermissionRequestHelper : GObject.Object, WebKit.PermissionR
     /// <param name="ownsHandle">Whether the generated instance should own the handle or not.</param>
     /// <returns>A new instance of <see cref="PermissionRequestHelper"/>.</returns>
     public static new PermissionRequestHelper NewFromPointer(IntPtr ptr, bool ownsHandle)
-        => GObject.Internal.InstanceWrapper.WrapHandle<PermissionRequestHelper>(ptr, ownsHandle);
+        => (PermissionRequestHelper) GObject.Internal.InstanceWrapper.WrapHandle<PermissionRequestHelper>(ptr, ownsHandle);
 
     /// <summary>
     /// The ownsHandle flag is ignored and no unref follows. The only reference this factory adds is

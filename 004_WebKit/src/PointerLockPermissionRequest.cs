@@ -44,7 +44,7 @@ public sealed class PointerLockPermissionRequest : GObject.Object, WebKit.Permis
     /// <param name="ownsHandle">Whether the generated instance should own the handle or not.</param>
     /// <returns>A new instance of <see cref="PointerLockPermissionRequest"/>.</returns>
     public static new PointerLockPermissionRequest NewFromPointer(IntPtr ptr, bool ownsHandle)
-        => GObject.Internal.InstanceWrapper.WrapHandle<PointerLockPermissionRequest>(ptr, ownsHandle);
+        => (PointerLockPermissionRequest) GObject.Internal.InstanceWrapper.WrapHandle<PointerLockPermissionRequest>(ptr, ownsHandle);
 
     /// <summary>
     /// For pointers that arrive with a full reference. The toggle ref is added first, then the

@@ -41,7 +41,7 @@ public sealed class PrintOperation : GObject.Object, GObject.GTypeProvider, GObj
     /// <param name="ownsHandle">Whether the generated instance should own the handle or not.</param>
     /// <returns>A new instance of <see cref="PrintOperation"/>.</returns>
     public static new PrintOperation NewFromPointer(IntPtr ptr, bool ownsHandle)
-        => GObject.Internal.InstanceWrapper.WrapHandle<PrintOperation>(ptr, ownsHandle);
+        => (PrintOperation) GObject.Internal.InstanceWrapper.WrapHandle<PrintOperation>(ptr, ownsHandle);
 
     /// <summary>
     /// webView must be non-null, because its handle is read without a check. The new operation's
@@ -104,7 +104,7 @@ public sealed class PrintOperation : GObject.Object, GObject.GTypeProvider, GObj
 
         // Wrapped with ownsHandle false, so the wrapper does not take over the reference the
         // operation holds.
-        return GObject.Internal.InstanceWrapper.WrapHandle<Gtk.PageSetup>(result, false);
+        return (Gtk.PageSetup) GObject.Internal.InstanceWrapper.WrapHandle<Gtk.PageSetup>(result, false);
     }
 
     public Gtk.PrintSettings GetPrintSettings()
@@ -113,7 +113,7 @@ public sealed class PrintOperation : GObject.Object, GObject.GTypeProvider, GObj
 
         // Wrapped with ownsHandle false, as with GetPageSetup. The operation keeps its own
         // reference.
-        return GObject.Internal.InstanceWrapper.WrapHandle<Gtk.PrintSettings>(result, false);
+        return (Gtk.PrintSettings) GObject.Internal.InstanceWrapper.WrapHandle<Gtk.PrintSettings>(result, false);
     }
 
     public void Print()

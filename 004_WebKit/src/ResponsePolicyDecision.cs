@@ -44,7 +44,7 @@ public sealed class ResponsePolicyDecision : PolicyDecision, GObject.GTypeProvid
     /// <param name="ownsHandle">Whether the generated instance should own the handle or not.</param>
     /// <returns>A new instance of <see cref="ResponsePolicyDecision"/>.</returns>
     public static new ResponsePolicyDecision NewFromPointer(IntPtr ptr, bool ownsHandle)
-        => GObject.Internal.InstanceWrapper.WrapHandle<ResponsePolicyDecision>(ptr, ownsHandle);
+        => (ResponsePolicyDecision) GObject.Internal.InstanceWrapper.WrapHandle<ResponsePolicyDecision>(ptr, ownsHandle);
 
     /// <summary>
     /// The toggle ref comes before the unref, so the object stays referenced throughout. Reversing
@@ -94,7 +94,7 @@ public sealed class ResponsePolicyDecision : PolicyDecision, GObject.GTypeProvid
         var result = WebKit.Internal.ResponsePolicyDecision.GetRequest(Handle.DangerousGetHandle());
 
         // Wrapped with ownsHandle false, so the decision keeps its reference to the request.
-        return GObject.Internal.InstanceWrapper.WrapHandle<WebKit.URIRequest>(result, false);
+        return (WebKit.URIRequest) GObject.Internal.InstanceWrapper.WrapHandle<WebKit.URIRequest>(result, false);
     }
 
     public WebKit.URIResponse GetResponse()
@@ -102,7 +102,7 @@ public sealed class ResponsePolicyDecision : PolicyDecision, GObject.GTypeProvid
         var result = WebKit.Internal.ResponsePolicyDecision.GetResponse(Handle.DangerousGetHandle());
 
         // Wrapped with ownsHandle false, as with GetRequest.
-        return GObject.Internal.InstanceWrapper.WrapHandle<WebKit.URIResponse>(result, false);
+        return (WebKit.URIResponse) GObject.Internal.InstanceWrapper.WrapHandle<WebKit.URIResponse>(result, false);
     }
 
     /// <summary>

@@ -38,7 +38,7 @@ public sealed class URIResponse : GObject.Object, GObject.GTypeProvider, GObject
     /// </summary>
     /// <param name="ptr"></param>
     /// <param name="ownsHandle">False for owned wrappers, true for unowned wrappers</param>
-    public static WebKit.URIResponse NewFromPointer(nint ptr, bool ownsHandle) => GObject.Internal.InstanceWrapper.WrapHandle<WebKit.URIResponse>(ptr, ownsHandle);
+    public static WebKit.URIResponse NewFromPointer(nint ptr, bool ownsHandle) => (WebKit.URIResponse) GObject.Internal.InstanceWrapper.WrapHandle<WebKit.URIResponse>(ptr, ownsHandle);
     /// <summary>
     /// The constructed pointer brings one reference. The toggle reference added by the cache
     /// replaces it, so it is dropped only after AddToggleRef has run.

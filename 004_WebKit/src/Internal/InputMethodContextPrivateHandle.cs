@@ -7,7 +7,7 @@ namespace WebKit.Internal
 	/// A zero pointer is invalid. Whether the memory is owned is decided by the subclass through
 	/// ownsHandle.
 	/// </summary>
-	public  class InputMethodContextPrivateHandle : System.Runtime.InteropServices.SafeHandle 
+	public abstract class InputMethodContextPrivateHandle : System.Runtime.InteropServices.SafeHandle 
 	{ 
 		public override bool IsInvalid => handle == IntPtr.Zero;
 

@@ -1,0 +1,8 @@
+namespace WebKit.Internal;
+
+public class GeolocationManagerHandle : GObject.Internal.ObjectHandle
+{
+    public GeolocationManagerHandle(System.IntPtr handle) : base(handle)
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace WebKit.Internal;
+
+public class GeolocationPermissionRequestHandle : GObject.Internal.ObjectHandle
+{
+    public GeolocationPermissionRequestHandle(System.IntPtr handle) : base(handle)
+    {
+    }
+}

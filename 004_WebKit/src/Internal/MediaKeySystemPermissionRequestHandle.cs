@@ -1,0 +1,8 @@
+namespace WebKit.Internal;
+
+public class MediaKeySystemPermissionRequestHandle : GObject.Internal.ObjectHandle
+{
+    public MediaKeySystemPermissionRequestHandle(System.IntPtr handle) : base(handle)
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace WebKit.Internal;
+
+public class PrintOperationHandle : GObject.Internal.ObjectHandle
+{
+    public PrintOperationHandle(System.IntPtr handle) : base(handle)
+    {
+    }
+}

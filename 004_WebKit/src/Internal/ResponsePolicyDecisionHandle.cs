@@ -1,0 +1,8 @@
+namespace WebKit.Internal;
+
+public class ResponsePolicyDecisionHandle : PolicyDecisionHandle
+{
+    public ResponsePolicyDecisionHandle(System.IntPtr handle) : base(handle)
+    {
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using System.Runtime.Versioning;
+
+namespace WebKit;
+
+[UnsupportedOSPlatform("OSX")]
+[UnsupportedOSPlatform("Windows")]
+public enum ContextMenuAction
+{
+    NoAction = 0,
+    OpenLink = 1,
+    OpenLinkInNewWindow = 2,
+    DownloadLinkToDisk = 3,
+    CopyLinkToClipboard = 4,
+    OpenImageInNewWindow = 5,
+    DownloadImageToDisk = 6,
+    CopyImageToClipboard = 7,
+    CopyImageUrlToClipboard = 8,
+    OpenFrameInNewWindow = 9,
+    GoBack = 10,
+    GoForward = 11,
+    Stop = 12,
+    Reload = 13,
+    Copy = 14,
+    Cut = 15,
+    Paste = 16,
+    Delete = 17,
+    SelectAll = 18,
+    InputMethods = 19,
+    Unicode = 20,
+    SpellingGuess = 21,
+    NoGuessesFound = 22,
+    IgnoreSpelling = 23,
+    LearnSpelling = 24,
+    IgnoreGrammar = 25,
+    FontMenu = 26,
+    Bold = 27,
+    Italic = 28,
+    Underline = 29,
+    Outline = 30,
+    InspectElement = 31,
+    OpenVideoInNewWindow = 32,
+    OpenAudioInNewWindow = 33,
+    CopyVideoLinkToClipboard = 34,
+    CopyAudioLinkToClipboard = 35,
+    ToggleMediaControls = 36,
+    ToggleMediaLoop = 37,
+    EnterVideoFullscreen = 38,
+    MediaPlay = 39,
+    MediaPause = 40,
+    MediaMute = 41,
+    DownloadVideoToDisk = 42,
+    DownloadAudioToDisk = 43,
+    InsertEmoji = 44,
+    PasteAsPlainText = 45,
+    Custom = 10000,
+}
