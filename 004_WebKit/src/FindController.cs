@@ -182,7 +182,7 @@ public sealed class FindController : global::GObject.Object, global::GObject.GTy
 		var gIntPtr = global::WebKit.Internal.FindController.GetWebView(Handle.DangerousGetHandle());
 		// With ownsHandle false, the wrapper does not take over the returned pointer. If a wrapper
 		// for the same view is already cached, that one is returned.
-		return global::GObject.Internal.InstanceWrapper.WrapHandle<global::WebKit.WebView>(gIntPtr, false);
+		return (global::WebKit.WebView) global::GObject.Internal.InstanceWrapper.WrapHandle<global::WebKit.WebView>(gIntPtr, false);
 	}
 
 
