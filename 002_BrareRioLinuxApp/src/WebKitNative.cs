@@ -36,6 +36,6 @@ internal static partial class WebKitNative
         GC.KeepAlive(request);
         // The true hands the returned reference to the wrapper, which releases it. A null body
         // yields null.
-        return GObject.Internal.InstanceWrapper.WrapNullableHandle<WInputStream>(handle, true);
+        return (WInputStream?) GObject.Internal.InstanceWrapper.WrapNullableHandle<WInputStream>(handle, true);
     }
 }

@@ -42,7 +42,7 @@ public class PolicyDecision : GObject.Object, GObject.GTypeProvider, GObject.Ins
     /// <param name="ownsHandle">Whether the generated instance should own the handle or not.</param>
     /// <returns>A new instance of <see cref="PolicyDecision"/>.</returns>
     public static new PolicyDecision NewFromPointer(IntPtr ptr, bool ownsHandle)
-        => GObject.Internal.InstanceWrapper.WrapHandle<PolicyDecision>(ptr, ownsHandle);
+        => (PolicyDecision) GObject.Internal.InstanceWrapper.WrapHandle<PolicyDecision>(ptr, ownsHandle);
 
     /// <summary>
     /// The toggle ref is added before the creation reference is dropped, so the count never reaches

@@ -40,7 +40,7 @@ public sealed class URIRequest : GObject.Object, GObject.GTypeProvider, GObject.
     /// </summary>
     /// <param name="ptr"></param>
     /// <param name="ownsHandle">False for owned wrappers, true for unowned wrappers</param>
-    public static WebKit.URIRequest NewFromPointer(nint ptr, bool ownsHandle) => GObject.Internal.InstanceWrapper.WrapHandle<WebKit.URIRequest>(ptr, ownsHandle);
+    public static WebKit.URIRequest NewFromPointer(nint ptr, bool ownsHandle) => (WebKit.URIRequest) GObject.Internal.InstanceWrapper.WrapHandle<WebKit.URIRequest>(ptr, ownsHandle);
     /// <summary>
     /// Creates a new #WebKitURIRequest for the given URI.
     /// </summary>

@@ -35,7 +35,7 @@ public sealed class URISchemeRequest : GObject.Object, GObject.GTypeProvider, GO
     /// </summary>
     /// <param name="ptr"></param>
     /// <param name="ownsHandle">False for owned wrappers, true for unowned wrappers</param>
-    public static WebKit.URISchemeRequest NewFromPointer(nint ptr, bool ownsHandle) => GObject.Internal.InstanceWrapper.WrapHandle<WebKit.URISchemeRequest>(ptr, ownsHandle);
+    public static WebKit.URISchemeRequest NewFromPointer(nint ptr, bool ownsHandle) => (WebKit.URISchemeRequest) GObject.Internal.InstanceWrapper.WrapHandle<WebKit.URISchemeRequest>(ptr, ownsHandle);
     /// <summary>
     /// The constructed pointer brings one reference. It is dropped after AddToggleRef, so the
     /// toggle reference from the cache keeps the object alive.
@@ -132,7 +132,7 @@ public sealed class URISchemeRequest : GObject.Object, GObject.GTypeProvider, GO
         var __result = WebKit.Internal.URISchemeRequest.GetHttpBody(this.Handle.DangerousGetHandle());
         // The body stream is wrapped with ownsHandle true, while GetWebView passes false. The two
         // flags differ on purpose and should be kept apart.
-        return GObject.Internal.InstanceWrapper.WrapHandle<Gio.InputStream>(__result, true);
+        return (Gio.InputStream) GObject.Internal.InstanceWrapper.WrapHandle<Gio.InputStream>(__result, true);
     }
     /// <summary>
     /// Gets the #SoupMessageHeaders associated with the URI request, if the request is
@@ -192,6 +192,6 @@ public sealed class URISchemeRequest : GObject.Object, GObject.GTypeProvider, GO
     {
         var __result = WebKit.Internal.URISchemeRequest.GetWebView(this.Handle.DangerousGetHandle());
         // The view is wrapped with ownsHandle false, unlike the body stream in GetHttpBody.
-        return GObject.Internal.InstanceWrapper.WrapHandle<WebKit.WebView>(__result, false);
+        return (WebKit.WebView) GObject.Internal.InstanceWrapper.WrapHandle<WebKit.WebView>(__result, false);
     }
 }

@@ -31,7 +31,7 @@ public sealed class URISchemeResponse : GObject.Object, GObject.GTypeProvider, G
     /// </summary>
     /// <param name="ptr"></param>
     /// <param name="ownsHandle">False for owned wrappers, true for unowned wrappers</param>
-    public static WebKit.URISchemeResponse NewFromPointer(nint ptr, bool ownsHandle) => GObject.Internal.InstanceWrapper.WrapHandle<WebKit.URISchemeResponse>(ptr, ownsHandle);
+    public static WebKit.URISchemeResponse NewFromPointer(nint ptr, bool ownsHandle) => (WebKit.URISchemeResponse) GObject.Internal.InstanceWrapper.WrapHandle<WebKit.URISchemeResponse>(ptr, ownsHandle);
     /// <summary>
     /// Creates a new #WebKitURISchemeResponse with the given @input_stream.
     /// </summary>

@@ -1,0 +1,35 @@
+using System;
+using System.Reflection;
+using System.Runtime.InteropServices;
+
+namespace WebKit;
+
+/// <summary>
+/// Must run before the first WebKit call: it initialises the libraries WebKit builds on, installs
+/// the import resolvers and registers the bound classes.
+/// </summary>
+public static class Module
+{
+    private static bool IsInitialized;
+
+    public static void Initialize()
+    {
+        if (IsInitialized)
+            return;
+
+        Gtk.Module.Initialize();
+        JavaScriptCore.Module.Initialize();
+
+        // One resolver for the assembly, which holds both WebKit and JavaScriptCore.
+        NativeLibrary.SetDllImportResolver(typeof(Module).Assembly, Resolve);
+        Internal.TypeRegistration.RegisterTypes();
+
+        IsInitialized = true;
+    }
+
+    private static IntPtr Resolve(string libraryName, Assembly assembly, DllImportSearchPath? searchPath)
+    {
+        var library = Internal.ImportResolver.Resolve(libraryName, assembly, searchPath);
+        return library != IntPtr.Zero ? library : JavaScriptCore.Internal.ImportResolver.Resolve(libraryName, assembly, searchPath);
+    }
+}
