@@ -18,10 +18,11 @@ public static class Module
             return;
 
         Gtk.Module.Initialize();
-        JavaScriptCore.Module.Initialize();
 
-        // One resolver for the assembly, which holds both WebKit and JavaScriptCore.
+        // One resolver for the assembly, which holds both WebKit and JavaScriptCore. It comes first:
+        // registering a type already calls into the library.
         NativeLibrary.SetDllImportResolver(typeof(Module).Assembly, Resolve);
+        JavaScriptCore.Module.Initialize();
         Internal.TypeRegistration.RegisterTypes();
 
         IsInitialized = true;
