@@ -18,6 +18,7 @@ public static class Module
             return;
 
         Gtk.Module.Initialize();
+        Soup.Module.Initialize();
 
         // One resolver for the assembly, which holds both WebKit and JavaScriptCore. It comes first:
         // registering a type already calls into the library.
