@@ -12,7 +12,10 @@ public static class StandIn
         var builder = WebApplication.CreateSlimBuilder(args);
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
         builder.WebHost.UseKestrel(kestrel => kestrel.Limits.MaxRequestBodySize = null);
-        if (builder.Configuration["urls"] is null) builder.WebHost.UseUrls("http://127.0.0.1:5080");
+        var urls = builder.Configuration["urls"] ?? "http://127.0.0.1:5080";
+        if (urls.Split(';').Any(u => !Uri.TryCreate(u, UriKind.Absolute, out var address) || !address.IsLoopback))
+            throw new InvalidOperationException("the stand-in listens on 127.0.0.1 only");
+        builder.WebHost.UseUrls(urls);
         builder.Services.ConfigureHttpJsonOptions(json => json.SerializerOptions.PropertyNamingPolicy = JsonNamingPolicy.SnakeCaseLower);
         var settings = builder.Configuration;
         var store = new Store(
@@ -22,8 +25,6 @@ public static class StandIn
             settings.GetValue("BlockSize", 4 << 20),
             TimeSpan.FromSeconds(settings.GetValue("TokenSeconds", 3600)));
         var app = builder.Build();
-        if (app.Urls.Any(u => !new Uri(u.Replace("*", "x")).IsLoopback))
-            throw new InvalidOperationException("the stand-in listens on 127.0.0.1 only");
         Issuer.Map(app, store);
         Drive.Map(app, store);
         return app;

@@ -32,7 +32,7 @@ public sealed class SignedInDrive : IAsyncLifetime
     }
 
     public Task<TokenSet> SignInAsync(string? prompt = null) => new LoopbackSignIn(Oidc, Endpoints, "brarerio-sync") { Prompt = prompt }
-        .SignInAsync(["openid", "email", "profile", "offline_access"], "test-device", default);
+        .SignInAsync(["openid", "email", "profile", "offline_access"], "test-device", new CancellationTokenSource(TimeSpan.FromSeconds(30)).Token);
 
     public async Task DisposeAsync() => await App.DisposeAsync();
 }
@@ -118,14 +118,15 @@ public class DriveTests(SignedInDrive drive) : IClassFixture<SignedInDrive>
         var board = new TransferBoard();
         var uploader = new Uploader(_client);
         Guid? session = null;
+        var mtime = DateTimeOffset.UtcNow;
         await Assert.ThrowsAsync<IOException>(() => uploader.SendFileAsync(new Watched(data, 2 * SignedInDrive.Block), root.Id,
-            "a.bin", data.Length, DateTimeOffset.UtcNow, null, null, id => { session = id; return Task.CompletedTask; }, null, default));
+            "a.bin", data.Length, mtime, null, null, id => { session = id; return Task.CompletedTask; }, null, default));
 
         var again = new Watched(data);
         IReadOnlyList<TransferItem> shown = [];
         UploadOutcome outcome;
         using (var ticket = board.Start(TransferDirection.Upload, "a.bin", "a.bin", data.Length))
-            outcome = await uploader.SendFileAsync(again, root.Id, "a.bin", data.Length, DateTimeOffset.UtcNow, null, session,
+            outcome = await uploader.SendFileAsync(again, root.Id, "a.bin", data.Length, mtime, null, session,
                 _ => throw new InvalidOperationException("a new session"), new Progress(ticket, () => shown = board.Snapshot()), default);
         Assert.Equal(data.Length - 2 * SignedInDrive.Block, again.Bytes);
         Assert.Equal(Convert.ToHexStringLower(SHA256.HashData(data)), outcome.ContentHash);

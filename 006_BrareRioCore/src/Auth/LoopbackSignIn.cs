@@ -45,7 +45,18 @@ public sealed class LoopbackSignIn(OidcClient oidc, OidcEndpoints endpoints, str
             while (true)
             {
                 using var caller = await listener.AcceptTcpClientAsync(cancellationToken).ConfigureAwait(false);
-                var answer = await HearAsync(caller.GetStream(), cancellationToken).ConfigureAwait(false);
+                // A connection the browser opens ahead and leaves silent is dropped after a while.
+                using var patience = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+                patience.CancelAfter(TimeSpan.FromSeconds(10));
+                System.Collections.Specialized.NameValueCollection answer;
+                try
+                {
+                    answer = await HearAsync(caller.GetStream(), patience.Token).ConfigureAwait(false);
+                }
+                catch (OperationCanceledException) when (!cancellationToken.IsCancellationRequested)
+                {
+                    continue;
+                }
                 // Anything without this sign-in's state (a favicon, a stray tab) is not the answer.
                 if (answer["state"] != state) continue;
                 if (answer["error"] is "access_denied")

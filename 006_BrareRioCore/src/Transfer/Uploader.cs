@@ -32,7 +32,7 @@ public sealed class Uploader(BrareRioClient client, Func<long>? bytesPerSecond =
         Guid? baseVersionId, Guid? uploadId, Func<Guid, Task> sessionStarted, IProgress<long>? progress,
         CancellationToken cancellationToken)
     {
-        var session = uploadId is { } id ? await ResumableAsync(id, size, cancellationToken).ConfigureAwait(false) : null;
+        var session = uploadId is { } id ? await ResumableAsync(id, size, mtime, cancellationToken).ConfigureAwait(false) : null;
         if (session is null)
         {
             session = await client.OpenUploadAsync(parentId, name, size, mtime, baseVersionId, cancellationToken)
@@ -90,13 +90,13 @@ public sealed class Uploader(BrareRioClient client, Func<long>? bytesPerSecond =
         };
     }
 
-    /// <summary>The session to go on with, or null when it is gone, expired or for another size.</summary>
-    private async Task<UploadSession?> ResumableAsync(Guid uploadId, long size, CancellationToken cancellationToken)
+    /// <summary>The session to go on with, or null when it is gone, expired, or for a file of another size or time.</summary>
+    private async Task<UploadSession?> ResumableAsync(Guid uploadId, long size, DateTimeOffset mtime, CancellationToken cancellationToken)
     {
         try
         {
             var session = await client.GetUploadAsync(uploadId, cancellationToken).ConfigureAwait(false);
-            return session.State is "open" or "finished" && session.Size == size ? session : null;
+            return session.State is "open" or "finished" && session.Size == size && session.MTime == mtime ? session : null;
         }
         catch (HttpRequestException error) when (error.StatusCode is HttpStatusCode.NotFound or HttpStatusCode.Gone)
         {
