@@ -37,7 +37,7 @@ public sealed class SignedInDrive : IAsyncLifetime
     public async Task DisposeAsync() => await App.DisposeAsync();
 }
 
-public sealed class Kept : ITokenStore
+internal sealed class Kept : ITokenStore
 {
     public string? Token;
     public ValueTask<string?> ReadAsync(CancellationToken cancellationToken = default) => ValueTask.FromResult(Token);
@@ -46,7 +46,7 @@ public sealed class Kept : ITokenStore
 }
 
 /// <summary>A file's bytes; reads past <paramref name="cut"/> fail as a cut-off would, and the bytes read are counted.</summary>
-public sealed class Watched(byte[] data, long cut = long.MaxValue) : MemoryStream(data)
+internal sealed class Watched(byte[] data, long cut = long.MaxValue) : MemoryStream(data)
 {
     public long Bytes;
 
