@@ -10,7 +10,26 @@ internal static class TypeRegistration
 {
     internal static void RegisterTypes()
     {
+        Register<Soup.Auth>();
+        Register<Soup.AuthDomain>();
+        Register<Soup.AuthDomainDigest>();
+        Register<Soup.AuthManager>();
+        Register<Soup.AuthNTLM>();
+        Register<Soup.AuthNegotiate>();
+        Register<Soup.Cache>();
+        Register<Soup.ContentDecoder>();
+        Register<Soup.ContentSniffer>();
+        Register<Soup.Cookie>();
+        Register<Soup.CookieJar>();
+        Register<Soup.CookieJarDB>();
+        Register<Soup.CookieJarText>();
+        Register<Soup.Message>();
+        Register<Soup.MessageBody>();
         Register<Soup.MessageHeaders>();
+        Register<Soup.MultipartInputStream>();
+        Register<Soup.Server>();
+        Register<Soup.ServerMessage>();
+        Register<Soup.WebsocketConnection>();
     }
 
     private static void Register<T>() where T : GObject.InstanceFactory, GObject.GTypeProvider
