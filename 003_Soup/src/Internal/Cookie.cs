@@ -100,11 +100,6 @@ namespace Soup.Internal
 		{
 		}
 
-		public CookieOwnedHandle OwnedCopy()
-		{
-			return new CookieOwnedHandle(GObject.Internal.Functions.BoxedCopy((GObject.Type) Cookie.GetGType(), handle));
-		}
-
 		/// <summary>
 		/// A copy that the receiving native call adopts.
 		/// </summary>
@@ -122,9 +117,6 @@ namespace Soup.Internal
 
 	public class CookieUnownedHandle : CookieHandle
 	{
-		private static CookieUnownedHandle? nullHandle;
-		public static CookieUnownedHandle NullHandle => nullHandle ??= new CookieUnownedHandle();
-
 		internal CookieUnownedHandle() : base(false)
 		{
 		}

@@ -27,14 +27,6 @@ namespace Soup.Internal
 			return new MessageBodyOwnedHandle(GObject.Internal.Functions.BoxedCopy((GObject.Type) MessageBody.GetGType(), handle));
 		}
 
-		/// <summary>
-		/// A copy that the receiving native call adopts.
-		/// </summary>
-		public MessageBodyUnownedHandle UnownedCopy()
-		{
-			return new MessageBodyUnownedHandle(GObject.Internal.Functions.BoxedCopy((GObject.Type) MessageBody.GetGType(), handle));
-		}
-
 		public bool Equals(MessageBodyHandle? other) => other is not null && handle.Equals(other.handle);
 
 		public override bool Equals(object? obj) => obj is MessageBodyHandle other && Equals(other);
@@ -44,9 +36,6 @@ namespace Soup.Internal
 
 	public class MessageBodyUnownedHandle : MessageBodyHandle
 	{
-		private static MessageBodyUnownedHandle? nullHandle;
-		public static MessageBodyUnownedHandle NullHandle => nullHandle ??= new MessageBodyUnownedHandle();
-
 		internal MessageBodyUnownedHandle() : base(false)
 		{
 		}

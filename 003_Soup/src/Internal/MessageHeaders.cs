@@ -62,9 +62,6 @@ namespace Soup.Internal
 
 	public class MessageHeadersUnownedHandle : MessageHeadersHandle
 	{
-		private static MessageHeadersUnownedHandle? nullHandle;
-		public static MessageHeadersUnownedHandle NullHandle => nullHandle ??= new MessageHeadersUnownedHandle();
-
 		internal MessageHeadersUnownedHandle() : base(false)
 		{
 		}
