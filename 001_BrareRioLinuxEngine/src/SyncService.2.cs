@@ -720,7 +720,7 @@ public sealed partial class SyncService : IDisposable
 
         // A successful upload that created or updated a file is what makes the account worth
         // reading again.
-        if (line is { Direction: ActivityDirection.Uploaded, Succeeded: true, Kind: ActivityKind.Create or ActivityKind.Update })
+        if (line is { Direction: ActivityDirection.Upload, Succeeded: true, Kind: ActivityKind.Added or ActivityKind.Updated })
         {
             _uploadedSinceAccount = true;
         }
@@ -816,7 +816,7 @@ public sealed partial class SyncService : IDisposable
         }
 
         // A directory is left for the sweep.
-        if (entry.Kind == EntryKind.Directory)
+        if (entry.Kind == EntryKind.Folder)
         {
             // A directory that is not on disk keeps its failed state until the sweep reaches it.
             return;

@@ -75,7 +75,7 @@ public sealed class SyncEventRouter : ISyncRootEvents
         var entry = Resolve(notice);
         // An entry that cannot be resolved is never dehydrated.
         return entry is not null
-            && entry.SyncState is SyncState.InSync
+            && entry.SyncState is SyncState.Synced
             && entry.RemoteAlive
             && entry.KnownToDisk
             && !entry.RemoteChanged;
