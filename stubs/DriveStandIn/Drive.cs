@@ -1,7 +1,8 @@
 // Stand-in for the drive's API (not the real service), under /api/v1 for a signed-in bearer:
 // the account, the entry tree with revisions, the changelog with cursors, folders, rename and
 // move checked against the revision (If-Match), trash, share links, chunked resumable upload
-// sessions, ranged downloads of any version; and the anonymous /api/public/v1/status.
+// sessions, ranged downloads of any version, the list of share links; and the anonymous
+// /api/public/v1/status.
 using System.Security.Cryptography;
 using System.Text.Json;
 using Microsoft.Net.Http.Headers;
@@ -110,6 +111,18 @@ public static class Drive
                 store.Links[token] = (id, until);
                 return Results.Json(new { url = $"{request.Scheme}://{request.Host}/s/{token}", expires_at = until }, statusCode: 201);
             }
+        });
+
+        api.MapGet("/links", (HttpRequest request) =>
+        {
+            lock (store.Gate)
+                return Results.Json(store.Links.Where(l => l.Value.Until > DateTimeOffset.UtcNow && Live(l.Value.Entry) is not null)
+                    .Select(l => new { id = l.Key, name = Live(l.Value.Entry)!.Name, url = $"{request.Scheme}://{request.Host}/s/{l.Key}", expires_at = l.Value.Until }));
+        });
+
+        api.MapDelete("/links/{token}", (string token) =>
+        {
+            lock (store.Gate) return store.Links.Remove(token) ? Results.NoContent() : Refused(404, "not_found");
         });
 
         app.MapGet("/s/{token}", (string token) =>
