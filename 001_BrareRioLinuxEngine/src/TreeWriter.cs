@@ -42,6 +42,8 @@ public sealed class TreeWriter(LocalIndex index, IPlaceholders placeholders)
         {
             // The account's root stands for the sync root itself.
             if (child.Kind == EntryKind.Root) { next.Add((child.EntryId, parentPath)); continue; }
+            // Backup roots and the like are not part of the synced tree.
+            if (child.Kind is not (EntryKind.File or EntryKind.Folder)) continue;
             // Nothing gone from the account, under a name this disk refuses, or left out of a full copy.
             if (!child.RemoteAlive || WindowsNames.Check(child.Name) != NameProblem.None
                 || placeholders is CopyLayer copy && copy.Excludes(child)) continue;
