@@ -1,6 +1,6 @@
 using System.Diagnostics;
 
-namespace BrareRio.Linux.Engine;
+namespace BrareRio.Core.Sync;
 
 /// <summary>
 /// The speed limit of one direction, from the settings: transfers ask it before each slice and
