@@ -34,10 +34,13 @@ public sealed record PublicServiceStatus
     /// <summary>The page named, when it is one to open; otherwise the general status page.</summary>
     public static Uri PageAddress(string? pageUrl, bool development) => Page(pageUrl, development) ?? Fallback;
 
-    /// <summary>An absolute https address without credentials; plain http too for a development build.</summary>
+    /// <summary>
+    /// An absolute https address without credentials; plain http too on this machine, or
+    /// anywhere for a development build.
+    /// </summary>
     private static Uri? Page(string? pageUrl, bool development) =>
         Uri.TryCreate(pageUrl, UriKind.Absolute, out var page)
-        && (page.Scheme == Uri.UriSchemeHttps || development && page.Scheme == Uri.UriSchemeHttp)
+        && (page.Scheme == Uri.UriSchemeHttps || (development || page.IsLoopback) && page.Scheme == Uri.UriSchemeHttp)
         && page.UserInfo.Length == 0
             ? page
             : null;

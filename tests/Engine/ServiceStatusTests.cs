@@ -33,12 +33,13 @@ public class ServiceStatusTests
     }
 
     [Fact]
-    public void Only_a_development_build_takes_a_plain_http_page()
+    public void Plain_http_pages_are_taken_on_this_machine_or_by_a_development_build()
     {
-        const string local = """{"page_url":"http://127.0.0.1:8080/status"}""";
+        const string away = """{"page_url":"http://status.example.org/"}""";
 
-        Assert.Null(Parse(local));
-        Assert.Equal("http://127.0.0.1:8080/status", Parse(local, development: true)!.PageUrl);
-        Assert.Equal(Uri.UriSchemeHttps, PublicServiceStatus.PageAddress("http://127.0.0.1:8080/status", false).Scheme);
+        Assert.Null(Parse(away));
+        Assert.Equal("http://status.example.org/", Parse(away, development: true)!.PageUrl);
+        Assert.NotNull(Parse("""{"page_url":"http://127.0.0.1:5080/status"}"""));
+        Assert.Equal(Uri.UriSchemeHttps, PublicServiceStatus.PageAddress("http://status.example.org/", false).Scheme);
     }
 }
