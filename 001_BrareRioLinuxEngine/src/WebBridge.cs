@@ -1340,8 +1340,9 @@ public sealed class WebBridge
                 UpdateState.Unpackaged => "unpackaged",
                 UpdateState.Unmanaged => "unmanaged",
                 UpdateState.UpToDate => "up_to_date",
+                UpdateState.Available => "available",
                 // A newer version already installed is one the page offers to restart into.
-                UpdateState.Available or UpdateState.UpdateInstalled => "available",
+                UpdateState.UpdateInstalled => "available",
                 UpdateState.Required => "required",
                 _ => "failed",
             },
