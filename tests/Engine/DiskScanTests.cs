@@ -4,13 +4,13 @@ using BrareRio.Linux.Engine;
 
 namespace BrareRio.Tests.Engine;
 
-public sealed class CaseTwinsTests : IDisposable
+public sealed class DiskScanTests : IDisposable
 {
     private readonly string _root = Directory.CreateTempSubdirectory().FullName;
     private readonly string _file = Path.Combine(Path.GetTempPath(), $"index-{Guid.NewGuid():N}.db");
     private readonly LocalIndex _index;
 
-    public CaseTwinsTests() => _index = LocalIndex.Open(_file);
+    public DiskScanTests() => _index = LocalIndex.Open(_file);
 
     public void Dispose()
     {
@@ -39,5 +39,22 @@ public sealed class CaseTwinsTests : IDisposable
         Assert.Equal("Notes", twins.Refusing("Notes"));
         Assert.Equal("notes", twins.Refusing(@"notes\a.txt"));
         Assert.Equal("notes/a.txt", CaseTwins.Shown(@"notes\a.txt"));
+    }
+
+    [Fact]
+    public void The_scan_gives_backslash_paths_with_their_identity_and_reports_names_sync_cannot_carry()
+    {
+        Directory.CreateDirectory(Path.Combine(_root, "a"));
+        File.WriteAllText(Path.Combine(_root, "a", "b.txt"), "12345");
+        File.WriteAllText(Path.Combine(_root, "a", @"x\y"), "");
+        var scanner = new DiskScanner(_root);
+        var refused = new List<RefusedName>();
+
+        var items = scanner.Scan(null, null, refused).ToList();
+
+        Assert.Equal([("a", true, 0L), (@"a\b.txt", false, 5L)], items.Select(i => (i.Path, i.IsDirectory, i.Size)));
+        Assert.True(items[1].OnDisk);
+        Assert.Equal([new RefusedName(@"a/x\y", "name_unsupported")], refused);
+        Assert.Equal(WindowsFileId.Read(Path.Combine(_root, "a", "b.txt")), scanner.IdentityOf(@"a\b.txt"));
     }
 }
