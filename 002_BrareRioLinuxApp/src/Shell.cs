@@ -398,20 +398,20 @@ internal sealed partial class Shell : IDisposable
                 if (_service?.Root is { } root && System.IO.Directory.Exists(root))
                     GtkDesktop.Instance.ShowFolder(root);
                 break;
-            case TrayCommand.OpenActivity: OpenWindow("activity"); break;
+            case TrayCommand.OpenWindow: OpenWindow("activity"); break;
             case TrayCommand.Settings: OpenWindow("settings"); break;
-            case TrayCommand.PauseHour:
+            case TrayCommand.PauseForAnHour:
                 _service?.PauseUntil(DateTimeOffset.UtcNow + PauseLengths.Hour);
                 DebugTrace.Note("pause", "1 h");
                 break;
-            case TrayCommand.PauseUntilMorning:
+            case TrayCommand.PauseUntilTomorrow:
                 // Morning is reckoned in the local time zone, while the instant passed on stays in
                 // UTC.
                 _service?.PauseUntil(PauseLengths.UntilTomorrowMorning(
                     DateTimeOffset.UtcNow, TimeZoneInfo.Local));
                 DebugTrace.Note("pause", "jusqu'à demain");
                 break;
-            case TrayCommand.ResumeNow:
+            case TrayCommand.Resume:
                 _service?.ResumeNow();
                 DebugTrace.Note("pause", "reprise");
                 break;
