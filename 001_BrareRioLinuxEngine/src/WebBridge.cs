@@ -212,6 +212,12 @@ public sealed class WebBridge
     }, BridgeJson.Default.BridgeMessage);
 
     /// <summary>
+    /// The window is gone, and what it was in the middle of goes with it: a folder picked but not
+    /// yet added is not added by a page that comes later.
+    /// </summary>
+    public void WindowClosed() => Volatile.Write(ref _picked, null);
+
+    /// <summary>
     /// Puts the window on a page, which is the one thing the app went back to a browser for.
     /// Returns null rather than the frame for a name the chrome does not have; that also keeps the
     /// frame's own vocabulary from being something notification text can spell.

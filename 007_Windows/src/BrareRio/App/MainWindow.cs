@@ -12,7 +12,7 @@ using Microsoft.UI.Xaml;
 using Microsoft.Web.WebView2.Core;
 using HWND = global::Windows.Win32.Foundation.HWND;
 using IntSize = global::Windows.Graphics.SizeInt32;
-using Journal = BrareRio.Windows.Journal;
+using Journal = BrareRio.Linux.Engine.Journal;
 using PickerLocationId = global::Windows.Storage.Pickers.PickerLocationId;
 
 namespace BrareRio.App;
@@ -32,10 +32,10 @@ public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window, globa
     private static readonly global::Windows.Graphics.SizeInt32 Smallest = new(900, 620);
     private static readonly global::System.TimeSpan TransferBeat = global::System.TimeSpan.FromMilliseconds(500);
 
-    private readonly global::BrareRio.Windows.SyncService _service;
-    private readonly global::BrareRio.Windows.ServiceStatusWatcher? _services;
-    private readonly global::BrareRio.Windows.WebBridge _bridge;
-    private readonly global::System.Net.Http.HttpClient _api = global::BrareRio.Windows.ClientHttp.Create(null, global::System.TimeSpan.FromSeconds(100));
+    private readonly global::BrareRio.Linux.Engine.SyncService _service;
+    private readonly global::BrareRio.Linux.Engine.ServiceStatusWatcher? _services;
+    private readonly global::BrareRio.Linux.Engine.WebBridge _bridge;
+    private readonly global::System.Net.Http.HttpClient _api = global::BrareRio.Linux.Engine.ClientHttp.Create(null, global::System.TimeSpan.FromSeconds(100));
     private global::Microsoft.UI.Dispatching.DispatcherQueueTimer? _transferTimer;
     private int _transfersDirty;
 
@@ -45,12 +45,12 @@ public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window, globa
     private bool _sized;
     private bool _closed;
 
-    public MainWindow(global::BrareRio.Windows.SyncService service,
-                      global::BrareRio.Windows.ServiceStatusWatcher? services = null) {
+    public MainWindow(global::BrareRio.Linux.Engine.SyncService service,
+                      global::BrareRio.Linux.Engine.ServiceStatusWatcher? services = null) {
         global::System.ArgumentNullException.ThrowIfNull(service);
         _service = service;
         _services = services;
-        _bridge = new global::BrareRio.Windows.WebBridge(service, null, PickFolderAsync, null) {
+        _bridge = new global::BrareRio.Linux.Engine.WebBridge(service, null, PickFolderAsync, null) {
             PickSaveFile = PickSaveFileAsync,
             WebViewVersion = global::BrareRio.App.WebViewRuntime.Version,
             StatusWatcher = services,
@@ -139,7 +139,7 @@ public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window, globa
 
     /// <summary>Puts the window on the screen, optionally on one of the page's own tabs.</summary>
     public async Task ShowAsync(string? view = null) {
-        if (view is not null && global::BrareRio.Windows.WebBridge.Views.Contains(view)) _view = view;
+        if (view is not null && global::BrareRio.Linux.Engine.WebBridge.Views.Contains(view)) _view = view;
         Activate();
         if (!_sized) { Size(); _sized = true; }
         if (!_ready) {
@@ -156,7 +156,7 @@ public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window, globa
             core.Navigate(Address(view));
             return;
         }
-        var message = global::BrareRio.Windows.WebBridge.Navigate(view);
+        var message = global::BrareRio.Linux.Engine.WebBridge.Navigate(view);
         if (message is not null) Post(core, message);
     }
 
@@ -204,7 +204,7 @@ public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window, globa
                               global::Microsoft.Web.WebView2.Core.CoreWebView2WebMessageReceivedEventArgs args) {
         // Source rather than the message, and before anything is looked at: only our origin may say
         // anything to us, so a message from outside never reaches the code below.
-        if (!global::BrareRio.Windows.WebBridge.ComesFromOurPage(args.Source, Origin)) return;
+        if (!global::BrareRio.Linux.Engine.WebBridge.ComesFromOurPage(args.Source, Origin)) return;
         _ = AnswerAsync(sender, args.WebMessageAsJson);
     }
 
@@ -252,7 +252,7 @@ public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window, globa
         if (string.Equals(args.Uri, "about:blank", global::System.StringComparison.OrdinalIgnoreCase)) return;
         // The shell may move through the tabs inside itself and nowhere else; anything else is cancelled
         // here and opened in the default browser.
-        if (global::BrareRio.Windows.WebBridge.ComesFromOurPage(args.Uri, Origin)) return;
+        if (global::BrareRio.Linux.Engine.WebBridge.ComesFromOurPage(args.Uri, Origin)) return;
         args.Cancel = true;
         OpenOutside(args.Uri);
     }
@@ -272,7 +272,7 @@ public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window, globa
         });
     }
 
-    private void OnStatusChanged(object? sender, global::BrareRio.Windows.SyncStatus status) => Announce();
+    private void OnStatusChanged(object? sender, global::BrareRio.Linux.Engine.SyncStatus status) => Announce();
 
     private void OnServicesChanged(object? sender, EventArgs e) => Announce();
 
@@ -321,7 +321,7 @@ public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window, globa
     /// <summary>API calls are forwarded; everything else is served from the packaged page files.</summary>
     private void OnRequested(global::Microsoft.Web.WebView2.Core.CoreWebView2 sender,
                              global::Microsoft.Web.WebView2.Core.CoreWebView2WebResourceRequestedEventArgs args) {
-        if (global::BrareRio.Windows.ApiProxy.TryTarget(args.Request.Uri, Origin, _service.Drive, out var target)) {
+        if (global::BrareRio.Linux.Engine.ApiProxy.TryTarget(args.Request.Uri, Origin, _service.Drive, out var target)) {
             _ = ForwardAsync(sender, args, target, args.GetDeferral());
             return;
         }
@@ -330,11 +330,11 @@ public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window, globa
 
     private static CoreWebView2WebResourceResponse Serve(CoreWebView2 core, string uri) {
         var root = global::System.IO.Path.Combine(global::System.AppContext.BaseDirectory, "web");
-        if (!global::BrareRio.Windows.PageFiles.TryResolve(uri, Origin, root, out var path) || !File.Exists(path)) {
+        if (!global::BrareRio.Linux.Engine.PageFiles.TryResolve(uri, Origin, root, out var path) || !File.Exists(path)) {
             return core.Environment.CreateWebResourceResponse(null, (int)HttpStatusCode.NotFound, "Not Found", "Content-Type: text/plain");
         }
         try {
-            return core.Environment.CreateWebResourceResponse(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite).AsRandomAccessStream(), (int)HttpStatusCode.OK, "OK", global::BrareRio.Windows.PageFiles.Headers(path));
+            return core.Environment.CreateWebResourceResponse(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite).AsRandomAccessStream(), (int)HttpStatusCode.OK, "OK", global::BrareRio.Linux.Engine.PageFiles.Headers(path));
         } catch (IOException e) {
             Complain(e);
             return core.Environment.CreateWebResourceResponse(null, (int)HttpStatusCode.InternalServerError, "Error", "Content-Type: text/plain");
@@ -370,21 +370,21 @@ public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window, globa
         using var outgoing = new HttpRequestMessage(new global::System.Net.Http.HttpMethod(request.Method), target);
         outgoing.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
         foreach (var (name, value) in request.Headers) {
-            if (global::BrareRio.Windows.ApiProxy.ForwardsRequestHeader(name)) {
+            if (global::BrareRio.Linux.Engine.ApiProxy.ForwardsRequestHeader(name)) {
                 outgoing.Headers.TryAddWithoutValidation(name, value);
             }
         }
         if (request.Content is { } body) {
             outgoing.Content = new StreamContent(body.AsStreamForRead());
             foreach (var (name, value) in request.Headers) {
-                if (name.StartsWith("Content-", StringComparison.OrdinalIgnoreCase) && global::BrareRio.Windows.ApiProxy.ForwardsRequestHeader(name)) {
+                if (name.StartsWith("Content-", StringComparison.OrdinalIgnoreCase) && global::BrareRio.Linux.Engine.ApiProxy.ForwardsRequestHeader(name)) {
                     outgoing.Content.Headers.TryAddWithoutValidation(name, value);
                 }
             }
         }
         using var answer = await _api.SendAsync(outgoing, HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(true);
         var headers = string.Join("\r\n", answer.Headers.Concat(answer.Content.Headers)
-                                                        .Where(p => global::BrareRio.Windows.ApiProxy.ReturnsResponseHeader(p.Key))
+                                                        .Where(p => global::BrareRio.Linux.Engine.ApiProxy.ReturnsResponseHeader(p.Key))
                                                         .Select(p => p.Key + ": " + string.Join(", ", p.Value)));
         var body2 = await BodyAsync(answer).ConfigureAwait(true);
         if (body2 is null) {
@@ -414,7 +414,7 @@ public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window, globa
     }
 
     /// <summary>Problems go to the journal.</summary>
-    private static void Complain(Exception e) => global::BrareRio.Windows.Journal.Note("page", e);
+    private static void Complain(Exception e) => global::BrareRio.Linux.Engine.Journal.Note("page", e);
 
     private void OnClosed(object sender, global::Microsoft.UI.Xaml.WindowEventArgs args) => Dispose();
 

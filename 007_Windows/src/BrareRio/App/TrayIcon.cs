@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Runtime.Versioning;
-using BrareRio.Windows;
+using BrareRio.Linux.Engine;
 using Windows.Win32;
 using Windows.Win32.Foundation;
 using Windows.Win32.UI.Shell;
@@ -164,7 +164,7 @@ internal sealed partial class TrayIcon : IDisposable
             if (!_failureNoted)
             {
                 _failureNoted = true;
-                BrareRio.Windows.Journal.Note("tray", "the shell took no icon, trying again");
+                BrareRio.Linux.Engine.Journal.Note("tray", "the shell took no icon, trying again");
             }
             // The backoff is measured from this failure and uses the delay before it is doubled.
             _nextAttempt = Environment.TickCount64 + _retryMs;
@@ -186,7 +186,7 @@ internal sealed partial class TrayIcon : IDisposable
             if (!_guidDoubted)
             {
                 _guidDoubted = true;
-                BrareRio.Windows.Journal.Note("tray", "guid failed, window identity until it is tried again");
+                BrareRio.Linux.Engine.Journal.Note("tray", "guid failed, window identity until it is tried again");
             }
             _nextConfirm = Environment.TickCount64 + ConfirmAfterMs;
         }
@@ -208,7 +208,7 @@ internal sealed partial class TrayIcon : IDisposable
                 _shown = presence;
                 _modifyFailures = 0;
                 Watch();
-                BrareRio.Windows.Journal.Note("tray", "guid accepted when tried again");
+                BrareRio.Linux.Engine.Journal.Note("tray", "guid accepted when tried again");
                 return true;
             case TrayAttachOutcome.TookWithoutGuid:
                 _guidDoubted = false;
@@ -245,7 +245,7 @@ internal sealed partial class TrayIcon : IDisposable
         if (!_lossNoted)
         {
             _lossNoted = true;
-            BrareRio.Windows.Journal.Note("tray", "the icon was gone, added again");
+            BrareRio.Linux.Engine.Journal.Note("tray", "the icon was gone, added again");
         }
         // A new watch starts only if the last one has ended, so frequent restores cannot extend it
         // forever.

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Versioning;
 using Microsoft.Web.WebView2.Core;
-using BrareRio.Windows;
+using BrareRio.Linux.Engine;
 using Windows.Win32;
 
 namespace BrareRio.App;
