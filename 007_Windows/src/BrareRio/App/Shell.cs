@@ -78,8 +78,9 @@ internal sealed class Shell : IDisposable
         _tray.GuidRefused += (_, _) => Journal.Note("tray", "the guid was refused again, the window identity stays");
 
         // The handler goes first: a click on a notice is delivered once the process is registered.
+        // Notices are not worth a start that fails, so a refused registration is only noted.
         AppNotificationManager.Default.NotificationInvoked += OnNotice;
-        AppNotificationManager.Default.Register();
+        Guarded("notifications", AppNotificationManager.Default.Register);
 
         _ = _service.StartAsync(_stopping.Token);
 
@@ -91,9 +92,10 @@ internal sealed class Shell : IDisposable
         // Set last, because OpenWindow refuses to build a window until everything above exists.
         _started = true;
         Redraw();
+        // A background start stays in the notification area, unless the first run needs the window.
         if (!background || _service.FirstRun.WantsWindow)
         {
-            OpenWindow(null);
+            OnUi(() => OpenWindow(null));
         }
     }
 
@@ -130,7 +132,7 @@ internal sealed class Shell : IDisposable
         _service?.Dispose();
         _service = null;
         AppNotificationManager.Default.NotificationInvoked -= OnNotice;
-        AppNotificationManager.Default.Unregister();
+        Guarded("notifications", AppNotificationManager.Default.Unregister);
         _stopping.Dispose();
     }
 
