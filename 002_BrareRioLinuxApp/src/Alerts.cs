@@ -9,7 +9,7 @@ namespace BrareRio.Linux.App;
 /// change: a state that stays the same says nothing more, and the counts a fresh process reads
 /// for the first time are where it starts from, not news.
 /// </summary>
-internal sealed class Alerts
+public sealed class Alerts
 {
     /// <summary>Free space on the folder's disk below this is low.</summary>
     public const long DiskLowBytes = 1L << 30;
