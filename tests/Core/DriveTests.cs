@@ -32,12 +32,12 @@ public sealed class SignedInDrive : IAsyncLifetime
     }
 
     public Task<TokenSet> SignInAsync(string? prompt = null) => new LoopbackSignIn(Oidc, Endpoints, "brarerio-sync") { Prompt = prompt }
-        .SignInAsync(["openid", "email", "profile", "offline_access"], "test-device", default);
+        .SignInAsync(["openid", "email", "profile", "offline_access"], "test-device", new CancellationTokenSource(TimeSpan.FromSeconds(30)).Token);
 
     public async Task DisposeAsync() => await App.DisposeAsync();
 }
 
-public sealed class Kept : ITokenStore
+internal sealed class Kept : ITokenStore
 {
     public string? Token;
     public ValueTask<string?> ReadAsync(CancellationToken cancellationToken = default) => ValueTask.FromResult(Token);
@@ -46,7 +46,7 @@ public sealed class Kept : ITokenStore
 }
 
 /// <summary>A file's bytes; reads past <paramref name="cut"/> fail as a cut-off would, and the bytes read are counted.</summary>
-public sealed class Watched(byte[] data, long cut = long.MaxValue) : MemoryStream(data)
+internal sealed class Watched(byte[] data, long cut = long.MaxValue) : MemoryStream(data)
 {
     public long Bytes;
 
@@ -118,14 +118,15 @@ public class DriveTests(SignedInDrive drive) : IClassFixture<SignedInDrive>
         var board = new TransferBoard();
         var uploader = new Uploader(_client);
         Guid? session = null;
+        var mtime = DateTimeOffset.UtcNow;
         await Assert.ThrowsAsync<IOException>(() => uploader.SendFileAsync(new Watched(data, 2 * SignedInDrive.Block), root.Id,
-            "a.bin", data.Length, DateTimeOffset.UtcNow, null, null, id => { session = id; return Task.CompletedTask; }, null, default));
+            "a.bin", data.Length, mtime, null, null, id => { session = id; return Task.CompletedTask; }, null, default));
 
         var again = new Watched(data);
         IReadOnlyList<TransferItem> shown = [];
         UploadOutcome outcome;
         using (var ticket = board.Start(TransferDirection.Upload, "a.bin", "a.bin", data.Length))
-            outcome = await uploader.SendFileAsync(again, root.Id, "a.bin", data.Length, DateTimeOffset.UtcNow, null, session,
+            outcome = await uploader.SendFileAsync(again, root.Id, "a.bin", data.Length, mtime, null, session,
                 _ => throw new InvalidOperationException("a new session"), new Progress(ticket, () => shown = board.Snapshot()), default);
         Assert.Equal(data.Length - 2 * SignedInDrive.Block, again.Bytes);
         Assert.Equal(Convert.ToHexStringLower(SHA256.HashData(data)), outcome.ContentHash);
