@@ -13,7 +13,7 @@ internal static class CodePreload
 {
     private static readonly Type[] Hot =
     [
-        typeof(MainWindow), typeof(PageScheme), typeof(WebBridge), typeof(BridgeJson),
+        typeof(MainWindow), typeof(PageScheme), typeof(WebBridge),
         typeof(TrayMenu), typeof(TrayPresence), typeof(StatusNotifier), typeof(Notifier), typeof(Alerts),
     ];
 
