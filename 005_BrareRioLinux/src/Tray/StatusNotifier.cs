@@ -293,9 +293,8 @@ public sealed class StatusNotifier : IAsyncDisposable
             case (Menu, "Event"):
             {
                 var id = reader.ReadInt32();
-                var clicked = reader.ReadString() == "clicked";
+                if (reader.ReadString() == "clicked") Clicked(items, id);
                 Reply(context, null, null);
-                if (clicked) Clicked(items, id);
                 break;
             }
             case (Menu, "EventGroup"):
@@ -311,8 +310,8 @@ public sealed class StatusNotifier : IAsyncDisposable
                     reader.ReadUInt32();
                 }
 
-                Reply(context, "ai", (ref MessageWriter writer) => writer.WriteArray(Array.Empty<int>()));
                 foreach (var id in clicks) Clicked(items, id);
+                Reply(context, "ai", (ref MessageWriter writer) => writer.WriteArray(Array.Empty<int>()));
                 break;
             }
             case (Menu, "AboutToShow"):
