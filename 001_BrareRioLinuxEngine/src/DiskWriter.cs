@@ -73,7 +73,7 @@ public sealed class DiskWriter
         try
         {
             // Its content is what the account holds. The size and the time are the account's too.
-            _placeholders.Update(path, PlaceholderSpec.For(entry), replaceItem: true);
+            _placeholders.Update(path, PlaceholderSpec.For(entry), dehydrate: true);
         }
         catch (Exception e) when (IsBusy(e)) { return Hold(entry, "file_in_use"); }
         catch (Exception e) when (IsDisk(e))
@@ -145,7 +145,7 @@ public sealed class DiskWriter
     {
         ArgumentNullException.ThrowIfNull(entry);
         ArgumentException.ThrowIfNullOrEmpty(path);
-        try { _placeholders.Update(path, PlaceholderSpec.For(entry), replaceItem: true); }
+        try { _placeholders.Update(path, PlaceholderSpec.For(entry), dehydrate: true); }
         catch (Exception e) when (IsBusy(e)) { return Hold(entry, "file_in_use"); }
         catch (Exception e) when (IsDisk(e))
         {

@@ -139,6 +139,9 @@ public sealed class FirstRun
         return null;
     }
 
+    /// <summary>True once a reminder has been asked for.</summary>
+    public bool Reminded => _record.RemindedAt is not null;
+
     public bool Remind()
     {
         // The first reminder is kept; later calls succeed without rewriting its time.

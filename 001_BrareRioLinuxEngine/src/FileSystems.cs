@@ -16,6 +16,18 @@ public static partial class FileSystems
     [DllImport("libc", ExactSpelling = true)]
     private static extern void free(nint pointer);
 
+    /// <summary>statfs(2) — the filesystem of a path, into a buffer as large as struct statfs.</summary>
+    [DllImport("libc", ExactSpelling = true)]
+    private static extern int statfs([MarshalAs(UnmanagedType.LPUTF8Str)] string path, ref byte buf);
+
+    /// <summary>statx(2) — a path's status relative to a directory descriptor.</summary>
+    [DllImport("libc", ExactSpelling = true)]
+    private static extern int statx(int dirfd, string path, int flags, uint mask, ref byte buf);
+
+    /// <summary>realpath(3) — with a null buffer, the result is allocated and freed with free.</summary>
+    [DllImport("libc", ExactSpelling = true)]
+    private static extern nint realpath([MarshalAs(UnmanagedType.LPUTF8Str)] string path, nint resolved);
+
     /// <summary>The kind of filesystem the path lives on: "ext4", "btrfs",
     /// "vfat", "fuse", a <c>0x…</c> code for what the table doesn't name, or
     /// null when there is none to answer.</summary>

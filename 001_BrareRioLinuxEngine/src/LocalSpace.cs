@@ -130,8 +130,7 @@ public sealed class LocalSpace
         List<PinnedItem> items = tops
             .Select(item =>
             {
-                PinnedItem sized = item;
-                sized.Bytes = bytes[item.Path];
+                PinnedItem sized = item with { Bytes = bytes[item.Path] };
                 return sized;
             })
             .OrderBy(item => item.Path, StringComparer.OrdinalIgnoreCase)

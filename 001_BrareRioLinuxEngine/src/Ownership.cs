@@ -19,7 +19,8 @@ public static class PackageFamilies
     public static OtherFamily? Other() => null;
 }
 
-public sealed class OtherFamilyException : InvalidOperationException
+public sealed class OtherFamilyException(OtherFamily other)
+    : InvalidOperationException($"the folder is carried by {other.Publisher} {other.Version}")
 {
-    public OtherFamily Other { get; }
+    public OtherFamily Other { get; } = other;
 }

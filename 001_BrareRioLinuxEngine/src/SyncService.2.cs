@@ -1025,7 +1025,7 @@ public sealed partial class SyncService : IDisposable
 
         // Zero means nothing has stirred yet, which the pacing gets as no last activity.
         long last = Interlocked.Read(in _stirredAt);
-        SystemConditions conditions = SystemConditions.Read();
+        TransferConditions conditions = SystemConditions.Read();
         return FeedPace.For(new FeedMoment
         {
             Now = _now(),

@@ -57,7 +57,7 @@ public sealed partial class SyncService : IDisposable
                 }
 
                 Journal.Note("index", "endommagé en marche (" + e.GetType().Name + "), reconstruit");
-                await Start(retried, retry: false, _life.Token).ConfigureAwait(false);
+                await Start(retried, byUser: false, _life.Token).ConfigureAwait(false);
             }
             catch (Exception error) when (error is ObjectDisposedException or InvalidOperationException)
             {
@@ -644,14 +644,14 @@ public sealed partial class SyncService : IDisposable
             () =>
             {
                 // Les noms à ne pas badger (null à l'arrêt).
-                var staging = _refusal;
+                var staging = new RefusedNamesSeen(_refusedNames);
                 return (Safely(() => index.Entries().ToList()), Safely(() => index.Hidden().ToList()),
                     (HashSet<string>)([
                         .. staging.Names(),
                         .. Refusals.Residues,
                         .. (Volatile.Read(ref _credited)?.Names() ?? []),
                         ..(_copy?.Selection.Names ?? [])
-                    ]), _refusal.UnderlyingSpellings(), _life.Token);
+                    ]), staging.UnderlyingSpellings(), _life.Token);
             },
             cancellationToken);
 

@@ -1,12 +1,9 @@
 using System.Diagnostics;
 using System.Globalization;
 using BrareRio.Core.Api;
-using BrareRio.Core.Cache;
 using BrareRio.Core.Engine;
 using BrareRio.Core.Index;
-using BrareRio.Core.Offline;
 using BrareRio.Linux.Engine.CloudFiles;
-using BrareRio.Linux.Engine.Notifications;
 using BrareRio.Linux.Engine.Placeholders;
 
 namespace BrareRio.Linux.Engine;

@@ -4,7 +4,6 @@ using BrareRio.Core.Api;
 using BrareRio.Core.Auth;
 using BrareRio.Core.Engine;
 using BrareRio.Core.Index;
-using BrareRio.Core.Offline;
 using BrareRio.Core.Sync;
 using BrareRio.Core.Transfer;
 using BrareRio.Linux.Engine.Backups;

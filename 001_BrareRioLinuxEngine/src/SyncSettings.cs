@@ -1,5 +1,3 @@
-using BrareRio.Linux.Engine.Auth;
-
 namespace BrareRio.Linux.Engine;
 
 public sealed record SyncSettings

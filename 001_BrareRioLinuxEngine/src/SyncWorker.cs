@@ -725,7 +725,7 @@ public sealed class SyncWorker : IDisposable
 			}
 			else
 			{
-				_placeholders!.SetInSync(diskPath, value: true);
+				_placeholders!.SetInSync(diskPath, inSync: true);
 			}
 		}
 		catch (Exception value) when (value is COMException || value is IOException || value is UnauthorizedAccessException)
@@ -738,7 +738,7 @@ public sealed class SyncWorker : IDisposable
 			string text = IndexPaths.Parent(diskPath);
 			if (text != null && text.Length > 0)
 			{
-				_placeholders!.SetInSync(text, value: true);
+				_placeholders!.SetInSync(text, inSync: true);
 			}
 			else if (_placeholders is PlaceholdersNative { } placeholdersNative)
 			{
