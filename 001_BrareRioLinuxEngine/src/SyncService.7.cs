@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Runtime.InteropServices;
+using System.Text;
 using BrareRio.Core.Api;
 using BrareRio.Core.Auth;
 using BrareRio.Core.Engine;
@@ -22,15 +23,15 @@ public sealed partial class SyncService : IDisposable
     /// <summary>The longest wait between two unattended starts.</summary>
     private static readonly TimeSpan RetryCeiling = TimeSpan.FromMinutes(15);
 
-    /// <summary>
-    /// Les noms que le dernier balayage a refusés : tels que la page les montre, et tels que le
-    /// disque les écrit.
-    /// </summary>
+    /// <summary>Les noms que le dernier balayage a refusés, à ne pas badger.</summary>
     private sealed class RefusedNamesSeen(IReadOnlyList<RefusedName> refused)
     {
-        public IEnumerable<string> Names() => refused.Select(name => CaseTwins.Shown(name.Path));
+        public IEnumerable<string> Names() => refused.Select(name => name.Path.Split('\\')[^1]);
 
-        public IReadOnlyList<string> UnderlyingSpellings() => [.. refused.Select(name => name.Path)];
+        /// <summary>Their spellings as the disk may hold them, which compares names verbatim: composed and decomposed.</summary>
+        public IEnumerable<string> UnderlyingSpellings() => Names()
+            .SelectMany(name => new[] { name.Normalize(NormalizationForm.FormC), name.Normalize(NormalizationForm.FormD) })
+            .Distinct(StringComparer.Ordinal);
     }
 
     /// <summary>

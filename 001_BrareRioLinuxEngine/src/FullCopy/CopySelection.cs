@@ -35,9 +35,8 @@ public sealed class CopySelection
         get { lock (_gate) return [.. Load()]; }
     }
 
-    /// <summary>Les dossiers décochés, à leur place sous la racine : jamais badgés.</summary>
-    public IEnumerable<string> Names => Unchecked.Select(Index.Find).OfType<IndexedEntry>()
-        .Select(folder => folder.SyncedPath ?? folder.RemotePath ?? folder.Name);
+    /// <summary>Les noms des dossiers décochés : jamais badgés.</summary>
+    public IEnumerable<string> Names => Unchecked.Select(Index.Find).OfType<IndexedEntry>().Select(folder => folder.Name);
 
     /// <summary>True si une entrée tombe dans un dossier non coché, le sien compris.</summary>
     public bool Excludes(IndexedEntry entry)
