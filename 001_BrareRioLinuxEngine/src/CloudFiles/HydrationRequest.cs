@@ -1,5 +1,4 @@
 using System;
-using BrareRio.Core.Components.Contracts.Foundation;
 
 namespace BrareRio.Linux.Engine.CloudFiles;
 

@@ -32,6 +32,8 @@ public sealed record ExplorerStrings
         Suspended =
             "Votre compte Miritia Drive est suspendu : Miritia Drive ne peut rien faire pour le moment.",
         Failed = "Le lien n'a pas pu être créé. Réessayez dans un instant.",
+        NoLink = "Miritia Drive n'a pas donné de lien pour cet élément. Réessayez dans un instant.",
+        CreateLinkFailed = "Le lien n'a pas pu être créé ({0}). Réessayez dans un instant.",
     };
 
     /// <summary>English texts, close to the French ones.</summary>
@@ -57,6 +59,8 @@ public sealed record ExplorerStrings
         Suspended =
             "Your Miritia Drive account is suspended: Miritia Drive cannot do anything for now.",
         Failed = "The link could not be created. Try again in a moment.",
+        NoLink = "Miritia Drive gave no link for this item. Try again in a moment.",
+        CreateLinkFailed = "The link could not be created ({0}). Try again in a moment.",
     };
 
     /// <summary>
@@ -101,4 +105,10 @@ public sealed record ExplorerStrings
 
     /// <summary>The link could not be created.</summary>
     public required string Failed { get; init; }
+
+    /// <summary>The drive answered without a link.</summary>
+    public required string NoLink { get; init; }
+
+    /// <summary>Creating the link failed; <c>{0}</c> is the kind of failure.</summary>
+    public required string CreateLinkFailed { get; init; }
 }

@@ -46,7 +46,7 @@ public sealed class ExplorerVerbs
         if (relative.Length == 0)
             return request.Verb switch
             {
-                ExplorerVerb.CopyLink => Say(strings.RootNotShareable, "root"),
+                ExplorerVerb.ShareLink => Say(strings.RootNotShareable, "root"),
                 ExplorerVerb.ViewOnline => Open("my-files"),
                 _ => Say(strings.FilesOnly, "root")
             };
@@ -76,15 +76,11 @@ public sealed class ExplorerVerbs
         string? link;
         if (!string.IsNullOrEmpty(entry.ShareLink))
             link = entry.ShareLink;
-        // Only online, for the moment the menu appeared. The shell runs the verb later; by then the connection may be
-        // gone, and it should say that at the time it was asked rather than start a request that will fail.
-        else if (!_context.Online().ExchangeReachable)
-            return Say(strings.NoLink, "offline");
         else
         {
             try
             {
-                link = (await _context.Client.CreateShareLinkAsync(entry.EntryId, cancellationToken).ConfigureAwait(false)).Url;
+                link = (await _context.CreateLink(entry.EntryId, cancellationToken).ConfigureAwait(false)).Url;
             }
             catch (Exception exception)
             {
@@ -95,7 +91,7 @@ public sealed class ExplorerVerbs
 
         // An empty stored link is never returned, because it sends the call to creation above; an
         // empty created URL ends as NoLink.
-        return link is { Length: > 0 } ? new ExplorerAnswer { CopyText = link, Outcome = "ok" } : Say(strings.NoLink, "error");
+        return link is { Length: > 0 } ? new ExplorerAnswer { Copy = link, Outcome = "ok" } : Say(strings.NoLink, "error");
     }
 
     /// <summary>A browser answer for a route of the web product.</summary>
