@@ -212,6 +212,12 @@ public sealed class WebBridge
     }, BridgeJson.Default.BridgeMessage);
 
     /// <summary>
+    /// The window is gone, and what it was in the middle of goes with it: a folder picked but not
+    /// yet added is not added by a page that comes later.
+    /// </summary>
+    public void WindowClosed() => Volatile.Write(ref _picked, null);
+
+    /// <summary>
     /// Puts the window on a page, which is the one thing the app went back to a browser for.
     /// Returns null rather than the frame for a name the chrome does not have; that also keeps the
     /// frame's own vocabulary from being something notification text can spell.
@@ -1341,9 +1347,9 @@ public sealed class WebBridge
                 UpdateState.Unmanaged => "unmanaged",
                 UpdateState.UpToDate => "up_to_date",
                 UpdateState.Available => "available",
+                // A newer version already installed is one the page offers to restart into.
+                UpdateState.UpdateInstalled => "available",
                 UpdateState.Required => "required",
-                // Installed beside the running one: staged, for the page to offer the restart.
-                UpdateState.UpdateInstalled => "staged",
                 _ => "failed",
             },
             Code = result.Code,
