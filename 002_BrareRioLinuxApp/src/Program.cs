@@ -30,7 +30,7 @@ public static class Program
         // Registered before the application: parser state is global.
         PageScheme.Register();
         using Shell shell = new();
-        return shell.Run(args);
+        return shell.Run(shell.TakeExplorer(args));
     }
 
     /// How long a restart may take from the button to having a window,

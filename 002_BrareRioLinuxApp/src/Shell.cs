@@ -172,6 +172,7 @@ internal sealed partial class Shell : IDisposable
         var notice2 = SimpleAction.New("open-about", null);
         notice2.OnActivate += (_, _) => Guarded("notification", () => OpenWindow("about"));
         _app.AddAction(notice2);
+        AddExplorer();
         _updates = new InstalledUpdates(() => _flatpak?.Newer ?? false, RestartAsync);
         // Service events can arrive off the UI thread, and OnUi brings them back before the tray
         // is touched.
@@ -301,6 +302,7 @@ internal sealed partial class Shell : IDisposable
         // registration ends the process with 1.
         try { if (!_app.Register(null)) return 1; }
         catch (GException ex) { Journal.Note("lancement", ex); return 1; }
+        if (_explorer is { } line) return HandExplorer(line);
         // GApplication reads -1 as "carry on" and any other value as the exit code. A second
         // launch with --background exits 0 and leaves the running instance alone. Every other
         // launch carries on, and its activation goes to the primary instance.
