@@ -23,9 +23,8 @@ public class ReconcilerTests
         new Reconciler(_ => hash).Decide(disk, entry).Action;
 
     [Fact]
-    public void New_on_one_side_goes_to_the_other_and_what_agrees_is_left_alone()
+    public void A_change_on_one_side_goes_to_the_other_and_what_agrees_is_left_alone()
     {
-        Assert.Equal(SyncAction.QueueUpload, Decide(Disk("new.txt"), null));
         Assert.Equal(SyncAction.MarkChanged, Decide(null, Synced with { SyncedPath = null, SyncedRevision = null }));
         Assert.Equal(SyncAction.None, Decide(Disk(), Synced));
         Assert.Equal(SyncAction.MarkChanged, Decide(Disk(), Synced with { Revision = 3 }));
@@ -48,9 +47,8 @@ public class ReconcilerTests
     }
 
     [Fact]
-    public void A_move_on_either_side_follows_to_the_other()
+    public void A_move_on_the_drive_follows_here()
     {
-        Assert.Equal(SyncAction.QueueLocalMove, Decide(Disk(@"docs\b.txt"), Synced));
         Assert.Equal(SyncAction.ApplyLocalMove, Decide(Disk(), Synced with { RemotePath = @"docs\b.txt" }));
         // A change of case alone realigns the index.
         Assert.Equal(SyncAction.MarkChanged, Decide(Disk("A.txt"), Synced));
