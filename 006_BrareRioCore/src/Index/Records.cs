@@ -17,7 +17,7 @@ public sealed record ActivityRecord
 }
 
 /// <summary>How much is left to do and how much went wrong.</summary>
-public sealed record SyncTally
+public readonly record struct SyncTally
 {
     /// <summary>Operations queued and not given up, postponed ones aside.</summary>
     public int Pending { get; init; }
