@@ -20,9 +20,11 @@ internal sealed partial class Shell
     {
         if (!System.IO.File.Exists("/.flatpak-info"))
         {
-            // .NET reads ApplicationData from XDG_CONFIG_HOME, ~/.config without it.
+            // .NET reads ApplicationData from XDG_CONFIG_HOME, ~/.config without it; unverified,
+            // since a folder not made yet reads as empty otherwise.
+            var config = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify);
             return new StartupRegistration.AutostartFile(
-                System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "autostart", AppId + ".desktop"),
+                System.IO.Path.Combine(config, "autostart", AppId + ".desktop"),
                 string.Join(' ', BackgroundStartup.CommandLine));
         }
 
