@@ -20,10 +20,10 @@ namespace Soup.Internal
 		public static extern void Append(MessageHeadersHandle hdrs, GLib.Internal.NonNullableUtf8StringHandle name, GLib.Internal.NonNullableUtf8StringHandle value);
 
 		/// <summary>
-		/// The joined string is newly allocated and owned by the caller.
+		/// The joined string stays owned by the header list.
 		/// </summary>
 		[DllImport("Soup", EntryPoint = "soup_message_headers_get_list")]
-		public static extern GLib.Internal.NullableUtf8StringOwnedHandle GetList(MessageHeadersHandle hdrs, GLib.Internal.NonNullableUtf8StringHandle name);
+		public static extern GLib.Internal.NullableUtf8StringUnownedHandle GetList(MessageHeadersHandle hdrs, GLib.Internal.NonNullableUtf8StringHandle name);
 	}
 
 	/// <summary>
