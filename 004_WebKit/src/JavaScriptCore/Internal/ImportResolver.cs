@@ -15,8 +15,8 @@ namespace JavaScriptCore.Internal
 		static IntPtr TargetLibraryPointer = IntPtr.Zero;
 
 		/// <summary>
-		/// Only the "JavaScriptCore" name used by the DllImports is resolved here. Returning zero for any
-		/// other name lets the runtime use its default lookup.
+		/// Only the "JavaScriptCore" name used by the DllImports is resolved here. Returning zero for
+		/// any other name lets the next resolver or the runtime's default lookup take it.
 		/// </summary>
 		public static IntPtr Resolve(string libraryName, Assembly assembly, DllImportSearchPath? searchPath)
 		{
