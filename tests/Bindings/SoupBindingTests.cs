@@ -2,6 +2,9 @@ using Soup;
 
 namespace BrareRio.Tests.Bindings;
 
+/// GirCore's module start-up is not safe from two threads at once, so the binding tests run one
+/// after the other.
+[Collection("Native bindings")]
 public class SoupBindingTests
 {
     public SoupBindingTests() => Soup.Module.Initialize();

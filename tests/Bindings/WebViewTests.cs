@@ -3,6 +3,7 @@ using System.Runtime.ExceptionServices;
 
 namespace BrareRio.Tests.Bindings;
 
+[Collection("Native bindings")]
 public class WebViewTests
 {
     private const string Page = """
