@@ -6,12 +6,10 @@ using BrareRio.Tests.Core;
 
 namespace BrareRio.Tests.Engine;
 
-/// <summary>Folder backups through BackupService against the stand-in drive. The folders sit beside
-/// the test binaries, since the temporary folder counts as a system one.</summary>
+/// <summary>Folder backups through BackupService against the stand-in drive.</summary>
 public sealed class BackupTests(SignedInDrive drive) : IClassFixture<SignedInDrive>, IDisposable
 {
-    private readonly string _folder = Directory.CreateDirectory(
-        Path.Combine(AppContext.BaseDirectory, "backups-" + Guid.NewGuid().ToString("N"))).FullName;
+    private readonly string _folder = Places.New("backups");
     private readonly List<IDisposable> _open = [];
     private readonly string? _config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
