@@ -269,7 +269,7 @@ public sealed class SyncPlanner
             case SyncAction.ConfirmUpload:
             {
                 if (diskItem is null) { break; }
-                Queue(OperationKind.Upload, entry, At(diskItem.Path), tally);
+                Queue(diskItem.IsDirectory ? OperationKind.CreateFolder : OperationKind.Upload, entry, At(diskItem.Path), tally);
                 break;
             }
             case SyncAction.QueueRemoteRename:

@@ -230,6 +230,8 @@ public sealed partial class SyncService : IDisposable
         do
         {
             await PullAsync(cancellationToken).ConfigureAwait(false);
+            // What the read laid is queued already: the worker hears of it now, not at its next look.
+            if (Safely(() => _work?.NextDue()) is { } due && due <= _now()) _worker?.Nudge();
             var readAt = new DateTimeOffset(Interlocked.Read(ref _accountReadAt), TimeSpan.Zero);
             if (_now() - readAt >= AccountEvery)
             {
