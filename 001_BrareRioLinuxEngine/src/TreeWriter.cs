@@ -18,7 +18,8 @@ public sealed class TreeWriter(LocalIndex index, IPlaceholders placeholders)
     /// <summary>Lays only under the folders the index says await it, and into the folders laid now.</summary>
     public void LayMissing(CancellationToken cancellationToken) => Walk(
         index.AwaitingLay()
-            .Where(folder => folder.Kind == EntryKind.Root || folder is { KnownToDisk: true, SyncedPath: { Length: > 0 } })
+            .Where(folder => folder.Kind == EntryKind.Root || folder is { ParentId: null, Kind: EntryKind.Folder }
+                || folder is { KnownToDisk: true, SyncedPath: { Length: > 0 } })
             .Select(folder => ((Guid?)folder.EntryId, folder.Kind == EntryKind.Root ? string.Empty : folder.SyncedPath!)),
         false,
         cancellationToken);
@@ -40,8 +41,8 @@ public sealed class TreeWriter(LocalIndex index, IPlaceholders placeholders)
         var laying = new List<(IndexedEntry Entry, PlaceholderSpec Spec)>();
         foreach (var child in index.Children(parentId))
         {
-            // The account's root stands for the sync root itself.
-            if (child.Kind == EntryKind.Root) { next.Add((child.EntryId, parentPath)); continue; }
+            // The account's root (the top folder the fill stores) stands for the sync root itself.
+            if (child.Kind == EntryKind.Root || child is { ParentId: null, Kind: EntryKind.Folder }) { next.Add((child.EntryId, parentPath)); continue; }
             // Backup roots and the like are not part of the synced tree.
             if (child.Kind is not (EntryKind.File or EntryKind.Folder)) continue;
             // Nothing gone from the account, under a name this disk refuses, or left out of a full copy.

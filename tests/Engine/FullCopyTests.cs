@@ -153,3 +153,45 @@ public sealed class FullCopyTests(SignedInDrive drive) : IClassFixture<SignedInD
         Assert.Null(lanes.TryExtra());
     }
 }
+
+/// <summary>The whole service, signed in to the stand-in drive, keeping a full copy.</summary>
+public sealed class FullCopyServiceTests(SignedInDrive drive) : IClassFixture<SignedInDrive>, IDisposable
+{
+    private readonly string _state = Directory.CreateTempSubdirectory("service").FullName;
+
+    public void Dispose() => Directory.Delete(_state, true);
+
+    private static async Task Until(Func<bool> done)
+    {
+        for (var waited = 0; !done() && waited < 300; waited++) await Task.Delay(100);
+        Assert.True(done());
+    }
+
+    [Fact]
+    public async Task A_signed_in_service_copies_the_checked_folders_and_answers_the_share_verb()
+    {
+        var top = await drive.Client.GetRootAsync(default);
+        var docs = await drive.Client.CreateFolderAsync(top.Id, "Docs", default);
+        await new Uploader(drive.Client).SendFileAsync(new MemoryStream("bonjour"u8.ToArray()), docs.Id, "a.txt", 7,
+            DateTimeOffset.UtcNow, null, null, _ => Task.CompletedTask, null, default);
+        var root = Path.Combine(_state, "root");
+        using var service = new SyncService(new SyncSettings
+        {
+            Issuer = new Uri(drive.Http.BaseAddress!, "id"), Drive = drive.Http.BaseAddress!,
+            StateFolder = _state, SettingsFile = Path.Combine(_state, "config.json"),
+            SignInFolder = Path.Combine(_state, "sign-in"), RootFolder = root,
+        });
+        await service.StartAsync();
+        var file = Path.Combine(root, "Docs", "a.txt");
+        await Until(() => File.Exists(file));
+        Assert.Equal("bonjour", File.ReadAllText(file));
+
+        Assert.True(service.UncheckFolder(docs.Id));
+        await Until(() => !Directory.Exists(Path.Combine(root, "Docs")));
+        Assert.True(service.CheckFolder(docs.Id));
+        await Until(() => File.Exists(file));
+
+        var answer = await service.AnswerExplorerAsync(new ExplorerRequest(ExplorerVerb.ShareLink, file));
+        Assert.Equal("bonjour"u8.ToArray(), await new HttpClient().GetByteArrayAsync(answer.Copy));
+    }
+}
