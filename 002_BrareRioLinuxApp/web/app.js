@@ -258,9 +258,10 @@ function refetch(whole, key, on, go, other) {
 function onSetup(p) {
   // A reminder asked for earlier leaves the page open behind a button, unless folders still hold the downloads back.
   if (!setup && p.reminded && !p.folders_pending) snoozed = true;
+  const moved = !setup || setup.phase !== p.phase;
   setup = p;
   if (!p.pending) snoozed = false;
-  if (p.pending && (p.folders_pending) && !data.folders) fetchFolders();
+  if (p.pending && (p.folders_pending) && (!data.folders || moved)) fetchFolders();
   if (p.pending && (p.phase === 'ready' || p.phase === 'preparing') && !data.backups) ask('backups').then(r => r.payload && onBackups(r.payload));
   if (p.cancelled) say(t('cancelled'));
   drawSetup();
