@@ -1,29 +1,32 @@
 using System.Diagnostics;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
+using BrareRio.Linux.App;
+using BrareRio.Linux.Engine;
 
 namespace BrareRio.Tests.Bindings;
 
 [Collection("Native bindings")]
 public class WebViewTests
 {
-    private const string Page = """
-        <a id="out" href="https://example.invalid/out">out</a>
-        <script>
-          fetch('miritia://app/missing.txt').then(r => {
-            window.webkit.messageHandlers.miritia.postMessage(JSON.stringify({ injected: window.injected, status: r.status }));
-            document.getElementById('out').click();
-          });
-        </script>
+    /// The page's own policy runs only scripts from its folder.
+    private const string Script = """
+        Promise.all(['missing.txt', '..%2f..%2fetc%2fpasswd'].map(path => fetch('miritia://app/' + path))).then(answers => {
+          chrome.webview.postMessage({ statuses: answers.map(answer => answer.status) });
+          document.getElementById('out').click();
+        });
         """;
 
-    /// A page served through the scheme runs the injected script, posts its message, and a link
-    /// it follows reaches decide-policy as a navigation decision, which is what lets the window
-    /// hand links to the browser.
+    /// The page scheme serves a page from the folder, which posts through the window's polyfill
+    /// what the scheme answered for a missing file and an escaping path; a link the page follows
+    /// reaches decide-policy as a navigation decision, which is what lets the window hand links
+    /// to the browser.
     [Fact]
-    public void A_page_from_the_scheme_posts_its_message_and_its_link_comes_as_a_navigation()
+    public void The_scheme_serves_the_page_which_posts_through_the_polyfill_and_links_come_as_navigations()
     {
         string web = Directory.CreateTempSubdirectory().FullName;
-        File.WriteAllText(Path.Combine(web, "index.html"), Page);
+        File.WriteAllText(Path.Combine(web, "index.html"), """<a id="out" href="https://example.invalid/out">out</a><script src="page.js"></script>""");
+        File.WriteAllText(Path.Combine(web, "page.js"), Script);
         (string? Message, string? Link) seen = default;
         ExceptionDispatchInfo? failure = null;
         using (Desktop.Start())
@@ -39,7 +42,7 @@ public class WebViewTests
         }
         failure?.Throw();
 
-        Assert.Equal("""{"injected":"yes","status":404}""", seen.Message);
+        Assert.Equal("""{"statuses":[404,400]}""", seen.Message);
         Assert.Equal("https://example.invalid/out", seen.Link);
     }
 
@@ -51,24 +54,20 @@ public class WebViewTests
         WebKit.Module.Initialize();
         Gtk.Functions.Init();
         GLib.MainLoop loop = GLib.MainLoop.New(null, false);
-        WebKit.WebContext.GetDefault().RegisterUriScheme("miritia", request =>
+        PageScheme.Register();
+        string state = Directory.CreateTempSubdirectory().FullName;
+        using SyncService service = new(new SyncSettings
         {
-            string path = Path.Combine(web, request.GetUri()["miritia://app/".Length..]);
-            bool found = File.Exists(path);
-            byte[] body = found ? File.ReadAllBytes(path) : [];
-            Gio.InputStream stream = found ? Gio.MemoryInputStream.NewFromBytes(GLib.Bytes.New(body)) : Gio.MemoryInputStream.New();
-            WebKit.URISchemeResponse response = WebKit.URISchemeResponse.New(stream, body.Length);
-            response.SetStatus(found ? 200u : 404u, null);
-            response.SetContentType(path.EndsWith(".html") ? "text/html" : "text/plain");
-            Soup.MessageHeaders headers = Soup.MessageHeaders.New(Soup.MessageHeadersType.Response);
-            headers.Append("Cache-Control", "no-store");
-            response.SetHttpHeaders(headers);
-            request.FinishWithResponse(response);
+            Issuer = new Uri("http://127.0.0.1:9/id"), Drive = new Uri("http://127.0.0.1:9/"),
+            StateFolder = state, SettingsFile = Path.Combine(state, "config.json"),
+            SignInFolder = Path.Combine(state, "sign-in"), RootFolder = Path.Combine(state, "root"),
         });
+        using PageScheme page = new(service, web);
+        page.Attach();
         WebKit.WebView view = WebKit.WebView.New();
         WebKit.UserContentManager content = view.GetUserContentManager();
-        content.AddScript(WebKit.UserScript.New("window.injected = 'yes';", WebKit.UserContentInjectedFrames.TopFrame, WebKit.UserScriptInjectionTime.Start, ["miritia://app/*"], null));
-        content.RegisterScriptMessageHandler("miritia", null);
+        content.AddScript(WebKit.UserScript.New(Window("Polyfill"), WebKit.UserContentInjectedFrames.TopFrame, WebKit.UserScriptInjectionTime.Start, ["miritia://app/*"], null));
+        content.RegisterScriptMessageHandler(Window("MessageHandler"), null);
         content.OnScriptMessageReceived += (_, args) => message = args.Value.ToString();
         view.OnDecidePolicy += (_, args) =>
         {
@@ -89,6 +88,9 @@ public class WebViewTests
         window.Destroy();
         return (message, link);
     }
+
+    private static string Window(string constant) =>
+        (string)typeof(MainWindow).GetField(constant, BindingFlags.NonPublic | BindingFlags.Static)!.GetRawConstantValue()!;
 
     /// An X display and a session bus for WebKit: the ones the run has, else a private Xvfb and
     /// dbus-daemon. Caches go to a throwaway folder.
