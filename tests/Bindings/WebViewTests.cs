@@ -112,10 +112,11 @@ public class WebViewTests
             return desktop;
         }
 
-        /// Starts a server and returns the first line it prints once it is ready.
+        /// Starts a server and returns the first line it prints once it is ready. The server is
+        /// killed with the test run even when the run itself is killed.
         private string Run(string program, string arguments)
         {
-            Process process = Process.Start(new ProcessStartInfo(program, arguments) { RedirectStandardOutput = true })!;
+            Process process = Process.Start(new ProcessStartInfo("setpriv", $"--pdeathsig KILL -- {program} {arguments}") { RedirectStandardOutput = true })!;
             _started.Add(process);
             return process.StandardOutput.ReadLine() ?? throw new InvalidOperationException(program + " did not start");
         }
