@@ -193,9 +193,10 @@ public sealed partial class SyncService : IDisposable
     private static IReadOnlyList<IndexedEntry> TopOfDrive(LocalIndex index)
     {
         var roots = index.Children(null);
-        // When a backup root sits at the top, its children count as the top of the drive, and the
-        // other top-level entries are not walked.
-        var backup = roots.FirstOrDefault(entry => entry.Kind == EntryKind.BackupRoot);
+        // When a backup root, or the drive's root the fill stores as a parentless folder, sits at
+        // the top, its children count as the top of the drive, and the other top-level entries are
+        // not walked.
+        var backup = roots.FirstOrDefault(entry => entry.Kind is EntryKind.BackupRoot or EntryKind.Folder);
         return backup is null ? roots : index.Children(backup.EntryId);
     }
 
