@@ -229,7 +229,7 @@ public sealed class DeletionGate : IDisposable
             // its parent's. Any pending operation for the entry is cancelled first, so the delete
             // is the only one left for it.
             _work.Cancel(entry.EntryId);
-            _work.Enqueue(OperationKind.LocalDelete, entry.EntryId);
+            _work.Enqueue(OperationKind.Trash, entry.EntryId);
             _index.SetSyncState(entry.EntryId, SyncState.PendingUpload);
         }
         // This is woken once, after the whole batch is queued.

@@ -45,6 +45,6 @@ public sealed class DeletionGateTests : IDisposable
 
         Assert.Equal((1, 1), (report.Sent, report.Returned));
         Assert.Equal([changed.EntryId], returned);
-        Assert.Equal((OperationKind.LocalDelete, gone.EntryId), work.Ready(10).Select(o => (o.Kind, o.EntryId!.Value)).Single());
+        Assert.Equal((OperationKind.Trash, gone.EntryId), work.Ready(10).Select(o => (o.Kind, o.EntryId!.Value)).Single());
     }
 }

@@ -1,7 +1,7 @@
 namespace BrareRio.Core.Index;
 
 /// <summary>What a queued operation does; stored as snake-case text ("create_folder", "move").</summary>
-public enum OperationKind { Upload, CreateFolder, Move, Rename, Trash, LocalDelete, Download, Pin, Unpin }
+public enum OperationKind { Upload, CreateFolder, Move, Rename, Trash, Download, Pin, Unpin }
 
 /// <summary>What an activity line reports.</summary>
 public enum ActivityKind { Added, Updated, FolderMade, Renamed, Relocated, Trashed, Removed, Setaside, Conflict, Hydrated }
