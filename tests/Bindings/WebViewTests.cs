@@ -31,14 +31,18 @@ public class WebViewTests
         ExceptionDispatchInfo? failure = null;
         using (Desktop.Start())
         {
-            // GTK and the view live on one thread, which runs their main loop.
+            // GTK and the view live on one thread, which runs their main loop for the rest of the
+            // run: WebKit's objects are released there, never on the finalizer's thread.
+            using ManualResetEventSlim shown = new();
             Thread ui = new(() =>
             {
                 try { seen = Show(web); }
                 catch (Exception caught) { failure = ExceptionDispatchInfo.Capture(caught); }
-            });
+                shown.Set();
+                GLib.MainLoop.New(null, false).Run();
+            }) { IsBackground = true };
             ui.Start();
-            ui.Join();
+            shown.Wait();
         }
         failure?.Throw();
 
@@ -121,13 +125,15 @@ public class WebViewTests
             return process.StandardOutput.ReadLine() ?? throw new InvalidOperationException(program + " did not start");
         }
 
-        public void Dispose()
+        /// GTK keeps its display and bus for the rest of the process, and leaves the process when
+        /// they go: the servers stop with the test run.
+        public void Dispose() => AppDomain.CurrentDomain.ProcessExit += (_, _) =>
         {
             foreach (Process process in _started)
             {
                 process.Kill();
                 process.Dispose();
             }
-        }
+        };
     }
 }
