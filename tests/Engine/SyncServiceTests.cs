@@ -22,7 +22,8 @@ internal sealed class Synced : IAsyncDisposable
     public string Local(string relative) => Path.Combine(Root, relative);
 
     /// <param name="before">What the root holds before the service first looks at it.</param>
-    public static async Task<Synced> StartAsync(Action<string>? before = null)
+    /// <param name="stage">The stage the start is awaited to.</param>
+    public static async Task<Synced> StartAsync(Action<string>? before = null, SyncStage stage = SyncStage.Running)
     {
         var synced = new Synced();
         before?.Invoke(synced.Root);
@@ -37,7 +38,7 @@ internal sealed class Synced : IAsyncDisposable
             FeedEvery = TimeSpan.FromMilliseconds(200),
         });
         synced.Service.SignIn();
-        await Until(() => synced.Service.Stage == SyncStage.Running);
+        await Until(() => synced.Service.Stage == stage);
 
         var http = new HttpClient { BaseAddress = drive };
         var endpoints = await OidcClient.DiscoverAsync(http, new Uri(drive, "id"), default);
@@ -160,6 +161,21 @@ public class SyncServiceTests
         Assert.Contains(await synced.LiveAsync(), entry => entry.Name == "bulk");
         synced.Service.ConfirmDeletions();
         await Synced.Until(async () => !(await synced.LiveAsync()).Any(entry => entry.Name == "bulk"));
+    }
+
+    [Fact]
+    public async Task A_root_another_account_holds_stops_the_start_and_is_left_alone()
+    {
+        var other = Guid.NewGuid();
+        await using var synced = await Synced.StartAsync(root =>
+        {
+            Assert.True(new RootOwner(Path.Combine(Path.GetDirectoryName(root)!, "data", "root.json")).Claim(other, root));
+            Directory.CreateDirectory(root);
+            File.WriteAllText(Path.Combine(root, "theirs.txt"), "another account's");
+        }, SyncStage.Stopped);
+        Assert.Equal("other_account", synced.Service.Trouble);
+        Assert.Equal(other, new RootOwner(Path.Combine(synced.Data, "root.json")).Read()?.Tenant);
+        Assert.Empty(await synced.LiveAsync());
     }
 
     [Fact]
