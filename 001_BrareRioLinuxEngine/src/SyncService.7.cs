@@ -208,6 +208,9 @@ public sealed partial class SyncService : IDisposable
                 if (_planner is not { } planner) return;
                 var report = planner.Look(changed.Paths);
                 if (report.Queued > 0) _worker?.Nudge();
+                // A folder that arrives whole says nothing of what it holds: the sweep looks inside.
+                if (changed.Paths.Any(path => index.FindBySyncedPath(path) is null && scanner.Inspect(path) is { IsDirectory: true }))
+                    SweepSoon();
                 NoticeRefusedNames(report);
                 Refresh();
             });

@@ -99,11 +99,16 @@ internal sealed class Synced : IAsyncDisposable
 public class SyncServiceTests
 {
     [Fact]
-    public async Task A_local_file_reaches_the_drive_a_drive_file_comes_down_and_renames_cross_both_ways()
+    public async Task Local_files_and_a_folder_moved_in_whole_reach_the_drive_a_drive_file_comes_down_and_renames_cross_both_ways()
     {
         await using var synced = await Synced.StartAsync();
         File.WriteAllText(synced.Local("here.txt"), "from here");
         await synced.OnDriveAsync("here.txt");
+        var whole = Path.Combine(synced.Data, "whole");
+        Directory.CreateDirectory(whole);
+        File.WriteAllText(Path.Combine(whole, "inside.txt"), "moved in");
+        Directory.Move(whole, synced.Local("whole"));
+        await synced.OnDriveAsync("inside.txt");
         await synced.PutOnDriveAsync("there.txt", "from there");
         await Synced.Until(() => File.Exists(synced.Local("there.txt")));
         Assert.Equal("from there", File.ReadAllText(synced.Local("there.txt")));
