@@ -21,6 +21,10 @@ internal sealed class Synced : IAsyncDisposable
     public string Root => Path.Combine(_folder, "Miritia Drive");
     public string Local(string relative) => Path.Combine(Root, relative);
 
+    /// <summary>Sign-in opens the browser stand-in.</summary>
+    static Synced() => Environment.SetEnvironmentVariable("PATH",
+        Path.Combine(AppContext.BaseDirectory, "browser") + ":" + Environment.GetEnvironmentVariable("PATH"));
+
     /// <param name="before">What the root holds before the service first looks at it.</param>
     /// <param name="stage">The stage the start is awaited to.</param>
     public static async Task<Synced> StartAsync(Action<string>? before = null, SyncStage stage = SyncStage.Running)
@@ -28,8 +32,6 @@ internal sealed class Synced : IAsyncDisposable
         var synced = new Synced();
         before?.Invoke(synced.Root);
         await synced._app.StartAsync();
-        Environment.SetEnvironmentVariable("PATH",
-            Path.Combine(AppContext.BaseDirectory, "browser") + ":" + Environment.GetEnvironmentVariable("PATH"));
         var drive = StandIn.Address(synced._app);
         synced.Service = new SyncService(new SyncSettings
         {
@@ -181,6 +183,28 @@ public class SyncServiceTests
         Assert.Equal("other_account", synced.Service.Trouble);
         Assert.Equal(other, new RootOwner(Path.Combine(synced.Data, "root.json")).Read()?.Tenant);
         Assert.Empty(await synced.LiveAsync());
+    }
+
+    [Fact]
+    public async Task A_start_the_drive_does_not_answer_is_tried_again_by_itself_until_it_runs()
+    {
+        var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        free.Start();
+        var drive = new Uri($"http://127.0.0.1:{((System.Net.IPEndPoint)free.LocalEndpoint).Port}/");
+        free.Stop();
+        var folder = Directory.CreateTempSubdirectory("sync-").FullName;
+        using var service = new SyncService(new SyncSettings
+        {
+            Issuer = new Uri(drive, "id"), Drive = drive, RootFolder = Path.Combine(folder, "root"), StateFolder = folder,
+            SignInFolder = folder, SettingsFile = Path.Combine(folder, "config.json"), RetryAfter = _ => TimeSpan.FromMilliseconds(300),
+        });
+        service.SignIn();
+        await Synced.Until(() => service.Trouble == "unreachable");
+        Assert.Equal(SyncStage.Stopped, service.Stage);
+        await using var app = StandIn.Build(["--urls", drive.ToString().TrimEnd('/')]);
+        await app.StartAsync();
+        await Synced.Until(() => service.Stage == SyncStage.Running);
+        Assert.Null(service.Trouble);
     }
 
     [Fact]
