@@ -23,10 +23,10 @@ public sealed partial class SyncService : IDisposable
     /// <summary>The longest wait between two unattended starts.</summary>
     private static readonly TimeSpan RetryCeiling = TimeSpan.FromMinutes(15);
 
-    /// <summary>Les noms que le dernier balayage a refusés, à ne pas badger.</summary>
+    /// <summary>Les noms que le dernier balayage a refusés (chemins tels que la page les montre), à ne pas badger.</summary>
     private sealed class RefusedNamesSeen(IReadOnlyList<RefusedName> refused)
     {
-        public IEnumerable<string> Names() => refused.Select(name => name.Path.Split('\\')[^1]);
+        public IEnumerable<string> Names() => refused.Select(name => name.Path.Split('/')[^1]);
 
         /// <summary>Their spellings as the disk may hold them, which compares names verbatim: composed and decomposed.</summary>
         public IEnumerable<string> UnderlyingSpellings() => Names()
