@@ -21,14 +21,17 @@ internal sealed class Synced : IAsyncDisposable
     public string Root => Path.Combine(_folder, "Miritia Drive");
     public string Local(string relative) => Path.Combine(Root, relative);
 
+    /// <summary>Sign-in opens the browser stand-in.</summary>
+    static Synced() => Environment.SetEnvironmentVariable("PATH",
+        Path.Combine(AppContext.BaseDirectory, "browser") + ":" + Environment.GetEnvironmentVariable("PATH"));
+
     /// <param name="before">What the root holds before the service first looks at it.</param>
-    public static async Task<Synced> StartAsync(Action<string>? before = null)
+    /// <param name="stage">The stage the start is awaited to.</param>
+    public static async Task<Synced> StartAsync(Action<string>? before = null, SyncStage stage = SyncStage.Running)
     {
         var synced = new Synced();
         before?.Invoke(synced.Root);
         await synced._app.StartAsync();
-        Environment.SetEnvironmentVariable("PATH",
-            Path.Combine(AppContext.BaseDirectory, "browser") + ":" + Environment.GetEnvironmentVariable("PATH"));
         var drive = StandIn.Address(synced._app);
         synced.Service = new SyncService(new SyncSettings
         {
@@ -37,7 +40,7 @@ internal sealed class Synced : IAsyncDisposable
             FeedEvery = TimeSpan.FromMilliseconds(200),
         });
         synced.Service.SignIn();
-        await Until(() => synced.Service.Stage == SyncStage.Running);
+        await Until(() => synced.Service.Stage == stage);
 
         var http = new HttpClient { BaseAddress = drive };
         var endpoints = await OidcClient.DiscoverAsync(http, new Uri(drive, "id"), default);
@@ -98,11 +101,16 @@ internal sealed class Synced : IAsyncDisposable
 public class SyncServiceTests
 {
     [Fact]
-    public async Task A_local_file_reaches_the_drive_a_drive_file_comes_down_and_renames_cross_both_ways()
+    public async Task Local_files_and_a_folder_moved_in_whole_reach_the_drive_a_drive_file_comes_down_and_renames_cross_both_ways()
     {
         await using var synced = await Synced.StartAsync();
         File.WriteAllText(synced.Local("here.txt"), "from here");
         await synced.OnDriveAsync("here.txt");
+        var whole = Path.Combine(synced.Data, "whole");
+        Directory.CreateDirectory(whole);
+        File.WriteAllText(Path.Combine(whole, "inside.txt"), "moved in");
+        Directory.Move(whole, synced.Local("whole"));
+        await synced.OnDriveAsync("inside.txt");
         await synced.PutOnDriveAsync("there.txt", "from there");
         await Synced.Until(() => File.Exists(synced.Local("there.txt")));
         Assert.Equal("from there", File.ReadAllText(synced.Local("there.txt")));
@@ -160,6 +168,43 @@ public class SyncServiceTests
         Assert.Contains(await synced.LiveAsync(), entry => entry.Name == "bulk");
         synced.Service.ConfirmDeletions();
         await Synced.Until(async () => !(await synced.LiveAsync()).Any(entry => entry.Name == "bulk"));
+    }
+
+    [Fact]
+    public async Task A_root_another_account_holds_stops_the_start_and_is_left_alone()
+    {
+        var other = Guid.NewGuid();
+        await using var synced = await Synced.StartAsync(root =>
+        {
+            Assert.True(new RootOwner(Path.Combine(Path.GetDirectoryName(root)!, "data", "root.json")).Claim(other, root));
+            Directory.CreateDirectory(root);
+            File.WriteAllText(Path.Combine(root, "theirs.txt"), "another account's");
+        }, SyncStage.Stopped);
+        Assert.Equal("other_account", synced.Service.Trouble);
+        Assert.Equal(other, new RootOwner(Path.Combine(synced.Data, "root.json")).Read()?.Tenant);
+        Assert.Empty(await synced.LiveAsync());
+    }
+
+    [Fact]
+    public async Task A_start_the_drive_does_not_answer_is_tried_again_by_itself_until_it_runs()
+    {
+        var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        free.Start();
+        var drive = new Uri($"http://127.0.0.1:{((System.Net.IPEndPoint)free.LocalEndpoint).Port}/");
+        free.Stop();
+        var folder = Directory.CreateTempSubdirectory("sync-").FullName;
+        using var service = new SyncService(new SyncSettings
+        {
+            Issuer = new Uri(drive, "id"), Drive = drive, RootFolder = Path.Combine(folder, "root"), StateFolder = folder,
+            SignInFolder = folder, SettingsFile = Path.Combine(folder, "config.json"), RetryAfter = _ => TimeSpan.FromMilliseconds(300),
+        });
+        service.SignIn();
+        await Synced.Until(() => service.Trouble == "unreachable");
+        Assert.Equal(SyncStage.Stopped, service.Stage);
+        await using var app = StandIn.Build(["--urls", drive.ToString().TrimEnd('/')]);
+        await app.StartAsync();
+        await Synced.Until(() => service.Stage == SyncStage.Running);
+        Assert.Null(service.Trouble);
     }
 
     [Fact]
