@@ -157,7 +157,7 @@ public sealed class FullCopyTests(SignedInDrive drive) : IClassFixture<SignedInD
 /// <summary>The whole service, signed in to the stand-in drive, keeping a full copy.</summary>
 public sealed class FullCopyServiceTests(SignedInDrive drive) : IClassFixture<SignedInDrive>, IDisposable
 {
-    private readonly string _state = Directory.CreateTempSubdirectory("service").FullName;
+    private readonly string _state = Places.New("service");
 
     public void Dispose() => Directory.Delete(_state, true);
 
