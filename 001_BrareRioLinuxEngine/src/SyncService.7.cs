@@ -23,10 +23,10 @@ public sealed partial class SyncService : IDisposable
     /// <summary>The longest wait between two unattended starts.</summary>
     private static readonly TimeSpan RetryCeiling = TimeSpan.FromMinutes(15);
 
-    /// <summary>Les noms que le dernier balayage a refusés, à ne pas badger.</summary>
+    /// <summary>Les noms que le dernier balayage a refusés (chemins tels que la page les montre), à ne pas badger.</summary>
     private sealed class RefusedNamesSeen(IReadOnlyList<RefusedName> refused)
     {
-        public IEnumerable<string> Names() => refused.Select(name => name.Path.Split('\\')[^1]);
+        public IEnumerable<string> Names() => refused.Select(name => name.Path.Split('/')[^1]);
 
         /// <summary>Their spellings as the disk may hold them, which compares names verbatim: composed and decomposed.</summary>
         public IEnumerable<string> UnderlyingSpellings() => Names()
@@ -208,6 +208,9 @@ public sealed partial class SyncService : IDisposable
                 if (_planner is not { } planner) return;
                 var report = planner.Look(changed.Paths);
                 if (report.Queued > 0) _worker?.Nudge();
+                // A folder that arrives whole says nothing of what it holds: the sweep looks inside.
+                if (changed.Paths.Any(path => index.FindBySyncedPath(path) is null && scanner.Inspect(path) is { IsDirectory: true }))
+                    SweepSoon();
                 NoticeRefusedNames(report);
                 Refresh();
             });
