@@ -24,6 +24,8 @@ const S = {
   confirm_del: ['Delete them', 'Les supprimer'], restore_del: ['Restore them', 'Les restaurer'],
   transfers: ['Transfers', 'Transferts'], problems: ['Problems', 'Problèmes'], recent: ['Recent activity', 'Activité récente'],
   up: ['↑', '↑'], down: ['↓', '↓'], local: ['•', '•'],
+  updated: ['updated', 'modifié'], folder_made: ['folder made', 'dossier créé'], renamed: ['renamed', 'renommé'], relocated: ['moved', 'déplacé'],
+  trashed: ['to the trash', 'mis à la corbeille'], removed: ['removed', 'supprimé'], setaside: ['set aside', 'mis de côté'], conflict: ['conflict', 'conflit'], hydrated: ['downloaded', 'téléchargé'],
   status_page: ['Service status', 'État du service'], finish_setup: ['Finish setting up', 'Terminer la configuration'],
   suspended: ['Downloads are suspended', 'Les téléchargements sont suspendus'], grace_dl: ['Downloads allowed until', 'Téléchargements permis jusqu’au'],
   grace_del: ['Files deleted from the drive on', 'Fichiers supprimés du drive le'],
@@ -421,7 +423,7 @@ const PARTS = {
       + (p.id ? btn('retry', t('retry'), p.id) : '') + btn('open-folder', t('open_folder'), p.path.replace(/^\//, '')) + '</li>').join('')}</ul>`;
   },
   log() {
-    return `<h2>${t('recent')}</h2>` + (data.activity.length ? `<ul class="list">${data.activity.map(a => `<li><span>${t(a.direction)}</span><span class="grow">${esc(a.name)} <small>${esc(a.path)}</small>`
+    return `<h2>${t('recent')}</h2>` + (data.activity.length ? `<ul class="list">${data.activity.map(a => `<li><span>${t(a.direction)}</span><span class="grow">${esc(a.name)} <small>${S[a.kind] ? t(a.kind) + ' · ' : ''}${esc(a.path)}</small>`
       + `${a.outcome === 'failed' ? `<br><small class="bad">${esc(a.code ? word(E, a.code) : t('failed'))}</small>` : ''}</span><small>${a.size ? size(a.size) + ' · ' : ''}${when(a.at)}</small></li>`).join('')}</ul>` : `<p class="mute">${t('none')}</p>`);
   },
   backups() {
