@@ -39,6 +39,7 @@ public sealed class IndexTests : IDisposable
         });
         Assert.Equal(@"Docs\note.txt", _index.Find(Note)!.RemotePath);
         Assert.Equal("", _index.FindByRemotePath("")!.RemotePath);
+        _index.MarkSynced(Root, 1, null, "", null, null, 0);
         _index.MarkSynced(Kept, 1, "h", @"Docs\kept.txt", null, null, 3);
 
         var result = applier.Apply(new ChangePage
