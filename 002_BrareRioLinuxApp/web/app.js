@@ -264,7 +264,7 @@ function onSetup(p) {
   setup = p;
   if (!p.pending) snoozed = false;
   if (p.pending && (p.folders_pending) && (!data.folders || moved)) fetchFolders();
-  if (p.pending && (p.phase === 'ready' || p.phase === 'preparing') && !data.backups) ask('backups').then(r => r.payload && onBackups(r.payload));
+  if (p.pending && (p.phase === 'ready' || p.phase === 'preparing') && (!data.backups || moved)) ask('backups').then(r => r.payload && onBackups(r.payload));
   if (p.cancelled) say(t('cancelled'));
   drawSetup();
   paint('status');
