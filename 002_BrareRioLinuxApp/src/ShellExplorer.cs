@@ -61,7 +61,7 @@ internal sealed partial class Shell
             if (answer.Copy is { } text)
                 Gdk.Display.GetDefault()?.GetClipboard().SetText(text);
             if (answer.Browse is { } address)
-                Gio.AppInfoHelper.LaunchDefaultForUri(address.AbsoluteUri, null);
+                GtkDesktop.Instance.Browse(address);
             if (answer.Message is { } message)
                 _notifier?.Say(message, Notifier.OpenActivity);
         }
