@@ -19,7 +19,6 @@ public sealed class Alerts
     // What the activity lines of the current pass add up to, said when the pass settles.
     private int _sent, _received, _backedUp, _conflicts, _uploadsFailed;
 
-    private SyncActivity? _activity;
     private int? _unsyncable, _restorations, _backupPending;
     private bool _quotaTight, _quotaFull, _ended, _suspended, _diskLow;
     private readonly Dictionary<long, bool> _backupsRun = [];
@@ -43,8 +42,9 @@ public sealed class Alerts
     public void Saw(SyncStatus status)
     {
         ArgumentNullException.ThrowIfNull(status);
-        // A pass settles when the service stops working: what it did is said then, once.
-        if (_activity == SyncActivity.Working && status.Activity != SyncActivity.Working)
+        // A pass settles when the service is not working: what it did is said then, once, even
+        // when it began and ended between two beats, or ran under a standing error.
+        if (status.Activity != SyncActivity.Working)
         {
             var (sent, received, backedUp, conflicts, failed) = (_sent, _received, _backedUp, _conflicts, _uploadsFailed);
             if (conflicts > 0) _due.Add(strings => strings.Conflicts(conflicts));
@@ -54,7 +54,6 @@ public sealed class Alerts
             (_sent, _received, _backedUp, _conflicts, _uploadsFailed) = (0, 0, 0, 0, 0);
         }
 
-        _activity = status.Activity;
         var unsyncable = status.Tally.Unsyncable;
         if (unsyncable > _unsyncable) _due.Add(strings => strings.Unsyncables(unsyncable));
         _unsyncable = unsyncable;

@@ -47,6 +47,21 @@ public class AlertsTests
     }
 
     [Fact]
+    public void A_pass_between_two_beats_is_told_and_a_conflict_under_a_standing_error()
+    {
+        var alerts = new Alerts();
+        alerts.Saw(Status(SyncActivity.UpToDate));
+        alerts.Saw(Line(ActivityDirection.Upload));
+        alerts.Saw(Status(SyncActivity.UpToDate));
+        Assert.Equal([Words.SyncFinished(1, 0, 0)], alerts.Due(Words)!);
+
+        alerts.Saw(Line(ActivityDirection.Conflict));
+        alerts.Saw(Status(SyncActivity.Error));
+
+        Assert.Equal([Words.Conflicts(1)], alerts.Due(Words)!);
+    }
+
+    [Fact]
     public void What_a_fresh_process_reads_first_is_where_it_starts_from()
     {
         var alerts = new Alerts();
