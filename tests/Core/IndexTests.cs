@@ -104,6 +104,16 @@ public sealed class IndexTests : IDisposable
     }
 
     [Fact]
+    public void A_conflict_is_a_problem_to_show_but_not_a_failure()
+    {
+        _index.Put(new IndexedEntry { EntryId = Note, Name = "n", SyncState = SyncState.Conflict });
+        _index.Put(new IndexedEntry { EntryId = Old, Name = "o", SyncState = SyncState.Failed });
+
+        Assert.Equal(2, _index.Problems().Count());
+        Assert.Equal(1, _index.Tally().Failed);
+    }
+
+    [Fact]
     public void Failures_back_off_network_ones_never_give_up_and_others_do_until_retried()
     {
         _index.Put(new IndexedEntry { EntryId = Note, Name = "n" });
