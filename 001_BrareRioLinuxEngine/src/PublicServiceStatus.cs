@@ -9,9 +9,6 @@ namespace BrareRio.Linux.Engine;
 /// </summary>
 public sealed record PublicServiceStatus
 {
-    /// <summary>Where the details open when the document names no page.</summary>
-    private static readonly Uri Fallback = new("https://status.miritia.com/");
-
     [JsonPropertyName("banner")]
     public ServiceBanner? Banner { get; init; }
 
@@ -31,8 +28,8 @@ public sealed record PublicServiceStatus
         return status.Banner.Checked() is { } banner ? status with { Banner = banner } : null;
     }
 
-    /// <summary>The page named, when it is one to open; otherwise the general status page.</summary>
-    public static Uri PageAddress(string? pageUrl, bool development) => Page(pageUrl, development) ?? Fallback;
+    /// <summary>The page named, when it is one to open; otherwise none.</summary>
+    public static Uri? PageAddress(string? pageUrl, bool development) => Page(pageUrl, development);
 
     /// <summary>
     /// An absolute https address without credentials; plain http too on this machine, or

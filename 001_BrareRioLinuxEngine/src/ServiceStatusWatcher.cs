@@ -102,7 +102,7 @@ public sealed class ServiceStatusWatcher : IDisposable
     /// <summary>
     ///     Where the banner's details open, from the current reading's <c>page_url</c>.
     /// </summary>
-    public Uri PageAddress
+    public Uri? PageAddress
     {
         get
         {

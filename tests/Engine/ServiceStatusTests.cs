@@ -40,6 +40,6 @@ public class ServiceStatusTests
         Assert.Null(Parse(away));
         Assert.Equal("http://status.example.org/", Parse(away, development: true)!.PageUrl);
         Assert.NotNull(Parse("""{"page_url":"http://127.0.0.1:5080/status"}"""));
-        Assert.Equal(Uri.UriSchemeHttps, PublicServiceStatus.PageAddress("http://status.example.org/", false).Scheme);
+        Assert.Null(PublicServiceStatus.PageAddress("http://status.example.org/", false));
     }
 }
