@@ -58,6 +58,9 @@ internal sealed class Shell : IDisposable
         Crashes.Watch();
         Journal.Tidy(null);
         SystemProxy.AnswerWithWindowsCredentials();
+        // No start-at-login entry is written here, so the settings page and the diagnostics show
+        // the switch off and locked rather than reading a switch that was never set.
+        StartupRegistration.Switch = StartupRegistration.Unavailable.Instance;
 
         _service = new SyncService(Settings(), null);
         _locale = _service.Locale;
