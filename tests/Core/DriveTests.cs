@@ -84,6 +84,16 @@ public class DriveTests(SignedInDrive drive) : IClassFixture<SignedInDrive>
     }
 
     [Fact]
+    public async Task An_access_token_the_drive_refuses_is_refreshed_and_the_call_sent_again()
+    {
+        var signedIn = await drive.SignInAsync();
+        var tokens = new TokenSource(drive.Oidc, new Kept());
+        await tokens.AdoptAsync(signedIn with { AccessToken = "refused" }, default);
+
+        Assert.NotNull(await new BrareRioClient(drive.Http, tokens).GetRootAsync(default));
+    }
+
+    [Fact]
     public async Task Folders_are_made_renamed_at_their_revision_fed_and_trashed()
     {
         var account = await _client.GetAccountAsync(default);

@@ -35,7 +35,7 @@ public sealed class TokenSource(OidcClient oidc, ITokenStore store) : IDisposabl
         await _gate.WaitAsync(cancellationToken).ConfigureAwait(false);
         try
         {
-            if (_current is { } held && held.ExpiresAt - Margin > DateTimeOffset.UtcNow) return held.AccessToken;
+            if (_current is { } held && held.ExpiresAt > DateTimeOffset.UtcNow + Margin) return held.AccessToken;
             var refresh = _current?.RefreshToken ?? await store.ReadAsync(cancellationToken).ConfigureAwait(false);
             if (refresh is null) return null;
             TokenSet fresh;
