@@ -295,7 +295,6 @@ public sealed partial class SyncService : IDisposable
     {
         if (_signingOut) return;
         _serverEnded = true;
-        _endRemembered = true;
         _memory.Remember(SignedOutBy.Server);
         Journal.Note("connexion", "terminée par le serveur");
         // A start still underway sees _serverEnded itself and stops there.
