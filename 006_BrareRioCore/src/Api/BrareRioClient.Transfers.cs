@@ -35,7 +35,7 @@ public sealed partial class BrareRioClient
             var request = new HttpRequestMessage(HttpMethod.Put, $"api/v1/uploads/{uploadId}/chunks/{index}") { Content = content };
             request.Headers.Add("X-Chunk-Sha256", sha256);
             return request;
-        }, ApiJson.Default.ChunkAck, cancellationToken);
+        }, ApiJson.Default.ChunkAck, cancellationToken, Timeout.InfiniteTimeSpan);
 
     /// <summary>Closes the session into a new version of the entry; asking again returns the same result.</summary>
     internal Task<FinishResult> FinishUploadAsync(Guid uploadId, CancellationToken cancellationToken)

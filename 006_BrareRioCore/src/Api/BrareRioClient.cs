@@ -18,6 +18,9 @@ namespace BrareRio.Core.Api;
 /// </summary>
 public sealed partial class BrareRioClient(HttpClient http, TokenSource tokens)
 {
+    /// <summary>How long one call may wait for its answer, a chunk's sending aside.</summary>
+    private static readonly TimeSpan CallCeiling = TimeSpan.FromMinutes(2);
+
     /// <summary>The refusal codes that name the account's state rather than the request.</summary>
     private static readonly string[] AccountStates =
         ["quota_exceeded", "account_restricted", AccountStateException.GraceDownloadExpired, "storage_not_ready", "signed_out"];
@@ -79,11 +82,25 @@ public sealed partial class BrareRioClient(HttpClient http, TokenSource tokens)
 
     private static StringContent Json(JsonNode body) => new(body.ToJsonString(), Encoding.UTF8, "application/json");
 
-    private async Task<T> ReadAsync<T>(Func<HttpRequestMessage> build, JsonTypeInfo<T> type, CancellationToken cancellationToken)
+    /// <summary>
+    /// Reads one call's answer within its own ceiling (the session's HttpClient has none), so a drive
+    /// that stops answering reads as a network failure rather than a wait without end.
+    /// </summary>
+    private async Task<T> ReadAsync<T>(Func<HttpRequestMessage> build, JsonTypeInfo<T> type, CancellationToken cancellationToken,
+        TimeSpan? ceiling = null)
     {
-        using var answer = await SendAsync(build, HttpCompletionOption.ResponseContentRead, cancellationToken).ConfigureAwait(false);
-        return await answer.Content.ReadFromJsonAsync(type, cancellationToken).ConfigureAwait(false)
-            ?? throw new JsonException($"the drive answered no {typeof(T).Name}");
+        using var limit = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+        limit.CancelAfter(ceiling ?? CallCeiling);
+        try
+        {
+            using var answer = await SendAsync(build, HttpCompletionOption.ResponseContentRead, limit.Token).ConfigureAwait(false);
+            return await answer.Content.ReadFromJsonAsync(type, limit.Token).ConfigureAwait(false)
+                ?? throw new JsonException($"the drive answered no {typeof(T).Name}");
+        }
+        catch (OperationCanceledException timedOut) when (!cancellationToken.IsCancellationRequested)
+        {
+            throw new HttpRequestException("the drive did not answer in time", timedOut);
+        }
     }
 
     /// <summary>
