@@ -5,6 +5,7 @@
 // /api/public/v1/status.
 using System.Security.Cryptography;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using Microsoft.Net.Http.Headers;
 
 public static class Drive
@@ -221,9 +222,10 @@ public static class Drive
 
         app.MapGet("/api/public/v1/status", (HttpRequest request) =>
         {
-            var body = JsonSerializer.SerializeToUtf8Bytes(new Dictionary<string, string?>
+            var file = app.Configuration["BannerFile"];
+            var body = JsonSerializer.SerializeToUtf8Bytes(new Dictionary<string, object?>
             {
-                ["banner"] = null,
+                ["banner"] = File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)) : null,
                 ["page_url"] = $"{request.Scheme}://{request.Host}/status",
             });
             var tag = $"\"{Convert.ToHexStringLower(SHA256.HashData(body))[..16]}\"";

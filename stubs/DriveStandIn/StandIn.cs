@@ -1,6 +1,7 @@
 // Stand-in for the drive and its sign-in service (not the real servers): the host, bound to
 // 127.0.0.1. Settings (command line or environment): --urls, --Email, --Name, --QuotaBytes,
-// --BlockSize, --TokenSeconds.
+// --BlockSize, --TokenSeconds,
+// --BannerFile (a JSON file whose banner the status answers, read at each call; absent = no banner).
 using System.Text.Json;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
