@@ -134,6 +134,9 @@ const E = {
   quota_exceeded: ['Your storage is full.', 'Votre stockage est plein.'], storage_not_ready: ['Your storage is not ready yet.', 'Votre stockage n’est pas encore prêt.'],
   grace_download_expired: ['The time to download your files has ended.', 'Le délai pour télécharger vos fichiers est terminé.'],
   path_too_long: ['Path too long for this computer', 'Chemin trop long pour cet ordinateur'],
+  name_unsupported: ['Name not possible here (\\ or a character that is not text)', 'Nom impossible ici (\\ ou caractère qui n’est pas du texte)'],
+  name_too_long: ['Name too long for this computer', 'Nom trop long pour cet ordinateur'], name_taken: ['Another item already has this name', 'Un autre élément porte déjà ce nom'],
+  case_conflict: ['Another item has the same name up to capitals', 'Un autre élément a le même nom, aux majuscules près'], disk_error: ['Could not be written on this computer', 'N’a pas pu être écrit sur cet ordinateur'],
 };
 
 // Sign-in and connection troubles.
