@@ -232,7 +232,8 @@ public sealed partial class SyncService : IDisposable
 
         var session = _session;
         var index = _index;
-        if (session is null || index is null)
+        // An index read from disk with no session is described as it lies.
+        if (index is null)
         {
             // Pendant la connexion, on montre du travail en attente plutôt qu'un compte absent.
             return Stage == SyncStage.Connecting
@@ -245,10 +246,10 @@ public sealed partial class SyncService : IDisposable
         // Side effect: the latest activity is cached for LatestActivity readers.
         Interlocked.Exchange(ref _latestActivity, index.LatestActivity());
 
-        var account = _account ?? session.Account;
+        var account = _account ?? session?.Account;
         return SyncStatus.Of(
             WithoutUnchecked(index, index.Tally()), SystemConditions.Read(), transfers,
-            account.Usage.UsedBytes, account.Tenant.QuotaBytes, Paused, _hold);
+            account?.Usage.UsedBytes ?? 0, account?.Tenant.QuotaBytes ?? 0, Paused, _hold);
     }
 
     private Face FaceOf(SyncStatus status, BackupTally backups) => new(
@@ -452,7 +453,8 @@ public sealed partial class SyncService : IDisposable
     {
         get
         {
-            var id = _account?.User.Id;
+            // Read from disk, the account is the one whose index it is.
+            var id = _account?.User.Id ?? (Guid?)_tenant;
             // An empty Guid counts as not yet known.
             return id is null || id.Value == Guid.Empty ? null : id.Value;
         }
@@ -560,7 +562,8 @@ public sealed partial class SyncService : IDisposable
             Ready = AccountReadyAsync,
             // On lit l'index tel qu'il est : le menu ne démarre pas la connexion.
             Find = relative => Safely(() => _index?.FindBySyncedPath(relative)),
-            CreateLink = CreateLinkAsync
+            CreateLink = CreateLinkAsync,
+            Online = () => new ExplorerOnline(Status.Activity != SyncActivity.Offline),
         });
         var answer = await cloud.AnswerAsync(request, cancellationToken).ConfigureAwait(false);
         Journal.Note("explorateur", request.Word + " " + answer.Outcome);

@@ -62,6 +62,31 @@ public sealed partial class SyncService : IDisposable
         return true;
     }
 
+    /// <summary>
+    /// What the last run left on disk, read without starting and without writing: a remembered
+    /// ending gives its stage, as a start finds it; otherwise the index of the account holding the
+    /// root is opened as it lies, for its counts, its activity and its pause.
+    /// </summary>
+    public void ReadLeftOnDisk()
+    {
+        if (_memory.Read() is { } ending)
+        {
+            Stage = ending == SignedOutBy.Server ? SyncStage.Stopped : SyncStage.SignedOut;
+            Trouble = ending == SignedOutBy.Server ? "session_ended" : null;
+        }
+        else if (_owner.Read() is { } claim
+            && Path.Combine(StateRoot, claim.Tenant.ToString("N", CultureInfo.InvariantCulture), "index.db") is var path
+            && File.Exists(path))
+        {
+            _tenant = claim.Tenant;
+            _index = LocalIndex.Open(path);
+            _work = new PendingWork(_index, null, false);
+            _synced.Restore(Moment(_index.GetState("last_synced_at")));
+            _pausedUntil = Moment(_index.GetState("paused_until"));
+        }
+        Refresh();
+    }
+
     /// <summary>Reprend de l'index la pause en cours et le dernier moment synchronisé.</summary>
     private void Recall(LocalIndex index)
     {

@@ -44,9 +44,14 @@ public sealed class TreeWriter(LocalIndex index, IPlaceholders placeholders)
             if (child.Kind == EntryKind.Root || child is { ParentId: null, Kind: EntryKind.Folder }) { next.Add((child.EntryId, parentPath)); continue; }
             // Backup roots and the like are not part of the synced tree.
             if (child.Kind is not (EntryKind.File or EntryKind.Folder)) continue;
-            // Nothing gone from the account, under a name this disk refuses, or left out of a full copy.
-            if (!child.RemoteAlive || WindowsNames.Check(child.Name) != NameProblem.None
-                || placeholders is CopyLayer copy && copy.Excludes(child)) continue;
+            // Nothing gone from the account or left out of a full copy.
+            if (!child.RemoteAlive || placeholders is CopyLayer copy && copy.Excludes(child)) continue;
+            // A name this disk refuses is refused as the disk writer refuses one, and shown among the problems.
+            if (WindowsNames.Check(child.Name) is var problem and not NameProblem.None)
+            {
+                index.SetSyncState(child.EntryId, SyncState.RelayFailed, WindowsNames.ErrorCode(problem));
+                continue;
+            }
             var path = IndexPaths.Join(parentPath, child.Name);
             if (child.KnownToDisk)
             {

@@ -17,9 +17,9 @@ public static class DebugExport
     /// <summary>
     /// Writes the archive to <paramref name="destination"/> (a file, or a folder to put it in;
     /// the working folder when there is none), says where on <paramref name="output"/>, and
-    /// returns the exit code.
+    /// returns the exit code. <paramref name="settings"/> are the program's own unless given.
     /// </summary>
-    public static int Run(string? destination, TextWriter output)
+    public static int Run(string? destination, TextWriter output, SyncSettings? settings = null)
     {
         ArgumentNullException.ThrowIfNull(output);
         var path = Path.GetFullPath(destination ?? ".");
@@ -31,7 +31,8 @@ public static class DebugExport
             // The same keyring and startup switch the program uses, so the archive reports them.
             ProtectedTokenFile.Keyring = new SecretKeyring(Installation.Current.CredentialTarget);
             StartupRegistration.Switch = Shell.StartupSwitch(null);
-            using var service = new SyncService(Shell.ExportSettings(), null);
+            using var service = new SyncService(settings ?? Shell.ExportSettings(), null);
+            service.ReadLeftOnDisk();
             // The page's own export, with the path given in place of the save panel.
             var bridge = new WebBridge(service, GtkDesktop.Instance, null, StartupRegistration.Switch)
             {

@@ -135,6 +135,9 @@ const E = {
   grace_download_expired: ['The time to download your files has ended.', 'Le délai pour télécharger vos fichiers est terminé.'],
   path_too_long: ['Path too long for this computer', 'Chemin trop long pour cet ordinateur'],
   name_unsupported: ['Name not possible here (\\ or a character that is not text)', 'Nom impossible ici (\\ ou caractère qui n’est pas du texte)'],
+  conflict: ['Changed here and on the drive: both copies are kept', 'Modifié ici et sur le drive : les deux copies sont gardées'],
+  file_in_use: ['In use by another program: tried again later', 'Utilisé par un autre programme : nouvel essai plus tard'],
+  parent_missing: ['Its folder is not on this computer yet', 'Son dossier n’est pas encore sur cet ordinateur'],
   name_too_long: ['Name too long for this computer', 'Nom trop long pour cet ordinateur'], name_taken: ['Another item already has this name', 'Un autre élément porte déjà ce nom'],
   case_conflict: ['Another item has the same name up to capitals', 'Un autre élément a le même nom, aux majuscules près'], disk_error: ['Could not be written on this computer', 'N’a pas pu être écrit sur cet ordinateur'],
 };
@@ -250,6 +253,7 @@ function onStatus(s) {
   refetch(whole, 'activity_seq', 'activity', fetchActivity);
   refetch(whole, 'problems_key', 'activity', fetchProblems, 'long_paths_key');
   refetch(whole, 'avatar_key', 'account', fetchAvatar);
+  refetch(whole, 'backup_pending', 'backup', () => run('backups'), 'backup_failed');
   if (whole) show(); else { header(); ['banner', 'status', 'held', 'account', 'about'].forEach(paint); }
 }
 
@@ -472,7 +476,7 @@ const PARTS = {
     const p = data.folders;
     let h = inSetup ? '' : `<h2>${t('folders')}</h2>`;
     if (p) {
-      if (p.full_copy) h += `<p>${t('full_copy')}</p>`;
+      if (p.full_copy && ![p, ...Object.values(data.sub)].some(x => (x.folders || []).some(f => !f.checked))) h += `<p>${t('full_copy')}</p>`;
       h += `<p class="mute">${p.free_bytes != null ? size(p.free_bytes) + ' ' + t('free') : ''}${p.selected_bytes != null ? ' · ' + size(p.selected_bytes) + ' ' + t('selected') : ''}</p>`;
     }
     return h + folderTree(p);

@@ -36,6 +36,7 @@ public sealed class FullCopyTests(SignedInDrive drive) : IClassFixture<SignedInD
     {
         var data = "bonjour"u8.ToArray();
         var (docs, _, top) = await FolderWithFileAsync("Docs", data);
+        var refused = await drive.Client.CreateFolderAsync(docs.Id, @"rem\bad", default);
         using var index = LocalIndex.Open(Path.Combine(_outside, "index.db"));
         var applier = new ChangeApplier(index);
         applier.Apply(new ChangePage { Changes = [new Change { Kind = ChangeKind.Upserted, EntryId = top.Id, Entry = top }] });
@@ -59,6 +60,9 @@ public sealed class FullCopyTests(SignedInDrive drive) : IClassFixture<SignedInD
         Assert.Equal(data, File.ReadAllBytes(file));
         Assert.Equal(@"Docs\a.txt", index.FindBySyncedPath(@"Docs\a.txt")?.RemotePath);
         Assert.Empty(Directory.EnumerateFileSystemEntries(Path.Combine(_root, ConfinedRoot.Partial)));
+        // A name this disk refuses is refused among the problems, and no longer waits as missing.
+        Assert.Equal((SyncState.RelayFailed, "name_unsupported", 0),
+            (index.Find(refused.Id)!.SyncState, index.Find(refused.Id)!.ErrorCode, index.Tally().Missing));
 
         // A file the drive has not had yet holds the removal; once it is gone, the folder goes.
         copy.Selection.Uncheck(docs.Id);
@@ -104,7 +108,7 @@ public sealed class FullCopyTests(SignedInDrive drive) : IClassFixture<SignedInD
             [@"Shared\a.txt"] = new() { EntryId = file.EntryId, Kind = EntryKind.File },
         };
         Directory.CreateDirectory(Path.Combine(_root, "Shared"));
-        var failing = false;
+        var (failing, online) = (false, true);
         var verbs = new ExplorerVerbs(new ExplorerContext
         {
             Root = _root,
@@ -113,6 +117,7 @@ public sealed class FullCopyTests(SignedInDrive drive) : IClassFixture<SignedInD
             Ready = _ => Task.FromResult(ExplorerReadiness.Ready),
             Find = path => entries.GetValueOrDefault(path),
             CreateLink = (id, token) => failing ? throw new TimeoutException() : drive.Client.CreateShareLinkAsync(id, token),
+            Online = () => new ExplorerOnline(online),
         });
         Task<ExplorerAnswer> Ask(ExplorerVerb verb, params string[] path) =>
             verbs.AnswerAsync(new ExplorerRequest(verb, Path.Combine([_root, .. path])), default);
@@ -126,7 +131,10 @@ public sealed class FullCopyTests(SignedInDrive drive) : IClassFixture<SignedInD
         Assert.Equal(ExplorerStrings.English.FilesOnly, (await Ask(ExplorerVerb.Versions, "Shared")).Message);
         Assert.Equal(ExplorerStrings.English.RootNotShareable, (await Ask(ExplorerVerb.ShareLink)).Message);
         Assert.Equal(ExplorerStrings.English.NotSynced, (await Ask(ExplorerVerb.ShareLink, "Shared", "new.txt")).Message);
-        failing = true;
+        online = false;
+        var offline = await Ask(ExplorerVerb.ShareLink, "Shared");
+        Assert.Equal(("offline", ExplorerStrings.English.NoLink, null), (offline.Outcome, offline.Message, offline.Copy));
+        (online, failing) = (true, true);
         Assert.Equal("The link could not be created (TimeoutException). Try again in a moment.",
             (await Ask(ExplorerVerb.ShareLink, "Shared")).Message);
 

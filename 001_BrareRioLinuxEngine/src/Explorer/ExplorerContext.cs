@@ -30,6 +30,12 @@ public sealed record ExplorerContext
     /// <summary>Asks the daemon to create the item's share link.</summary>
     public required Func<Guid, CancellationToken, Task<ShareLink>> CreateLink { get; init; }
 
+    /// <summary>Whether the drive answers, as the engine last found it.</summary>
+    public required Func<ExplorerOnline> Online { get; init; }
+
     /// <summary>The clock.</summary>
     public Func<DateTimeOffset> Now { get; init; } = () => DateTimeOffset.UtcNow;
 }
+
+/// <summary>What the engine knows of the drive's reach: false once it has found the drive unreachable.</summary>
+public readonly record struct ExplorerOnline(bool ExchangeReachable);

@@ -76,6 +76,10 @@ public sealed class ExplorerVerbs
         string? link;
         if (!string.IsNullOrEmpty(entry.ShareLink))
             link = entry.ShareLink;
+        // Only online, for the moment the menu appeared. The shell runs the verb later; by then the connection may be
+        // gone, and it should say that at the time it was asked rather than start a request that will fail.
+        else if (!_context.Online().ExchangeReachable)
+            return Say(strings.NoLink, "offline");
         else
         {
             try

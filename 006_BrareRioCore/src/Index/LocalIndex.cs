@@ -196,7 +196,7 @@ public sealed class LocalIndex : IDisposable
 
     public SyncTally Tally() => First("""
         SELECT (SELECT count(*) FROM operations WHERE given_up = 0 AND postponed = 0),
-               (SELECT count(*) FROM entries c WHERE remote_state = 'present' AND synced_path IS NULL
+               (SELECT count(*) FROM entries c WHERE remote_state = 'present' AND synced_path IS NULL AND sync_state <> 'relay_failed'
                   AND EXISTS (SELECT 1 FROM entries p WHERE p.entry_id = c.parent_id AND p.synced_path IS NOT NULL)),
                (SELECT count(*) FROM entries WHERE sync_state IN ('failed', 'error', 'relay_failed')),
                (SELECT count(*) FROM entries WHERE sync_state = 'unsyncable'),
