@@ -563,7 +563,8 @@ public sealed partial class SyncService : IDisposable
             // On lit l'index tel qu'il est : le menu ne démarre pas la connexion.
             Find = relative => Safely(() => _index?.FindBySyncedPath(relative)),
             CreateLink = CreateLinkAsync,
-            Online = () => new ExplorerOnline(Status.Activity != SyncActivity.Offline),
+            // Unreachable once the status says offline, or once the feed's last read could not reach the drive.
+            Online = () => new ExplorerOnline(Status.Activity != SyncActivity.Offline && _feedNoted != nameof(HttpRequestException)),
         });
         var answer = await cloud.AnswerAsync(request, cancellationToken).ConfigureAwait(false);
         Journal.Note("explorateur", request.Word + " " + answer.Outcome);
