@@ -83,6 +83,14 @@ public sealed partial class SyncService : IDisposable
             _work = new PendingWork(_index, null, false);
             _synced.Restore(Moment(_index.GetState("last_synced_at")));
             _pausedUntil = Moment(_index.GetState("paused_until"));
+            if (Directory.Exists(claim.Root))
+            {
+                // The full copy's unchecked folders, counted now: what waits under them is not missing.
+                _confined = new ConfinedRoot(claim.Root);
+                _copy = new CopyLayer(_confined, _work, new CopySelection(_index));
+                var off = _copy.Selection.Unchecked;
+                _leftOut = new LeftOutCount(_index, _index.Cursor, string.Join(',', off.Order()), _removals, LeftOut(_index, off.ToHashSet()));
+            }
         }
         Refresh();
     }
