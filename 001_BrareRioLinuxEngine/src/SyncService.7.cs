@@ -70,10 +70,7 @@ public sealed partial class SyncService : IDisposable
     public void ReadLeftOnDisk()
     {
         if (_memory.Read() is { } ending)
-        {
-            Stage = ending == SignedOutBy.Server ? SyncStage.Stopped : SyncStage.SignedOut;
-            Trouble = ending == SignedOutBy.Server ? "session_ended" : null;
-        }
+            Honour(ending);
         else if (_owner.Read() is { } claim
             && Path.Combine(StateRoot, claim.Tenant.ToString("N", CultureInfo.InvariantCulture), "index.db") is var path
             && File.Exists(path))
@@ -93,6 +90,14 @@ public sealed partial class SyncService : IDisposable
             }
         }
         Refresh();
+    }
+
+    /// <summary>Takes a remembered ending as a start finds it: a server ending stops with session_ended, a user ending shows signed out.</summary>
+    private void Honour(SignedOutBy ending)
+    {
+        Stage = ending == SignedOutBy.Server ? SyncStage.Stopped : SyncStage.SignedOut;
+        Trouble = ending == SignedOutBy.Server ? "session_ended" : null;
+        _endRemembered = ending == SignedOutBy.Server;
     }
 
     /// <summary>Reprend de l'index la pause en cours et le dernier moment synchronisé.</summary>

@@ -407,9 +407,7 @@ public sealed partial class SyncService : IDisposable
             if (!byUser && _memory.Read() is { } remembered)
             {
                 ending = remembered;
-                Stage = ending == SignedOutBy.Server ? SyncStage.Stopped : SyncStage.SignedOut;
-                Trouble = ending == SignedOutBy.Server ? "session_ended" : null;
-                _endRemembered = ending == SignedOutBy.Server;
+                Honour(ending);
             }
             else
             {
