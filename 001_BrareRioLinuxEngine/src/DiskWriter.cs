@@ -305,6 +305,8 @@ public sealed class DiskWriter
                             break;
                     }
                     break;
+                case { } when path.Length == 0:
+                    return DiskOutcome.Busy; // the sync root itself is not a removal
                 // If something lands between the emptiness check and the delete, the non-recursive
                 // delete throws an IOException and the row is refused, not emptied.
                 case { } when Directory.Exists(full):
