@@ -79,12 +79,13 @@ public sealed class CopySelection
     {
         lock (_gate)
         {
-            var set = Load();
+            var set = new HashSet<Guid>(Load());
             // Adding an id that is already there, or removing one that is absent, writes nothing.
             if (!change(set)) return;
             // The ids are sorted, so the same set is always stored as the same text.
             Index.SetState(StateKey, JsonSerializer.Serialize(
                 set.Order().ToArray(), CopyJson.Default.GuidArray));
+            _unchecked = set;
         }
     }
 
