@@ -275,7 +275,7 @@ public sealed class SyncPlanner
             case SyncAction.QueueRemoteRename:
             {
                 if (diskItem is null) { break; }
-                Queue(OperationKind.Rename, null, At(diskItem.Path), tally);
+                Queue(OperationKind.Rename, entry, At(diskItem.Path), tally);
                 break;
             }
             case SyncAction.QueueRemoteDelete:
