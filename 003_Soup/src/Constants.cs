@@ -11,7 +11,7 @@ public class Constants
     /// </summary>
     [global::System.Runtime.Versioning.UnsupportedOSPlatform("OSX")]
     [global::System.Runtime.Versioning.UnsupportedOSPlatform("Windows")]
-    public const int COOKIE_MAX_AGE_ONE_DAY = 0;
+    public const int COOKIE_MAX_AGE_ONE_DAY = 86400;
     /// <summary>
     /// a %SoupCookieJar cookie max-age property value expressed in seconds (one hour)
     /// </summary>
@@ -23,13 +23,13 @@ public class Constants
     /// </summary>
     [global::System.Runtime.Versioning.UnsupportedOSPlatform("OSX")]
     [global::System.Runtime.Versioning.UnsupportedOSPlatform("Windows")]
-    public const int COOKIE_MAX_AGE_ONE_WEEK = 0;
+    public const int COOKIE_MAX_AGE_ONE_WEEK = 604800;
     /// <summary>
     /// a %SoupCookieJar cookie max-age property value expressed in seconds (one year)
     /// </summary>
     [global::System.Runtime.Versioning.UnsupportedOSPlatform("OSX")]
     [global::System.Runtime.Versioning.UnsupportedOSPlatform("Windows")]
-    public const int COOKIE_MAX_AGE_ONE_YEAR = 0;
+    public const int COOKIE_MAX_AGE_ONE_YEAR = 31536000;
     /// <summary>
     /// `multipart/form-data`
     /// </summary>
