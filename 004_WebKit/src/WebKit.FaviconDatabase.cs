@@ -128,7 +128,7 @@ public sealed class FaviconDatabase : global::GObject.Object, global::GObject.GT
 		}
 		// Passing true means the wrapper takes over the returned reference. The cast is nullable
 		// because no texture comes back when the icon is not found.
-		return (Gdk.Texture?) global::GObject.Internal.InstanceWrapper.WrapHandle<Gdk.Texture>(gdkPaintableTransferEntity, true);
+		return (Gdk.Texture?) global::GObject.Internal.InstanceWrapper.WrapNullableHandle<Gdk.Texture>(gdkPaintableTransferEntity, true);
 	}
 
 	/// <summary>
