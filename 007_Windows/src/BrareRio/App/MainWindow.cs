@@ -41,6 +41,7 @@ public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window, globa
 
     private string? _view;
     private bool _ready;
+    private Task? _preparing;
     private bool _loaded;
     private bool _sized;
     private bool _closed;
@@ -143,7 +144,7 @@ public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window, globa
         Activate();
         if (!_sized) { Size(); _sized = true; }
         if (!_ready) {
-            await PrepareAsync().ConfigureAwait(true);
+            await (_preparing ??= PrepareAsync()).ConfigureAwait(true);
             return;
         }
         if (view is not null) Navigate(view);
