@@ -51,12 +51,11 @@ internal sealed class HostFacts(Func<bool?> keyring, Func<bool?> tray)
         bool? keyringState = keyring();
         facts["keyring_state"] = keyringState is null ? "unknown" : keyringState.Value ? "available" : "unavailable";
         facts["proxy"] = Proxy();
-        Dictionary<string, string> result = facts;
-        if (GLibVersion() is { } glib) result["glib"] = glib;
+        if (GLibVersion() is { } glib) facts["glib"] = glib;
         // Portal entries go in last. Their "portal_" prefix keeps them from overwriting the host
         // keys.
-        lock (_gate) foreach ((string portal, string value) in _portals) result[portal] = value;
-        return result;
+        lock (_gate) foreach ((string portal, string value) in _portals) facts[portal] = value;
+        return facts;
     }
 
     /// <summary>Prend en compte seulement les variables de proxy connues.</summary>

@@ -166,12 +166,12 @@ internal sealed partial class Shell : IDisposable
         _facts = new HostFacts(() => _keyring?.Available, () => _tray?.Registered);
         _notifier = new Notifier(_app);
 
-        var notice = SimpleAction.New("open-activity", null);
-        notice.OnActivate += (_, _) => Guarded("notification", () => OpenWindow("activity"));
-        _app.AddAction(notice);
-        var notice2 = SimpleAction.New("open-about", null);
-        notice2.OnActivate += (_, _) => Guarded("notification", () => OpenWindow("about"));
-        _app.AddAction(notice2);
+        var openActivity = SimpleAction.New("open-activity", null);
+        openActivity.OnActivate += (_, _) => Guarded("notification", () => OpenWindow("activity"));
+        _app.AddAction(openActivity);
+        var openAbout = SimpleAction.New("open-about", null);
+        openAbout.OnActivate += (_, _) => Guarded("notification", () => OpenWindow("about"));
+        _app.AddAction(openAbout);
         AddExplorer();
         _updates = new InstalledUpdates(() => _flatpak?.Newer ?? false, RestartAsync);
         // Service events can arrive off the UI thread, and OnUi brings them back before the tray

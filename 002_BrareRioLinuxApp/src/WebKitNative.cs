@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using Gio;
-using WInputStream = Gio.InputStream;
 using GObject;
 
 using WebKit;
@@ -28,7 +27,7 @@ internal static partial class WebKitNative
     public static string? Uri(WebView view) =>
         Marshal.PtrToStringUTF8(webkit_web_view_get_uri(view.Handle.DangerousGetHandle()));
 
-    public static WInputStream? HttpBody(URISchemeRequest request)
+    public static InputStream? HttpBody(URISchemeRequest request)
     {
         var handle = webkit_uri_scheme_request_get_http_body(request.Handle.DangerousGetHandle());
         // Keeps the request's wrapper, and the native handle it owns, alive until the call has
@@ -36,6 +35,6 @@ internal static partial class WebKitNative
         GC.KeepAlive(request);
         // The true hands the returned reference to the wrapper, which releases it. A null body
         // yields null.
-        return (WInputStream?) GObject.Internal.InstanceWrapper.WrapNullableHandle<WInputStream>(handle, true);
+        return (InputStream?) GObject.Internal.InstanceWrapper.WrapNullableHandle<InputStream>(handle, true);
     }
 }

@@ -26,7 +26,7 @@ internal sealed class MovingContent(ReadOnlyMemory<byte> bytes, Action moved) : 
     /// <summary>
     /// 64 &lt;&lt; 10 is 65,536 bytes; the last slice takes whatever remains.
     /// </summary>
-    private const int Slice = 64 << 10;
+    internal const int Slice = 64 << 10;
 
     /// <summary>
     /// Overload without a token forwards with CancellationToken.None, so such writes cannot be

@@ -290,10 +290,10 @@ public sealed class ChangeApplier(LocalIndex index)
     private static bool Reopens(IndexedEntry? previous, IndexedEntry? row) =>
         previous?.KnownToDisk is true
         && previous.Kind is EntryKind.File
-        && previous.SyncedHash is { } anchored
+        && previous.SyncedHash is { } syncedHash
         && previous.SyncedPath is { Length: > 0 }
-        && row is { Kind: EntryKind.File, ContentHash: { } raised }
-        && !string.Equals(raised, anchored, StringComparison.OrdinalIgnoreCase);
+        && row is { Kind: EntryKind.File, ContentHash: { } remoteHash }
+        && !string.Equals(remoteHash, syncedHash, StringComparison.OrdinalIgnoreCase);
 
     private (int Kept, List<Guid> Released) Release(
         List<Guid> unmentioned, List<string> loose)

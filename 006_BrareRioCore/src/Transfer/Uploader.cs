@@ -26,7 +26,7 @@ public sealed record UploadOutcome
 public sealed class Uploader(BrareRioClient client, Func<long>? bytesPerSecond = null)
 {
     /// <summary>MovingContent's slice: progress steps by this much while a chunk is written.</summary>
-    private const int Slice = 64 << 10;
+    private const int Slice = MovingContent.Slice;
 
     public async Task<UploadOutcome> SendFileAsync(Stream source, Guid parentId, string name, long size, DateTimeOffset mtime,
         Guid? baseVersionId, Guid? uploadId, Func<Guid, Task> sessionStarted, IProgress<long>? progress,
