@@ -15,7 +15,7 @@ public sealed class AuthDomainDigest : Soup.AuthDomain, GObject.GTypeProvider, G
     /// Wraps an existing handle and leaves its reference count alone. The caller decides how that
     /// reference is owned.
     /// </summary>
-    protected internal AuthDomainDigest(Soup.Internal.AuthDomainDigestHandle handle) : base((Soup.Internal.AuthDomainHandle) handle)
+    protected internal AuthDomainDigest(Soup.Internal.AuthDomainDigestHandle handle) : base(handle)
     {
     }
 
@@ -32,8 +32,8 @@ public sealed class AuthDomainDigest : Soup.AuthDomain, GObject.GTypeProvider, G
     {
         // The native constructor returns a reference that CreateInstance takes over and then
         // releases.
-        var quarkHandle = GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments);
-        return CreateInstance(quarkHandle);
+        var ptr = GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments);
+        return CreateInstance(ptr);
     }
 
 ///<summary>

@@ -11,7 +11,7 @@ public sealed class AuthManager : GObject.Object, Soup.SessionFeature, GObject.N
     /// Wraps an existing handle and leaves its reference count alone. The caller decides how that
     /// reference is owned.
     /// </summary>
-    protected internal AuthManager(Soup.Internal.AuthManagerHandle handle) : base((GObject.Internal.ObjectHandle) handle)
+    protected internal AuthManager(Soup.Internal.AuthManagerHandle handle) : base(handle)
     {
     }
 
@@ -26,8 +26,8 @@ public sealed class AuthManager : GObject.Object, Soup.SessionFeature, GObject.N
 
     public static new AuthManager NewWithProperties(GObject.ConstructArgument[] constructArguments)
     {
-        var quarkHandle = GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments);
-        return CreateInstance(quarkHandle);
+        var ptr = GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments);
+        return CreateInstance(ptr);
     }
 
 ///<summary>

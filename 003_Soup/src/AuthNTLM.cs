@@ -11,7 +11,7 @@ public sealed class AuthNTLM : Soup.Auth, GObject.GTypeProvider, GObject.Instanc
     /// Wraps an existing handle and leaves its reference count alone. The caller decides how that
     /// reference is owned.
     /// </summary>
-    protected internal AuthNTLM(Soup.Internal.AuthNTLMHandle handle) : base((Soup.Internal.AuthHandle) handle)
+    protected internal AuthNTLM(Soup.Internal.AuthNTLMHandle handle) : base(handle)
     {
     }
 
@@ -26,8 +26,8 @@ public sealed class AuthNTLM : Soup.Auth, GObject.GTypeProvider, GObject.Instanc
 
     public static new AuthNTLM NewWithProperties(GObject.ConstructArgument[] constructArguments)
     {
-        var quarkHandle = GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments);
-        return CreateInstance(quarkHandle);
+        var ptr = GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments);
+        return CreateInstance(ptr);
     }
 
 ///<summary>

@@ -11,7 +11,7 @@ public sealed class AuthNegotiate : Soup.Auth, GObject.GTypeProvider, GObject.In
     /// Wraps an existing handle and leaves its reference count alone. The caller decides how that
     /// reference is owned.
     /// </summary>
-    protected internal AuthNegotiate(Soup.Internal.AuthNegotiateHandle handle) : base((Soup.Internal.AuthHandle) handle)
+    protected internal AuthNegotiate(Soup.Internal.AuthNegotiateHandle handle) : base(handle)
     {
     }
 
@@ -26,8 +26,8 @@ public sealed class AuthNegotiate : Soup.Auth, GObject.GTypeProvider, GObject.In
 
     public static new AuthNegotiate NewWithProperties(GObject.ConstructArgument[] constructArguments)
     {
-        var quarkHandle = GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments);
-        return CreateInstance(quarkHandle);
+        var ptr = GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments);
+        return CreateInstance(ptr);
     }
 
 ///<summary>

@@ -15,7 +15,7 @@ public class Cache : GObject.Object, Soup.SessionFeature, GObject.NativeObject, 
     /// Wraps an existing handle and leaves its reference count alone. The caller decides how that
     /// reference is owned.
     /// </summary>
-    protected internal Cache(Soup.Internal.CacheHandle handle) : base((GObject.Internal.ObjectHandle) handle)
+    protected internal Cache(Soup.Internal.CacheHandle handle) : base(handle)
     {
     }
 
@@ -30,8 +30,8 @@ public class Cache : GObject.Object, Soup.SessionFeature, GObject.NativeObject, 
 
     public static new Cache NewWithProperties(GObject.ConstructArgument[] constructArguments)
     {
-        var quarkHandle = GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments);
-        return CreateInstance(quarkHandle);
+        var ptr = GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments);
+        return CreateInstance(ptr);
     }
 
 ///<summary>

@@ -15,7 +15,7 @@ public sealed class ContentDecoder : GObject.Object, Soup.SessionFeature, GObjec
     /// Wraps an existing handle and leaves its reference count alone. The caller decides how that
     /// reference is owned.
     /// </summary>
-    protected internal ContentDecoder(Soup.Internal.ContentDecoderHandle handle) : base((GObject.Internal.ObjectHandle) handle)
+    protected internal ContentDecoder(Soup.Internal.ContentDecoderHandle handle) : base(handle)
     {
     }
 
@@ -30,8 +30,8 @@ public sealed class ContentDecoder : GObject.Object, Soup.SessionFeature, GObjec
 
     public static new ContentDecoder NewWithProperties(GObject.ConstructArgument[] constructArguments)
     {
-        var quarkHandle = GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments);
-        return CreateInstance(quarkHandle);
+        var ptr = GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments);
+        return CreateInstance(ptr);
     }
 
 ///<summary>

@@ -77,15 +77,15 @@ namespace Soup.Internal  {
 			gch = System.Runtime.InteropServices.GCHandle.Alloc (this);
 			NativeCallback = (domain, msg, username, password, userData) => {
 				try {
-					Soup.AuthDomain dObject = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain> (domain, false);
-					Soup.ServerMessage mObject = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage> (msg, false);
-					string u = username.ConvertToString ();
-					string p = password.ConvertToString ();
-					bool __result = managedCallback (dObject, mObject, u, p);
+					Soup.AuthDomain domainManaged = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain> (domain, false);
+					Soup.ServerMessage msgManaged = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage> (msg, false);
+					string usernameManaged = username.ConvertToString ();
+					string passwordManaged = password.ConvertToString ();
+					bool result = managedCallback (domainManaged, msgManaged, usernameManaged, passwordManaged);
 					// The pin is freed only after the managed callback has returned. After that
 					// the handler may be collected, so native code must not call it again.
 					gch.Free ();
-					return __result;
+					return result;
 				} catch (Exception e) {
 					// The exception is reported through GLib before it propagates out of the
 					// callback.
@@ -113,11 +113,11 @@ namespace Soup.Internal  {
 			this.managedCallback = managed;
 			NativeCallback = (domain, msg, username, password, userData) => {
 					try {
-					Soup.AuthDomain dObject = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain> (domain, false);
-					Soup.ServerMessage mObject = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage> (msg, false);
-					string u = username.ConvertToString ();
-					string p = password.ConvertToString ();
-					return managedCallback (dObject, mObject, u, p);
+					Soup.AuthDomain domainManaged = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain> (domain, false);
+					Soup.ServerMessage msgManaged = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage> (msg, false);
+					string usernameManaged = username.ConvertToString ();
+					string passwordManaged = password.ConvertToString ();
+					return managedCallback (domainManaged, msgManaged, usernameManaged, passwordManaged);
 				} catch (Exception e) {
 					GLib.UnhandledException.Raise (e);
 					throw;
@@ -145,11 +145,11 @@ namespace Soup.Internal  {
 			gch = System.Runtime.InteropServices.GCHandle.Alloc (this);
 			NativeCallback = (domain, msg, username, password, userData) => {
 					try {
-					Soup.AuthDomain dObject = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain> (domain, false);
-					Soup.ServerMessage mObject = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage> (msg, false);
-					string u = username.ConvertToString ();
-					string p = password.ConvertToString ();
-					return managedCallback (dObject, mObject, u, p);
+					Soup.AuthDomain domainManaged = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain> (domain, false);
+					Soup.ServerMessage msgManaged = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage> (msg, false);
+					string usernameManaged = username.ConvertToString ();
+					string passwordManaged = password.ConvertToString ();
+					return managedCallback (domainManaged, msgManaged, usernameManaged, passwordManaged);
 				} catch (Exception e) {
 					GLib.UnhandledException.Raise (e);
 					throw;
@@ -192,11 +192,11 @@ namespace Soup.Internal  {
 			gch = System.Runtime.InteropServices.GCHandle.Alloc (this);
 			NativeCallback = (domain, msg, username, password, userData) => {
 				try {
-					Soup.AuthDomain dObject = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain> (domain, false);
-					Soup.ServerMessage mObject = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage> (msg, false);
-					string u = username.ConvertToString ();
-					string p = password.ConvertToString ();
-					return managedCallback (dObject, mObject, u, p);
+					Soup.AuthDomain domainManaged = (Soup.AuthDomain) GObject.Internal.InstanceWrapper.WrapHandle<Soup.AuthDomain> (domain, false);
+					Soup.ServerMessage msgManaged = (Soup.ServerMessage) GObject.Internal.InstanceWrapper.WrapHandle<Soup.ServerMessage> (msg, false);
+					string usernameManaged = username.ConvertToString ();
+					string passwordManaged = password.ConvertToString ();
+					return managedCallback (domainManaged, msgManaged, usernameManaged, passwordManaged);
 				} catch (Exception e) {
 					GLib.UnhandledException.Raise (e);
 					throw;
