@@ -129,7 +129,7 @@ public sealed class Cookie : GLib.BoxedRecord, GObject.GTypeProvider, GObject.In
 
     public Soup.SameSitePolicy GetSameSitePolicy()
     {
-        var retVal = (Soup.SameSitePolicy) Internal.Cookie.GetSameSitePolicy(this.Handle);
+        var retVal = Internal.Cookie.GetSameSitePolicy(this.Handle);
         return retVal;
     }
 

@@ -137,7 +137,7 @@ public class CookieJar : GObject.Object, Soup.SessionFeature, GObject.GTypeProvi
 
     public Soup.CookieJarAcceptPolicy GetAcceptPolicy()
     {
-        var retVal = (Soup.CookieJarAcceptPolicy) Internal.CookieJar.GetAcceptPolicy(this.Handle.DangerousGetHandle());
+        var retVal = Internal.CookieJar.GetAcceptPolicy(this.Handle.DangerousGetHandle());
         return retVal;
     }
 

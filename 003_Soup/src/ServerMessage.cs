@@ -115,7 +115,7 @@ public sealed class ServerMessage : GObject.Object, GObject.GTypeProvider, GObje
     /// </summary>
     public HTTPVersion GetHttpVersion()
     {
-        return (HTTPVersion) Soup.Internal.ServerMessage.GetHttpVersion(Handle.DangerousGetHandle());
+        return Soup.Internal.ServerMessage.GetHttpVersion(Handle.DangerousGetHandle());
     }
 
     /// <summary>
@@ -273,7 +273,7 @@ public sealed class ServerMessage : GObject.Object, GObject.GTypeProvider, GObje
     public Gio.TlsCertificateFlags GetTlsPeerCertificateErrors()
     {
         // Zero means no verification errors; otherwise several flags can be set at once.
-        return (Gio.TlsCertificateFlags) Soup.Internal.ServerMessage.GetTlsPeerCertificateErrors(Handle.DangerousGetHandle());
+        return Soup.Internal.ServerMessage.GetTlsPeerCertificateErrors(Handle.DangerousGetHandle());
     }
 
     /// <summary>
@@ -436,7 +436,7 @@ public sealed class ServerMessage : GObject.Object, GObject.GTypeProvider, GObje
         {
             // Calls the same native getter as GetTlsPeerCertificateErrors;
             // TlsPeerCertificateErrorsPropertyDefinition is not involved here.
-            return (Gio.TlsCertificateFlags) Soup.Internal.ServerMessage.GetTlsPeerCertificateErrors(Handle.DangerousGetHandle());
+            return Soup.Internal.ServerMessage.GetTlsPeerCertificateErrors(Handle.DangerousGetHandle());
         }
     }
 

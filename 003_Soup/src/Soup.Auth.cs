@@ -8,7 +8,7 @@ public class Auth : GObject.Object, GObject.GTypeProvider, GObject.InstanceFacto
     /// <summary>
     /// Wraps an existing handle and leaves its reference count alone.
     /// </summary>
-    protected internal Auth(Soup.Internal.AuthHandle handle) : base((GObject.Internal.ObjectHandle) handle)
+    protected internal Auth(Soup.Internal.AuthHandle handle) : base(handle)
     {
     }
 

@@ -8,7 +8,7 @@ public class AuthDomain : GObject.Object, GObject.GTypeProvider, GObject.Instanc
     /// <summary>
     /// Wraps an existing handle and leaves its reference count alone.
     /// </summary>
-    protected internal AuthDomain(Soup.Internal.AuthDomainHandle handle) : base((GObject.Internal.ObjectHandle) handle)
+    protected internal AuthDomain(Soup.Internal.AuthDomainHandle handle) : base(handle)
     {
     }
 

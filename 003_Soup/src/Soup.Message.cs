@@ -8,7 +8,7 @@ public class Message : GObject.Object, GObject.GTypeProvider, GObject.InstanceFa
     /// <summary>
     /// Wraps an existing handle and leaves its reference count alone.
     /// </summary>
-    protected internal Message(Soup.Internal.MessageHandle handle) : base((GObject.Internal.ObjectHandle) handle)
+    protected internal Message(Soup.Internal.MessageHandle handle) : base(handle)
     {
     }
 

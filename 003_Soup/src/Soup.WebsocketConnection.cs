@@ -8,7 +8,7 @@ public sealed class WebsocketConnection : GObject.Object, GObject.GTypeProvider,
     /// <summary>
     /// Wraps an existing handle and leaves its reference count alone.
     /// </summary>
-    protected internal WebsocketConnection(Soup.Internal.WebsocketConnectionHandle handle) : base((GObject.Internal.ObjectHandle) handle)
+    protected internal WebsocketConnection(Soup.Internal.WebsocketConnectionHandle handle) : base(handle)
     {
     }
 

@@ -582,7 +582,7 @@ namespace Soup.Internal {
 				var nativeItem = new ServerClassUnownedHandle(ptr);
 				var copied = nativeItem.Copy();
 				result[i] = new Soup.ServerClass(copied);
-				ptr += (int) System.Runtime.InteropServices.Marshal.SizeOf<ServerClassData>();
+				ptr += System.Runtime.InteropServices.Marshal.SizeOf<ServerClassData>();
 			}
 			
 			return result;
@@ -607,14 +607,14 @@ namespace Soup.Internal {
 		/// </summary>
 		public unsafe static ServerClassArrayOwnedHandle? Create(Soup.ServerClass[] data)
 		{
-			int count = System.Runtime.InteropServices.Marshal.SizeOf<ServerClassData>();
-			var _dataPtr = (ServerClassData*) GLib.Functions.MallocN((nuint) data.Length, (nuint) count);
+			int size = System.Runtime.InteropServices.Marshal.SizeOf<ServerClassData>();
+			var _dataPtr = (ServerClassData*) GLib.Functions.MallocN((nuint) data.Length, (nuint) size);
 			var _dataPtrPtr = _dataPtr;
 			for(int i = 0; i < data.Length; i++) {
 				var _items = (ServerClassData*) data[i].Handle.DangerousGetHandle();
 				// Copies each element's raw struct bytes, so the new array shares any pointers
 				// those structs hold.
-				Buffer.MemoryCopy(_items, _dataPtrPtr, count, count);
+				Buffer.MemoryCopy(_items, _dataPtrPtr, size, size);
 				_dataPtrPtr++;
 			}
 			return new ServerClassArrayOwnedHandle((nint) _dataPtr);

@@ -319,7 +319,7 @@ namespace Soup.Internal {
 				var nativeItem = new ServerMessageClassUnownedHandle(ptr);
 				var copied = nativeItem.Copy();
 				result[i] = new Soup.ServerMessageClass(copied);
-				ptr += (int) System.Runtime.InteropServices.Marshal.SizeOf<ServerMessageClassData>();
+				ptr += System.Runtime.InteropServices.Marshal.SizeOf<ServerMessageClassData>();
 			}
 			
 			return result;
@@ -344,12 +344,12 @@ namespace Soup.Internal {
 		/// </summary>
 		public unsafe static ServerMessageClassArrayOwnedHandle? Create(Soup.ServerMessageClass[] data)
 		{
-			int count = System.Runtime.InteropServices.Marshal.SizeOf<ServerMessageClassData>();
-			var _dataPtr = (ServerMessageClassData*) GLib.Functions.MallocN((nuint) data.Length, (nuint) count);
+			int size = System.Runtime.InteropServices.Marshal.SizeOf<ServerMessageClassData>();
+			var _dataPtr = (ServerMessageClassData*) GLib.Functions.MallocN((nuint) data.Length, (nuint) size);
 			var _dataPtrPtr = _dataPtr;
 			for(int i = 0; i < data.Length; i++) {
 				var _items = (ServerMessageClassData*) data[i].Handle.DangerousGetHandle();
-				Buffer.MemoryCopy(_items, _dataPtrPtr, count, count);
+				Buffer.MemoryCopy(_items, _dataPtrPtr, size, size);
 				_dataPtrPtr++;
 			}
 			return new ServerMessageClassArrayOwnedHandle((nint) _dataPtr);
