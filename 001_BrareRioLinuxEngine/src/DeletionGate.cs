@@ -171,10 +171,10 @@ public sealed class DeletionGate : IDisposable
 
         // One in-flight snapshot serves every entry of this settle.
         var state = InFlight.Of(_index, _scanner);
-        var object_to = _held?.Invoke();
+        var heldIds = _held?.Invoke();
         // Entries in the held set leave the gate without being judged or kept, and are counted as
         // dismissed.
-        var holding = object_to is { Count: > 0 } ? object_to.ToHashSet() : null;
+        var holding = heldIds is { Count: > 0 } ? heldIds.ToHashSet() : null;
         var proven = new List<IndexedEntry>();
         var returning = new List<Guid>();
         var waitingLonger = new Dictionary<Guid, string?>();
@@ -205,7 +205,7 @@ public sealed class DeletionGate : IDisposable
         var held = Weigh(proven);
         // Over 500 entries or over a gigabyte of file bytes, nothing is enqueued, and the proven
         // entries are not put back into the wait either.
-        if (held > 500 || held == Heavy)
+        if (held > SyncPlanner.MassCount || held == Heavy)
         {
             _massive();
             return new GateReport { Held = held == Heavy ? proven.Count : held, Dismissed = dismissed, Returned = returning.Count, Waiting = waitingLonger.Count };
@@ -333,11 +333,11 @@ public sealed class DeletionGate : IDisposable
                 // The limit is 1,073,741,824 bytes, and only files add to it.
                 bytes += entry.Size;
                 // More than a gigabyte at once is too much, whatever the number of entries.
-                if (bytes > 1024L * 1024 * 1024) { return Heavy; }
+                if (bytes > SyncPlanner.MassBytes) { return Heavy; }
             }
             // This returns 501 at most, the first count past the cap, which Settle's held > 500
             // test catches.
-            if (seen.Count > 500) { return seen.Count; } // already too many
+            if (seen.Count > SyncPlanner.MassCount) { return seen.Count; } // already too many
             if (entry.Kind != EntryKind.Folder) { continue; }
             // Only children known to disk are counted.
             foreach (var child in _index.Children(entry.EntryId)) { if (child.KnownToDisk) { queue.Enqueue(child); } }
