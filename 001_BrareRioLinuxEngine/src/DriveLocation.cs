@@ -7,8 +7,8 @@ using BrareRio.Linux.Engine.Backups;
 namespace BrareRio.Linux.Engine;
 
 /// <summary>
-///     The rule for choosing where the drive lives, shared by every launcher
-///     (v2.5.0). <see cref="Under" /> is what "choose folder" builds out of a
+///     The rule for choosing where the drive lives, shared by every launcher.
+///     <see cref="Under" /> is what "choose folder" builds out of a
 ///     picked location; <see cref="Refusal" /> says why a folder is no good, or
 ///     that it's fine. Neither logs nor shows anything — the caller decides what
 ///     a refusal means (a daemon log line, or an error in the window), and keeps
@@ -16,16 +16,16 @@ namespace BrareRio.Linux.Engine;
 /// </summary>
 public static class DriveLocation
 {
-    /// <summary>The folder every choice of location gets, on a blank one (v2.5.0).</summary>
+    /// <summary>The folder every choice of location gets, on a blank one.</summary>
     public const string FolderName = "Miritia Drive";
 
     /// <summary>
-    ///     The longest folder the drive is made at (v2.5.0), in UTF-8 bytes.
+    ///     The longest folder the drive is made at, in UTF-8 bytes.
     /// </summary>
     public const int MaxLength = 1024;
 
     /// <summary>
-    ///     The folder a picked location becomes (v2.5.0): a picked folder that's
+    ///     The folder a picked location becomes: a picked folder that's
     ///     already a blank <c>Miritia Drive</c> folder is taken as it is (so a pick
     ///     you gave up on, or a re-pick, doesn't pile <c>Miritia Drive/Miritia Drive</c>);
     ///     anything else — a drive's root, a <c>Documents</c>, a non-blank folder,
@@ -37,15 +37,15 @@ public static class DriveLocation
         // A null, empty or all-whitespace pick throws rather than turning into a bare "Miritia
         // Drive" under the working folder.
         ArgumentException.ThrowIfNullOrWhiteSpace(picked);
-        var home = BackupPaths.Trim(picked.Trim());
+        var folder = BackupPaths.Trim(picked.Trim());
         // Only a folder named exactly FolderName (ordinal, case-sensitive) that exists and is
         // empty is kept. An empty "/home/a/Miritia Drive" stays as it is, and one with a file
         // inside becomes "/home/a/Miritia Drive/Miritia Drive".
-        return Path.GetFileName(home) == FolderName
-            && Directory.Exists(home)
-            && RootOwner.Empty(home)
-            ? home
-            : Path.Combine(home, FolderName);
+        return Path.GetFileName(folder) == FolderName
+            && Directory.Exists(folder)
+            && RootOwner.Empty(folder)
+            ? folder
+            : Path.Combine(folder, FolderName);
     }
 
     /// <summary>
@@ -58,7 +58,7 @@ public static class DriveLocation
     /// <summary>
     ///     Why a drive cannot be made for the facts <paramref name="facts" />
     ///     says. The same answer, but judging facts that were gathered earlier
-    ///     (v2.5.5: the launcher's form, so opening the window doesn't wait on
+    ///     (the launcher's form, so opening the window doesn't wait on
     ///     the filesystem).
     /// </summary>
     public static string? Judge(LocationFacts facts)
@@ -86,7 +86,7 @@ public static class DriveLocation
 
     /// <summary>
     ///     What has to be known about a folder before it's used for a drive
-    ///     (v2.5.5: the launcher probes in the background, while the window is
+    ///     (the launcher probes in the background, while the window is
     ///     open; <see cref="Refusal" /> keeps probing for code that has no feed).
     ///     Probing doesn't create anything — the folder may not exist yet.
     /// </summary>
@@ -166,7 +166,7 @@ public static class DriveLocation
     }
 
     /// <summary>
-    ///     Whether a resolved location is a system folder (v2.5.5), judged
+    ///     Whether a resolved location is a system folder, judged
     ///     against the user's home folder.
     /// </summary>
     internal static bool IsSystem(string full, string home) => LinuxPlaces.IsSystem(full, home);

@@ -3,7 +3,7 @@ using System;
 namespace BrareRio.Linux.Engine;
 
 /// <summary>
-///     What the feed's timing has to know (v2.5.10): the current time, when
+///     What the feed's timing has to know: the current time, when
 ///     something last used the drive, whether the window is open, and whether
 ///     the session is locked or energy is being saved.
 /// </summary>
@@ -18,9 +18,9 @@ public readonly record struct FeedMoment
     /// <summary>Whether the window is open.</summary>
     public bool WindowOpen { get; init; }
 
-    /// <summary>Whether the session is locked (v2.5.13).</summary>
+    /// <summary>Whether the session is locked.</summary>
     public bool SessionLocked { get; init; }
 
-    /// <summary>Whether an energy-saving profile is active (v2.5.13).</summary>
+    /// <summary>Whether an energy-saving profile is active.</summary>
     public bool SavingEnergy { get; init; }
 }

@@ -3,7 +3,7 @@ using System;
 namespace BrareRio.Linux.Engine;
 
 /// <summary>
-///     When a feed looks again (v2.5.10): while something used the drive in
+///     When a feed looks again: while something used the drive in
 ///     the last minute it looks every few seconds, while the window is open
 ///     every fifteen seconds, otherwise a bit less than once a minute, and
 ///     while the session is locked or energy is being saved every five minutes.
@@ -13,7 +13,7 @@ public static class FeedPace
     /// <summary>While something uses the drive: seconds-fresh sufficiency.</summary>
     public static readonly TimeSpan Busy = TimeSpan.FromSeconds(3);
 
-    /// <summary>Open and waited on, with nothing running: the v2.5.10 interval.</summary>
+    /// <summary>Open and waited on, with nothing running.</summary>
     public static readonly TimeSpan Watched = TimeSpan.FromSeconds(15);
 
     /// <summary>No window open and no recent use.</summary>
@@ -26,7 +26,7 @@ public static class FeedPace
     public static readonly TimeSpan Recent = TimeSpan.FromMinutes(1);
 
     /// <summary>The interval for the next wait, from what is known about the
-    /// moment (v2.5.13: a locked session is idle whatever it left behind).</summary>
+    /// moment (a locked session is idle whatever it left behind).</summary>
     public static TimeSpan For(FeedMoment moment)
     {
         // A locked session or energy saving means the resting interval.
@@ -44,8 +44,8 @@ public static class FeedPace
     }
 
     /// <summary>
-    ///     Whether the feed reads the drive while held for <paramref name="held" />
-    ///     (v2.5.9): when not held at all, or held for one of the reasons that
+    ///     Whether the feed reads the drive while held for <paramref name="held" />:
+    ///     when not held at all, or held for one of the reasons that
     ///     leave the reading standing.
     /// </summary>
     public static bool Reads(PauseReason? held) => held is null or PauseReason.Solving

@@ -7,7 +7,7 @@ namespace BrareRio.Linux.Engine;
 
 /// <summary>
 ///     Which filesystem a path lives on, and the identity format a drive there
-///     can rely on (v2.6.2): filesystems that keep the drive's identities between
+///     can rely on: filesystems that keep the drive's identities between
 ///     machines as written, and the ones that don't.
 /// </summary>
 public static partial class FileSystems
@@ -57,7 +57,7 @@ public static partial class FileSystems
             0x65735546 => "fuse",
             0x4D44 => "vfat",      // FAT12/16/32
             0x2011BAB0 => "exfat",
-            0x7366746E => "ntfs3",      // the in-kernel driver (v2.6.5)
+            0x7366746E => "ntfs3",      // the in-kernel driver
             0x5346544E => "ntfs",
             0x01021997 => "9p",
             _ => $"0x{type:x}",    // a filesystem the table doesn't name
@@ -65,7 +65,7 @@ public static partial class FileSystems
     }
 
     /// <summary>
-    ///     What a drive's identities rest on (v2.6.5): inode and birth time kept
+    ///     What a drive's identities rest on: inode and birth time kept
     ///     as written, names compared verbatim — no fold, NFC and NFD are
     ///     different names. Only local Unix filesystems qualify; nfs, cifs, smb2,
     ///     vfat, exfat, ntfs, ntfs3 and fuse stay out.
@@ -86,7 +86,7 @@ public static partial class FileSystems
 
     /// <summary>
     ///     The path's device as a major:minor pair in lowercase hex without zero
-    ///     padding (v2.6.2), or null when there is no path to ask about.
+    ///     padding, or null when there is no path to ask about.
     /// </summary>
     public static string? DeviceOf(string path)
     {
@@ -100,7 +100,7 @@ public static partial class FileSystems
     /// <summary>
     ///     The path's device number — the major in the high 32 bits, the minor
     ///     in the low ones — without following a final symbolic link, or null
-    ///     when the path can't be asked about (v2.6.3).
+    ///     when the path can't be asked about.
     /// </summary>
     public static ulong? DeviceNumberOf(string path)
     {
@@ -138,7 +138,7 @@ public static partial class FileSystems
     /// <summary>
     ///     The mount point <paramref name="path" /> lives under, judged on the
     ///     real path: the longest mountinfo entry naming the path itself or one
-    ///     of its parents (v2.6.3), read afresh on every query. Null when there
+    ///     of its parents, read afresh on every query. Null when there
     ///     is no path to ask about.
     /// </summary>
     public static string? MountPointOf(string path)
@@ -177,7 +177,7 @@ public static partial class FileSystems
     }
 
     /// <summary>Undoes the kernel's octal escaping of special characters in
-    /// mountinfo fields (v2.6.2).</summary>
+    /// mountinfo fields.</summary>
     private static string Unescape(string field) =>
         field.Replace("\\040", " ", StringComparison.Ordinal)
              .Replace("\\011", "\t", StringComparison.Ordinal)

@@ -1,7 +1,7 @@
 namespace BrareRio.Linux.Engine;
 
 /// <summary>
-///     What is known about a folder a drive may be made in (v2.5.5), as
+///     What is known about a folder a drive may be made in, as
 ///     <see cref="DriveLocation.Probe" /> gathers it and
 ///     <see cref="DriveLocation.Judge" /> weighs it.
 /// </summary>

@@ -1,6 +1,6 @@
 namespace BrareRio.Linux.Engine;
 
-/// A folder as Settings asks for it: its id, its name for the host to show, how it stands, and how much it weighs ([WUX-SYNV]).
+/// A folder as Settings asks for it: its id, its name for the host to show, how it stands, and how much it weighs.
 public sealed record SyncedFolder(Guid Id, string Name, bool Checked, bool Inherited, bool HasFolders, long Bytes, int Files);
 
 /// What sync is doing, on one line, and why where that needs saying.

@@ -5,7 +5,7 @@ using System.Text.Json.Serialization;
 namespace BrareRio.Linux.Engine;
 
 /// <summary>
-///     The setup notes (v2.4.7) — a small companion next to the daemon's settings,
+///     The setup notes — a small companion next to the daemon's settings,
 ///     at a fixed place the launcher knows: where the drive is, when the setup
 ///     reminder was shown, and when setup was completed.
 /// </summary>
