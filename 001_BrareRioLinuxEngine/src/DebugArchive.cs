@@ -68,7 +68,7 @@ public static class DebugArchive
         var (distribution, version) = LinuxFacts.Distribution();
         var (flatpak, flatpakVersion) = LinuxFacts.Sandbox();
         var (folderFileSystem, folderBirthTimes, folderFreeGb) = LinuxFacts.Folder(service.Root);
-        var (watches, instances, worst) = LinuxFacts.Inotify();
+        var (watches, instances, ownWatches) = LinuxFacts.Inotify();
         var conditions = SystemConditions.Read();
 
         // Null means the state is unknown, which a reader must not take for "off".
@@ -106,7 +106,7 @@ public static class DebugArchive
             FolderFreeGigabytes = folderFreeGb,
             InotifyMaxWatches = watches,
             InotifyMaxInstances = instances,
-            InotifyWatches = worst,
+            InotifyWatches = ownWatches,
             Offline = conditions.Offline,
             Metered = conditions.Metered,
             Autostart = autostart,

@@ -11,12 +11,12 @@ public sealed record GraceWindow(DateTimeOffset? DownloadUntil, DateTimeOffset? 
     public static GraceWindow? Of(AccountInfo account)
     {
         ArgumentNullException.ThrowIfNull(account);
-        var start = account.GraceDownloadUntil;
-        var end = account.GraceDeleteAt;
+        var downloadUntil = account.GraceDownloadUntil;
+        var deleteAt = account.GraceDeleteAt;
         // Null unless the account is over quota and at least one of the two times is known. A
         // single known time still makes a window.
-        if (!account.OverQuota || (start is null && end is null)) return null;
-        return new GraceWindow(start, end);
+        if (!account.OverQuota || (downloadUntil is null && deleteAt is null)) return null;
+        return new GraceWindow(downloadUntil, deleteAt);
     }
 }
 
@@ -70,10 +70,9 @@ public sealed class DownloadSuspension
             lock (_gate)
             {
                 if (_closed || _serverRefuses) return true;
-                var window = _window;
                 // The download time itself already counts as passed: until 12:00 and now 12:00 is
                 // suspended.
-                return window is { DownloadUntil: { } until } && _now() >= until;
+                return _window is { DownloadUntil: { } until } && _now() >= until;
             }
         }
     }

@@ -149,7 +149,7 @@ internal sealed class InFlight
 
         // The folder is seeded as already visited. An entry reached twice is never checked or
         // walked again, which also stops a parent loop from running forever.
-        var streamed = new HashSet<Guid> { folder.EntryId };
+        var visited = new HashSet<Guid> { folder.EntryId };
         var pending = new Queue<Guid>();
         pending.Enqueue(folder.EntryId);
         while (pending.TryDequeue(out var parentId))
@@ -158,7 +158,7 @@ internal sealed class InFlight
             {
                 // `continue` comes before the enqueue, so the subtree of an entry that is not
                 // alive remotely is never walked.
-                if (!streamed.Add(child.EntryId) || !child.RemoteAlive)
+                if (!visited.Add(child.EntryId) || !child.RemoteAlive)
                 {
                     continue;
                 }

@@ -154,27 +154,27 @@ public sealed record Installation
     {
         var home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
         // XDG_DATA_HOME s'il est posé et absolu (spec freedesktop), sinon ~/.local/share.
-        string localAppData;
+        string dataHome;
         var xdgDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         // A relative or empty XDG_DATA_HOME is ignored, following the freedesktop base-directory
         // rule.
         if (xdgDataHome is { Length: > 0 } && Path.IsPathFullyQualified(xdgDataHome))
         {
-            localAppData = xdgDataHome;
+            dataHome = xdgDataHome;
         }
         else
         {
-            localAppData = Path.Combine(home, ".local", "share");
+            dataHome = Path.Combine(home, ".local", "share");
         }
 
         // La methode GetEntryAssembly: c'est l'assemblee du client lance, pas le moteur.
-        var patch = (Assembly.GetEntryAssembly() ?? typeof(Installation).Assembly)
+        var channel = (Assembly.GetEntryAssembly() ?? typeof(Installation).Assembly)
             .GetCustomAttributes<AssemblyMetadataAttribute>()
             .FirstOrDefault(a => a.Key == ChannelMetadata)
             ?.Value;
 
-        // patch is null when the entry assembly carries no channel metadata, and Resolve then
+        // channel is null when the entry assembly carries no channel metadata, and Resolve then
         // picks development.
-        return Resolve(patch, localAppData, home);
+        return Resolve(channel, dataHome, home);
     }
 }

@@ -258,7 +258,7 @@ public static partial class Journal
         {
             try
             {
-                var day0 = FileFor(day);
+                var file = FileFor(day);
                 // Pruning and folder creation run once per calendar day of the written line within
                 // this process, not once per line.
                 if (_pruned != day)
@@ -268,7 +268,7 @@ public static partial class Journal
                     _pruned = day;
                 }
 
-                var size = File.Exists(day0) ? new FileInfo(day0).Length : 0L;
+                var size = File.Exists(file) ? new FileInfo(file).Length : 0L;
                 // The limit is measured in UTF-8 bytes, not characters. A file at 1,048,000 bytes
                 // refuses a 600-byte line, since 1,048,600 > 1,048,576.
                 if (size + Encoding.UTF8.GetByteCount(text) > MaxFileBytes)
@@ -278,14 +278,14 @@ public static partial class Journal
                     if (_full != day)
                     {
                         _full = day;
-                        File.AppendAllText(day0, string.Create(
+                        File.AppendAllText(file, string.Create(
                             CultureInfo.InvariantCulture,
                             $"{at.LocalDateTime:yyyy-MM-dd HH:mm:ss.fff} journal plein, la suite du jour est perdue{Environment.NewLine}"));
                     }
                     return;
                 }
 
-                File.AppendAllText(day0, text);
+                File.AppendAllText(file, text);
             }
             catch (Exception failure) when (failure is IOException or UnauthorizedAccessException)
             {

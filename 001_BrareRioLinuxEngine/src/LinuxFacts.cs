@@ -66,7 +66,7 @@ public static partial class LinuxFacts
     /// The inotify limits the kernel sets, and the watches this process holds, counted from the description of every
     /// inotify descriptor it has open.
     /// </summary>
-    public static (long? MaxWatches, long? MaxInstances, long Instances) Inotify()
+    public static (long? MaxWatches, long? MaxInstances, long Watches) Inotify()
     {
         var own = 0L;
 
@@ -111,7 +111,7 @@ public static partial class LinuxFacts
     /// The file system the synced folder sits on, whether it reports a file identity, and the free space in gibibytes
     /// on the mount that holds it. Nothing is reported for a folder that does not exist.
     /// </summary>
-    public static (string? File, bool? Identity, long? FreeGibibytes) Folder(string root)
+    public static (string? FileSystem, bool? Identity, long? FreeGibibytes) Folder(string root)
     {
         ArgumentException.ThrowIfNullOrEmpty(root);
 

@@ -52,23 +52,23 @@ public sealed class LocalSpace
 
         // Each queued folder carries the path of its topmost pinned ancestor (itself included), or
         // null when nothing above it is pinned.
-        Queue<(string Relative, string? Coat)> folders = new Queue<(string, string?)>();
+        Queue<(string Relative, string? PinnedTop)> folders = new Queue<(string, string?)>();
 
         // A pinned root becomes the single top, with the empty path. Every file below is credited
         // to it, and no pinned child is listed separately.
-        bool atRoot = IsPinned(_root);
-        if (atRoot)
+        bool rootPinned = IsPinned(_root);
+        if (rootPinned)
         {
             Top(string.Empty, folder: true);
         }
 
-        folders.Enqueue((string.Empty, atRoot ? string.Empty : null));
+        folders.Enqueue((string.Empty, rootPinned ? string.Empty : null));
 
         while (folders.Count > 0)
         {
             // Cancellation is checked once per folder, not per file.
             cancellationToken.ThrowIfCancellationRequested();
-            (string relative, string? coat) = folders.Dequeue();
+            (string relative, string? pinnedTop) = folders.Dequeue();
 
             foreach (FileSystemInfo child in Children(relative))
             {
@@ -82,22 +82,21 @@ public sealed class LocalSpace
                 string childPath = relative.Length == 0 ? child.Name : relative + "\\" + child.Name;
                 bool childPinned = child.Attributes.HasFlag(Pinned);
 
-                string? below = coat;
                 // Only a pin with no pinned ancestor is listed. Pins nested inside it are folded
                 // into the outer one.
-                if (below == null && childPinned)
+                if (pinnedTop == null && childPinned)
                 {
                     Top(childPath, child is DirectoryInfo);
                 }
 
                 // Once set, the topmost pin's path passes unchanged to every descendant.
-                string? coatBelow = below ?? (childPinned ? childPath : null);
+                string? pinnedTopBelow = pinnedTop ?? (childPinned ? childPath : null);
 
                 // Folders are queued whatever their attributes, so a folder's state never stops
                 // the walk from reaching files beneath it.
                 if (child is DirectoryInfo)
                 {
-                    folders.Enqueue((childPath, coatBelow));
+                    folders.Enqueue((childPath, pinnedTopBelow));
                     continue;
                 }
 
@@ -119,20 +118,16 @@ public sealed class LocalSpace
 
                 // A top refused by the MaxPinned cap has no entry in the map, so the files under
                 // it are left unsized.
-                if (coatBelow != null && bytes.ContainsKey(coatBelow))
+                if (pinnedTopBelow != null && bytes.ContainsKey(pinnedTopBelow))
                 {
-                    bytes[coatBelow] += file.Length;
+                    bytes[pinnedTopBelow] += file.Length;
                 }
             }
         }
 
         // Every listed top has a map entry, because Top adds both together.
         List<PinnedItem> items = tops
-            .Select(item =>
-            {
-                PinnedItem sized = item with { Bytes = bytes[item.Path] };
-                return sized;
-            })
+            .Select(item => item with { Bytes = bytes[item.Path] })
             .OrderBy(item => item.Path, StringComparer.OrdinalIgnoreCase)
             .ToList();
 

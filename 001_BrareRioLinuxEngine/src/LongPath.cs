@@ -18,7 +18,7 @@ public static class LongPath
     /// The last fully-qualified root resolved, held as the root as given and the root with
     /// a trailing separator, which is what confirms a path stays underneath.
     /// </summary>
-    private static Home? _home;
+    private static CachedRoot? _cachedRoot;
 
     /// <summary>The path made absolute.</summary>
     public static string Extend(string path)
@@ -115,7 +115,7 @@ public static class LongPath
     {
         // The cache is a single reference swapped whole, so a reader sees either the old or the
         // new pair. A lost race only costs a recompute.
-        Home? held = Volatile.Read(ref _home);
+        CachedRoot? held = Volatile.Read(ref _cachedRoot);
         // The cache is keyed by the root string exactly as given, so "/a" and "/a/" replace each
         // other rather than sharing an entry.
         if (held is not null && string.Equals(held.Root, root, StringComparison.Ordinal))
@@ -129,13 +129,13 @@ public static class LongPath
         string inside = trimmed.EndsWith('/') ? trimmed : trimmed + "/";
         if (Path.IsPathFullyQualified(root))
         {
-            Volatile.Write(ref _home, new Home(root, inside));
+            Volatile.Write(ref _cachedRoot, new CachedRoot(root, inside));
         }
 
         return inside;
     }
 
-    private sealed record Home(string Root, string Inside);
+    private sealed record CachedRoot(string Root, string Inside);
 }
 
 /// <summary>

@@ -14,10 +14,10 @@ public static class RootPaths
         full = string.Empty;
         var path = relative.Replace('\\', '/');
         if (path.Length == 0 || path.Contains('\0') || Path.IsPathRooted(path)) return false;
-        var home = Path.TrimEndingDirectorySeparator(Path.GetFullPath(root));
-        var candidate = Path.TrimEndingDirectorySeparator(Path.GetFullPath(Path.Combine(home, path)));
+        var fullRoot = Path.TrimEndingDirectorySeparator(Path.GetFullPath(root));
+        var candidate = Path.TrimEndingDirectorySeparator(Path.GetFullPath(Path.Combine(fullRoot, path)));
         // The separator stops a sibling from matching: "/a/root" must not take "/a/rootx".
-        if (!candidate.StartsWith(home + '/', StringComparison.Ordinal)) return false;
+        if (!candidate.StartsWith(fullRoot + '/', StringComparison.Ordinal)) return false;
         full = candidate;
         return true;
     }
