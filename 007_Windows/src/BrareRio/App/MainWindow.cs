@@ -11,7 +11,6 @@ using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;
 using Microsoft.Web.WebView2.Core;
 using HWND = global::Windows.Win32.Foundation.HWND;
-using IntSize = global::Windows.Graphics.SizeInt32;
 using Journal = BrareRio.Linux.Engine.Journal;
 using PickerLocationId = global::Windows.Storage.Pickers.PickerLocationId;
 
@@ -28,7 +27,7 @@ public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window, globa
     /// <summary>The most a response body is read whole.</summary>
     public const int MaxBody = 64 << 20;
 
-    private static readonly global::Windows.Graphics.SizeInt32 Panel = new(1100, 760);
+    private static readonly global::Windows.Graphics.SizeInt32 StartSize = new(1100, 760);
     private static readonly global::Windows.Graphics.SizeInt32 Smallest = new(900, 620);
     private static readonly global::System.TimeSpan TransferBeat = global::System.TimeSpan.FromMilliseconds(500);
 
@@ -119,7 +118,7 @@ public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window, globa
     private void Size() {
         var frame = Frame();
         var scale = Scale();
-        frame.Resize(new IntSize(Scaled(Panel.Width, scale), Scaled(Panel.Height, scale)));
+        frame.Resize(new global::Windows.Graphics.SizeInt32(Scaled(StartSize.Width, scale), Scaled(StartSize.Height, scale)));
         if (frame.Presenter is global::Microsoft.UI.Windowing.OverlappedPresenter presenter) {
             presenter.PreferredMinimumWidth = Scaled(Smallest.Width, scale);
             presenter.PreferredMinimumHeight = Scaled(Smallest.Height, scale);
@@ -387,12 +386,12 @@ public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window, globa
         var headers = string.Join("\r\n", answer.Headers.Concat(answer.Content.Headers)
                                                         .Where(p => global::BrareRio.Linux.Engine.ApiProxy.ReturnsResponseHeader(p.Key))
                                                         .Select(p => p.Key + ": " + string.Join(", ", p.Value)));
-        var body2 = await BodyAsync(answer).ConfigureAwait(true);
-        if (body2 is null) {
+        var responseBody = await BodyAsync(answer).ConfigureAwait(true);
+        if (responseBody is null) {
             return core.Environment.CreateWebResourceResponse(null, (int)HttpStatusCode.RequestEntityTooLarge,
                                                               "Too Large", "Content-Type: text/plain");
         }
-        return core.Environment.CreateWebResourceResponse(body2.AsRandomAccessStream(), (int)answer.StatusCode,
+        return core.Environment.CreateWebResourceResponse(responseBody.AsRandomAccessStream(), (int)answer.StatusCode,
                                                           answer.ReasonPhrase ?? answer.StatusCode.ToString(), headers);
     }
 

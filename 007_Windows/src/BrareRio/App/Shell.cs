@@ -67,10 +67,10 @@ internal sealed class Shell : IDisposable
         _strings = TrayStrings.For(_locale);
         // The engine raises its events off the UI thread.
         _service.StatusChanged += (_, status) => OnUi(() => Draw(status));
-        var scan = new ServiceStatusWatcher(_service.Drive, Development);
-        scan.Changed += (_, _) => OnUi(Redraw);
-        scan.Start();
-        _services = scan;
+        var watcher = new ServiceStatusWatcher(_service.Drive, Development);
+        watcher.Changed += (_, _) => OnUi(Redraw);
+        watcher.Start();
+        _services = watcher;
 
         _tray = new TrayIcon(Path.Combine(AppContext.BaseDirectory, "Assets", "Tray"), _strings,
             Development ? DevelopmentIcon : ProductionIcon);

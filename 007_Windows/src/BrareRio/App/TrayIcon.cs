@@ -30,7 +30,7 @@ internal sealed partial class TrayIcon : IDisposable
     private const uint IconId = 1;
     // Every call into the shell is measured, and a slow one keeps the icon from
     // being rechecked for a while.
-    private const long BusyCallCallMs = 250;
+    private const long BusyCallMs = 250;
     private const long BusyDwellMs = 300_000;
     /// <summary>
     /// During the watch window membership is read every 1.5 seconds, and afterwards once a minute.
@@ -274,7 +274,7 @@ internal sealed partial class TrayIcon : IDisposable
         var ok = verb == TrayVerb.Exists ? Locate(identity) : Notify(verb, identity, presence);
         var elapsed = Environment.TickCount64 - started;
         // For example, a call of 400 ms silences rechecks and guid restores for five minutes.
-        if (elapsed > BusyCallCallMs)
+        if (elapsed > BusyCallMs)
         {
             _quietUntil = Environment.TickCount64 + BusyDwellMs;
         }
@@ -300,9 +300,9 @@ internal sealed partial class TrayIcon : IDisposable
 
     private unsafe bool Notify(TrayVerb verb, TrayIdentity identity, TrayPresence? presence)
     {
-        var guid = identity == TrayIdentity.GuidId;
+        var byGuid = identity == TrayIdentity.GuidId;
         NOTIFYICONDATAW data = new() { cbSize = (uint)sizeof(NOTIFYICONDATAW), hWnd = _window, uID = IconId };
-        if (guid)
+        if (byGuid)
         {
             data.uFlags |= NOTIFY_ICON_DATA_FLAGS.NIF_GUID;
             data.guidItem = _guid!.Value;
@@ -325,8 +325,7 @@ internal sealed partial class TrayIcon : IDisposable
             TrayVerb.Modify => NOTIFY_ICON_MESSAGE.NIM_MODIFY,
             _ => NOTIFY_ICON_MESSAGE.NIM_DELETE,
         };
-        var ok = PInvoke.Shell_NotifyIcon(message, &data);
-        return ok;
+        return PInvoke.Shell_NotifyIcon(message, &data);
     }
 
     private unsafe HICON IconFor(string name)
@@ -348,7 +347,7 @@ internal sealed partial class TrayIcon : IDisposable
             {
                 throw new FileNotFoundException("a tray icon could not be loaded", path);
             }
-            icon = new HICON((nint)handle.Value);
+            icon = new HICON(handle.Value);
         }
         _icons[name] = icon;
         return icon;
