@@ -26,7 +26,7 @@ public sealed class ClipboardPermissionRequest : GObject.Object, PermissionReque
 
     public static ClipboardPermissionRequest NewWithProperties(GObject.ConstructArgument[] constructArguments)
     {
-        return CreateInstance(GObject.Internal.Object.NewWithProperties((nuint) GetGType(), constructArguments));
+        return CreateInstance(GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments));
     }
 
     public static ClipboardPermissionRequest NewFromPointer(nint ptr, bool ownsHandle)
@@ -53,7 +53,7 @@ public sealed class ClipboardPermissionRequest : GObject.Object, PermissionReque
     /// </summary>
     private static GObject.CreationData CreateLegacy(GObject.ConstructArgument[] arguments)
     {
-        var handle = new Internal.ClipboardPermissionRequestHandle(GObject.Internal.Object.NewWithProperties((nuint) GetGType(), arguments));
+        var handle = new Internal.ClipboardPermissionRequestHandle(GObject.Internal.Object.NewWithProperties(GetGType(), arguments));
         return new GObject.CreationData
         {
             Handle = handle,

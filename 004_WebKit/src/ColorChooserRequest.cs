@@ -30,7 +30,7 @@ public sealed class ColorChooserRequest : GObject.Object, GObject.GTypeProvider,
 
     public static ColorChooserRequest NewWithProperties(GObject.ConstructArgument[] constructArguments)
     {
-        return CreateInstance(GObject.Internal.Object.NewWithProperties((nuint) GetGType(), constructArguments));
+        return CreateInstance(GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments));
     }
 
     public static ColorChooserRequest NewFromPointer(nint ptr, bool ownsHandle)
@@ -56,7 +56,7 @@ public sealed class ColorChooserRequest : GObject.Object, GObject.GTypeProvider,
     /// </summary>
     private static GObject.CreationData CreateLegacy(GObject.ConstructArgument[] arguments)
     {
-        var handle = new Internal.ColorChooserRequestHandle(GObject.Internal.Object.NewWithProperties((nuint) GetGType(), arguments));
+        var handle = new Internal.ColorChooserRequestHandle(GObject.Internal.Object.NewWithProperties(GetGType(), arguments));
         return new GObject.CreationData
         {
             Handle = handle,

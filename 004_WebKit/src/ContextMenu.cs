@@ -26,7 +26,7 @@ public sealed class ContextMenu : GObject.Object, GObject.GTypeProvider, GObject
 
     public static ContextMenu NewWithProperties(GObject.ConstructArgument[] constructArguments)
     {
-        return CreateInstance(GObject.Internal.Object.NewWithProperties((nuint) GetGType(), constructArguments));
+        return CreateInstance(GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments));
     }
 
     public static ContextMenu NewFromPointer(nint ptr, bool ownsHandle)
@@ -61,7 +61,7 @@ public sealed class ContextMenu : GObject.Object, GObject.GTypeProvider, GObject
 
     private static GObject.CreationData CreateLegacy(GObject.ConstructArgument[] arguments)
     {
-        var handle = new Internal.ContextMenuHandle(GObject.Internal.Object.NewWithProperties((nuint) GetGType(), arguments));
+        var handle = new Internal.ContextMenuHandle(GObject.Internal.Object.NewWithProperties(GetGType(), arguments));
         return new GObject.CreationData
         {
             Handle = handle,

@@ -27,7 +27,7 @@ public sealed class ContextMenuItem : GObject.InitiallyUnowned, GObject.GTypePro
 
     public static ContextMenuItem NewWithProperties(GObject.ConstructArgument[] constructArguments)
     {
-        return CreateInstance(GObject.Internal.Object.NewWithProperties((nuint) GetGType(), constructArguments));
+        return CreateInstance(GObject.Internal.Object.NewWithProperties(GetGType(), constructArguments));
     }
 
     public static ContextMenuItem NewFromPointer(nint ptr, bool ownsHandle)
@@ -92,7 +92,7 @@ public sealed class ContextMenuItem : GObject.InitiallyUnowned, GObject.GTypePro
     /// </summary>
     private static GObject.CreationData CreateLegacy(GObject.ConstructArgument[] arguments)
     {
-        var handle = new Internal.ContextMenuItemHandle(GObject.Internal.Object.NewWithProperties((nuint) GetGType(), arguments));
+        var handle = new Internal.ContextMenuItemHandle(GObject.Internal.Object.NewWithProperties(GetGType(), arguments));
         return new GObject.CreationData
         {
             Handle = handle,

@@ -21,7 +21,7 @@ public sealed class FindController : global::GObject.Object, global::GObject.GTy
 	/// bookkeeping happens in CreateInstance, in the Setup step of CreateLegacy, or in the instance
 	/// factory.
 	/// </summary>
-	protected internal FindController(global::WebKit.Internal.FindControllerHandle handle) : base((global::GObject.Internal.ObjectHandle) handle)
+	protected internal FindController(global::WebKit.Internal.FindControllerHandle handle) : base(handle)
 	{
 	}
 
@@ -100,7 +100,7 @@ public sealed class FindController : global::GObject.Object, global::GObject.GTy
 			)
 		);
 
-		var data = new global::GObject.CreationData
+		return new global::GObject.CreationData
 		{
 			Handle = wrapped,
 			Setup = (obj) => {
@@ -110,15 +110,13 @@ public sealed class FindController : global::GObject.Object, global::GObject.GTy
 				global::GObject.Internal.Object.Unref(obj.Handle.DangerousGetHandle());
 			},
 		};
-
-		return data;
 	}
 	public static new GObject.Type GetGType() => (GObject.Type) global::WebKit.Internal.FindController.GetGType();
 	/// <summary>
 	/// Wraps a native pointer that was not created through NewWithProperties. Unlike
 	/// CreateInstance, it drops no reference after adding the toggle reference.
 	/// </summary>
-	static object global::GObject.InstanceFactory.Create(nint ptr, bool x)
+	static object global::GObject.InstanceFactory.Create(nint ptr, bool ownsHandle)
 	{
 		var target = new global::WebKit.FindController(new global::WebKit.Internal.FindControllerHandle(ptr));
 		global::GObject.Internal.InstanceCache.AddToggleRef(target);
@@ -150,8 +148,8 @@ public sealed class FindController : global::GObject.Object, global::GObject.GTy
 	/// <param name="self">a `WebKitFindController`</param>
 	public uint GetMaxMatchCount(){
 		// Calls the same native getter as the MaxMatchCount property.
-		var gIntPtr = global::WebKit.Internal.FindController.GetMaxMatchCount(Handle.DangerousGetHandle());
-		return gIntPtr;
+		var result = global::WebKit.Internal.FindController.GetMaxMatchCount(Handle.DangerousGetHandle());
+		return result;
 	}
 
 
@@ -163,15 +161,15 @@ public sealed class FindController : global::GObject.Object, global::GObject.GTy
 	public uint GetOptions(){
 		// Returns the raw option bits as a uint. The Options property reads the "options" GObject
 		// property and returns it typed as FindOptions.
-		var gIntPtr = global::WebKit.Internal.FindController.GetOptions(Handle.DangerousGetHandle());
-		return gIntPtr;
+		var result = global::WebKit.Internal.FindController.GetOptions(Handle.DangerousGetHandle());
+		return result;
 	}
 
 	/// <param name="self">a `WebKitFindController`</param>
 	public string GetSearchText(){
-		var gIntPtr = global::WebKit.Internal.FindController.GetSearchText(Handle.DangerousGetHandle());
+		var result = global::WebKit.Internal.FindController.GetSearchText(Handle.DangerousGetHandle());
 		// The native string is converted into a managed string before it is returned.
-		return gIntPtr.ConvertToString();
+		return result.ConvertToString();
 	}
 
 	/// <summary>
@@ -179,10 +177,10 @@ public sealed class FindController : global::GObject.Object, global::GObject.GTy
 	/// </summary>
 	/// <param name="self">a `WebKitFindController`</param>
 	public global::WebKit.WebView GetWebView(){
-		var gIntPtr = global::WebKit.Internal.FindController.GetWebView(Handle.DangerousGetHandle());
+		var result = global::WebKit.Internal.FindController.GetWebView(Handle.DangerousGetHandle());
 		// With ownsHandle false, the wrapper does not take over the returned pointer. If a wrapper
 		// for the same view is already cached, that one is returned.
-		return (global::WebKit.WebView) global::GObject.Internal.InstanceWrapper.WrapHandle<global::WebKit.WebView>(gIntPtr, false);
+		return (global::WebKit.WebView) global::GObject.Internal.InstanceWrapper.WrapHandle<global::WebKit.WebView>(result, false);
 	}
 
 
@@ -228,9 +226,7 @@ public sealed class FindController : global::GObject.Object, global::GObject.GTy
 		// No setter is exposed on this property. Search and CountMatches take the limit as their
 		// maxMatchCount argument.
 		get {
-			var gIntPtr = global::WebKit.Internal.FindController.GetMaxMatchCount(Handle.DangerousGetHandle());
-			var gValue = gIntPtr;
-			return (uint) gValue;
+			return global::WebKit.Internal.FindController.GetMaxMatchCount(Handle.DangerousGetHandle());
 		}
 	}
 	/// <summary>

@@ -18,7 +18,7 @@ public sealed class FormSubmissionRequest : global::GObject.Object, global::GObj
 	/// <summary>
 	/// Wraps the handle without changing the native reference count.
 	/// </summary>
-	protected internal FormSubmissionRequest(global::WebKit.Internal.FormSubmissionRequestHandle handle) : base((global::GObject.Internal.ObjectHandle) handle)
+	protected internal FormSubmissionRequest(global::WebKit.Internal.FormSubmissionRequestHandle handle) : base(handle)
 	{
 	}
 
@@ -89,7 +89,7 @@ public sealed class FormSubmissionRequest : global::GObject.Object, global::GObj
 			)
 		);
 
-		var data = new global::GObject.CreationData
+		return new global::GObject.CreationData
 		{
 			Handle = wrapped,
 			Setup = (obj) => {
@@ -98,14 +98,12 @@ public sealed class FormSubmissionRequest : global::GObject.Object, global::GObj
 				global::GObject.Internal.Object.Unref(obj.Handle.DangerousGetHandle());
 			},
 		};
-
-		return data;
 	}
 	public static new GObject.Type GetGType() => (GObject.Type) global::WebKit.Internal.FormSubmissionRequest.GetGType();
 	/// <summary>
 	/// Unlike CreateInstance, no reference is dropped here after the toggle reference is added.
 	/// </summary>
-	static object global::GObject.InstanceFactory.Create(nint ptr, bool x)
+	static object global::GObject.InstanceFactory.Create(nint ptr, bool ownsHandle)
 	{
 		var target = new global::WebKit.FormSubmissionRequest(new global::WebKit.Internal.FormSubmissionRequestHandle(ptr));
 		global::GObject.Internal.InstanceCache.AddToggleRef(target);

@@ -15,13 +15,13 @@ public static class Functions
 	/// it with an error's domain to recognise that kind of error.
 	/// </summary>
 	public static GLib.Quark DownloadErrorQuark(){
-		var gIntPtr = global::WebKit.Internal.Functions.DownloadErrorQuark();
-		return gIntPtr;
+		var result = global::WebKit.Internal.Functions.DownloadErrorQuark();
+		return result;
 	}
 
 	public static GLib.Quark FaviconDatabaseErrorQuark(){
-		var gIntPtr = global::WebKit.Internal.Functions.FaviconDatabaseErrorQuark();
-		return gIntPtr;
+		var result = global::WebKit.Internal.Functions.FaviconDatabaseErrorQuark();
+		return result;
 	}
 
 	/// <summary>
@@ -29,23 +29,23 @@ public static class Functions
 	/// major version is 2, the minor is 44 and the micro is 1.
 	/// </summary>
 	public static uint GetMajorVersion(){
-		var gIntPtr = global::WebKit.Internal.Functions.GetMajorVersion();
-		return gIntPtr;
+		var result = global::WebKit.Internal.Functions.GetMajorVersion();
+		return result;
 	}
 
 	public static uint GetMicroVersion(){
-		var gIntPtr = global::WebKit.Internal.Functions.GetMicroVersion();
-		return gIntPtr;
+		var result = global::WebKit.Internal.Functions.GetMicroVersion();
+		return result;
 	}
 
 	public static uint GetMinorVersion(){
-		var gIntPtr = global::WebKit.Internal.Functions.GetMinorVersion();
-		return gIntPtr;
+		var result = global::WebKit.Internal.Functions.GetMinorVersion();
+		return result;
 	}
 
 	public static GLib.Quark JavascriptErrorQuark(){
-		var gIntPtr = global::WebKit.Internal.Functions.JavascriptErrorQuark();
-		return gIntPtr;
+		var result = global::WebKit.Internal.Functions.JavascriptErrorQuark();
+		return result;
 	}
 	/// <summary>
 	/// The VersionAttribute records the engine version a member carries, here 2.40. Compare it with
@@ -53,8 +53,8 @@ public static class Functions
 	/// </summary>
 	[global::WebKit.VersionAttribute("2.40")]
 	public static GLib.Quark MediaErrorQuark(){
-		var gIntPtr = global::WebKit.Internal.Functions.MediaErrorQuark();
-		return gIntPtr;
+		var result = global::WebKit.Internal.Functions.MediaErrorQuark();
+		return result;
 	}
 	/// <summary>
 	/// Get a human-readable string with the media key system permission name.
@@ -65,28 +65,28 @@ public static class Functions
 	public static string MediaKeySystemPermissionGetName(global::WebKit.MediaKeySystemPermissionRequest request){
 		// request must not be null, because its Handle is read before the native call. The
 		// returned name is converted to a managed string.
-		var gIntPtr = global::WebKit.Internal.Functions.MediaKeySystemPermissionGetName(request.Handle.DangerousGetHandle());
-		return gIntPtr.ConvertToString();
+		var result = global::WebKit.Internal.Functions.MediaKeySystemPermissionGetName(request.Handle.DangerousGetHandle());
+		return result.ConvertToString();
 	}
 
 	public static GLib.Quark NetworkErrorQuark(){
-		var gIntPtr = global::WebKit.Internal.Functions.NetworkErrorQuark();
-		return gIntPtr;
+		var result = global::WebKit.Internal.Functions.NetworkErrorQuark();
+		return result;
 	}
 
 	public static GLib.Quark PolicyErrorQuark(){
-		var gIntPtr = global::WebKit.Internal.Functions.PolicyErrorQuark();
-		return gIntPtr;
+		var result = global::WebKit.Internal.Functions.PolicyErrorQuark();
+		return result;
 	}
 
 	public static GLib.Quark PrintErrorQuark(){
-		var gIntPtr = global::WebKit.Internal.Functions.PrintErrorQuark();
-		return gIntPtr;
+		var result = global::WebKit.Internal.Functions.PrintErrorQuark();
+		return result;
 	}
 
 	public static GLib.Quark SnapshotErrorQuark(){
-		var gIntPtr = global::WebKit.Internal.Functions.SnapshotErrorQuark();
-		return gIntPtr;
+		var result = global::WebKit.Internal.Functions.SnapshotErrorQuark();
+		return result;
 	}
 	/// <param name="uri">`URI` that should be displayed to user</param>
 	/// <returns>a newly allocated string holding the URI convenient for displaying</returns>
@@ -95,13 +95,13 @@ public static class Functions
 		// The input is copied to UTF-8 for the call and released on return. The result comes back
 		// as a managed string.
 		using var uri_native = global::GLib.Internal.NonNullableUtf8StringOwnedHandle.Create(uri);
-		var gIntPtr = global::WebKit.Internal.Functions.UriForDisplay(uri_native);
-		return gIntPtr.ConvertToString();
+		var result = global::WebKit.Internal.Functions.UriForDisplay(uri_native);
+		return result.ConvertToString();
 	}
 
 	public static GLib.Quark UserContentFilterErrorQuark(){
-		var gIntPtr = global::WebKit.Internal.Functions.UserContentFilterErrorQuark();
-		return gIntPtr;
+		var result = global::WebKit.Internal.Functions.UserContentFilterErrorQuark();
+		return result;
 	}
 	/// <summary>
 	/// Returns whether this request asks access to the audio device.
@@ -134,18 +134,18 @@ public static class Functions
 	}
 
 	public static GLib.Quark UserMessageErrorQuark(){
-		var gIntPtr = global::WebKit.Internal.Functions.UserMessageErrorQuark();
-		return gIntPtr;
+		var result = global::WebKit.Internal.Functions.UserMessageErrorQuark();
+		return result;
 	}
 	[global::WebKit.VersionAttribute("2.52")]
 	public static GLib.Quark WebExtensionErrorQuark(){
-		var gIntPtr = global::WebKit.Internal.Functions.WebExtensionErrorQuark();
-		return gIntPtr;
+		var result = global::WebKit.Internal.Functions.WebExtensionErrorQuark();
+		return result;
 	}
 	[global::WebKit.VersionAttribute("2.48")]
 	public static GLib.Quark WebExtensionMatchPatternErrorQuark(){
-		var gIntPtr = global::WebKit.Internal.Functions.WebExtensionMatchPatternErrorQuark();
-		return gIntPtr;
+		var result = global::WebKit.Internal.Functions.WebExtensionMatchPatternErrorQuark();
+		return result;
 	}
 	/// <param name="urlScheme">a URL scheme name</param>
 	[global::WebKit.VersionAttribute("2.48")]

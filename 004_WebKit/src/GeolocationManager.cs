@@ -18,7 +18,7 @@ public sealed class GeolocationManager : global::GObject.Object, global::GObject
 	/// <summary>
 	/// Wraps the handle without changing the native reference count.
 	/// </summary>
-	protected internal GeolocationManager(global::WebKit.Internal.GeolocationManagerHandle handle) : base((global::GObject.Internal.ObjectHandle) handle)
+	protected internal GeolocationManager(global::WebKit.Internal.GeolocationManagerHandle handle) : base(handle)
 	{
 	}
 
@@ -88,7 +88,7 @@ public sealed class GeolocationManager : global::GObject.Object, global::GObject
 			)
 		);
 
-		var data = new global::GObject.CreationData
+		return new global::GObject.CreationData
 		{
 			Handle = wrapped,
 			Setup = (obj) => {
@@ -96,11 +96,9 @@ public sealed class GeolocationManager : global::GObject.Object, global::GObject
 				global::GObject.Internal.Object.Unref(obj.Handle.DangerousGetHandle());
 			},
 		};
-
-		return data;
 	}
 	public static new GObject.Type GetGType() => (GObject.Type) global::WebKit.Internal.GeolocationManager.GetGType();
-	static object global::GObject.InstanceFactory.Create(nint ptr, bool x)
+	static object global::GObject.InstanceFactory.Create(nint ptr, bool ownsHandle)
 	{
 		// Unlike CreateInstance, this path drops no reference after adding the toggle reference.
 		var target = new global::WebKit.GeolocationManager(new global::WebKit.Internal.GeolocationManagerHandle(ptr));

@@ -18,7 +18,7 @@ public sealed class GeolocationPermissionRequest : global::GObject.Object, globa
 	/// <summary>
 	/// Wraps the handle without changing the native reference count.
 	/// </summary>
-	protected internal GeolocationPermissionRequest(global::WebKit.Internal.GeolocationPermissionRequestHandle handle) : base((global::GObject.Internal.ObjectHandle) handle)
+	protected internal GeolocationPermissionRequest(global::WebKit.Internal.GeolocationPermissionRequestHandle handle) : base(handle)
 	{
 	}
 
@@ -88,7 +88,7 @@ public sealed class GeolocationPermissionRequest : global::GObject.Object, globa
 			)
 		);
 
-		var data = new global::GObject.CreationData
+		return new global::GObject.CreationData
 		{
 			Handle = wrapped,
 			Setup = (obj) => {
@@ -96,11 +96,9 @@ public sealed class GeolocationPermissionRequest : global::GObject.Object, globa
 				global::GObject.Internal.Object.Unref(obj.Handle.DangerousGetHandle());
 			},
 		};
-
-		return data;
 	}
 	public static new GObject.Type GetGType() => (GObject.Type) global::WebKit.Internal.GeolocationPermissionRequest.GetGType();
-	static object global::GObject.InstanceFactory.Create(nint ptr, bool x)
+	static object global::GObject.InstanceFactory.Create(nint ptr, bool ownsHandle)
 	{
 		// Unlike CreateInstance, no reference is dropped after the toggle reference is added.
 		var target = new global::WebKit.GeolocationPermissionRequest(new global::WebKit.Internal.GeolocationPermissionRequestHandle(ptr));

@@ -15,8 +15,7 @@ namespace WebKit;
 public class PolicyDecision : GObject.Object, GObject.GTypeProvider, GObject.InstanceFactory
 {
     /// <summary>
-    /// Not sealed. Derived decisions such as ResponsePolicyDecision cast their own handle to this
-    /// handle type and pass it here.
+    /// Not sealed. Derived decisions such as ResponsePolicyDecision pass their own handle here.
     /// </summary>
     protected internal PolicyDecision(Internal.PolicyDecisionHandle handle) : base(handle)
     {

@@ -15,10 +15,10 @@ namespace WebKit;
 public sealed class ResponsePolicyDecision : PolicyDecision, GObject.GTypeProvider, GObject.InstanceFactory
 {
     /// <summary>
-    /// The derived handle is cast to PolicyDecisionHandle so the base constructor accepts it. The
-    /// base methods then work on the same native pointer.
+    /// The derived handle goes to the base constructor as it is, so the base methods work on the
+    /// same native pointer.
     /// </summary>
-    protected internal ResponsePolicyDecision(Internal.ResponsePolicyDecisionHandle handle) : base((Internal.PolicyDecisionHandle) handle)
+    protected internal ResponsePolicyDecision(Internal.ResponsePolicyDecisionHandle handle) : base(handle)
     {
     }
     

@@ -119,7 +119,7 @@ public sealed class URIRequest : GObject.Object, GObject.GTypeProvider, GObject.
     public Soup.MessageHeaders GetHttpHeaders()
     {
         var __result = WebKit.Internal.URIRequest.GetHttpHeaders(this.Handle.DangerousGetHandle());
-        return new Soup.MessageHeaders(((Soup.Internal.MessageHeadersHandle) __result).OwnedCopy());
+        return new Soup.MessageHeaders(__result.OwnedCopy());
     }
     /// <summary>
     /// Gets the HTTP method with which the request is made.

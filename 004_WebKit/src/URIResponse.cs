@@ -111,7 +111,7 @@ public sealed class URIResponse : GObject.Object, GObject.GTypeProvider, GObject
     public Soup.MessageHeaders GetHttpHeaders()
     {
         var __result = WebKit.Internal.URIResponse.GetHttpHeaders(this.Handle.DangerousGetHandle());
-        return new Soup.MessageHeaders(((Soup.Internal.MessageHeadersHandle) __result).OwnedCopy());
+        return new Soup.MessageHeaders(__result.OwnedCopy());
     }
     /// <summary>
     /// Gets the MIME type of @response.

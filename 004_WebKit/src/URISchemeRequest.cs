@@ -95,10 +95,10 @@ public sealed class URISchemeRequest : GObject.Object, GObject.GTypeProvider, GO
     {
         // A nullable handle is used so that a null contentType crosses as NULL.
         using var contentType_Native = GLib.Internal.NullableUtf8StringOwnedHandle.Create(contentType);
-        // The stream is cast to GObject.Object to reach its handle. With streamLength -1 the
+        // With streamLength -1 the
         // stream is read to its end and the read blocks. Passing the real length avoids that: for
         // a 4096-byte body, pass 4096.
-        WebKit.Internal.URISchemeRequest.Finish(this.Handle.DangerousGetHandle(), ((GObject.Object) stream).Handle.DangerousGetHandle(), streamLength, contentType_Native);
+        WebKit.Internal.URISchemeRequest.Finish(this.Handle.DangerousGetHandle(), stream.Handle.DangerousGetHandle(), streamLength, contentType_Native);
     }
     /// <summary>
     /// Finish a #WebKitURISchemeRequest reporting an error.
@@ -143,7 +143,7 @@ public sealed class URISchemeRequest : GObject.Object, GObject.GTypeProvider, GO
     public Soup.MessageHeaders GetHttpHeaders()
     {
         var __result = WebKit.Internal.URISchemeRequest.GetHttpHeaders(this.Handle.DangerousGetHandle());
-        return new Soup.MessageHeaders(((Soup.Internal.MessageHeadersHandle) __result).OwnedCopy());
+        return new Soup.MessageHeaders(__result.OwnedCopy());
     }
     /// <summary>
     /// Gets the HTTP method associated to the request, if any.  This can be used

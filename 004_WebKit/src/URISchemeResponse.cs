@@ -41,9 +41,8 @@ public sealed class URISchemeResponse : GObject.Object, GObject.GTypeProvider, G
     [global::GLib.Version("2.36")]
     public static WebKit.URISchemeResponse New(Gio.InputStream inputStream, long streamLength)
     {
-        // The stream is cast to GObject.Object to reach its handle. streamLength is the body size,
-        // e.g. 1024 for a 1024-byte body, or -1 when it is not known.
-        var constructed = WebKit.Internal.URISchemeResponse.New(((GObject.Object) inputStream).Handle.DangerousGetHandle(), streamLength);
+        // streamLength is the body size, e.g. 1024 for a 1024-byte body, or -1 when it is not known.
+        var constructed = WebKit.Internal.URISchemeResponse.New(inputStream.Handle.DangerousGetHandle(), streamLength);
         return WebKit.URISchemeResponse.CreateInstance(constructed);
     }
     /// <summary>
@@ -109,7 +108,7 @@ public sealed class URISchemeResponse : GObject.Object, GObject.GTypeProvider, G
     public void SetHttpHeaders(Soup.MessageHeaders headers)
     {
         // Passes UnownedCopy of the headers handle, not the handle the caller keeps in headers.
-        WebKit.Internal.URISchemeResponse.SetHttpHeaders(this.Handle.DangerousGetHandle(), ((Soup.Internal.MessageHeadersHandle) headers.Handle).UnownedCopy());
+        WebKit.Internal.URISchemeResponse.SetHttpHeaders(this.Handle.DangerousGetHandle(), headers.Handle.UnownedCopy());
     }
     /// <summary>
     /// Sets the status of the response.

@@ -83,7 +83,7 @@ public sealed class EditorState : global::GObject.Object, global::GObject.GTypeP
 			Setup = static (obj) => {
 				// AddToggleRef must stay before the Unref below, for the same reason as in
 				// CreateInstance.
-				global::GObject.Internal.InstanceCache.AddToggleRef((global::GObject.Object) obj);
+				global::GObject.Internal.InstanceCache.AddToggleRef(obj);
 				global::GObject.Internal.Object.Unref(obj.Handle.DangerousGetHandle()); // Removing extra ref added by gi
 			},
 		};

@@ -71,7 +71,7 @@ public sealed class FaviconDatabase : global::GObject.Object, global::GObject.GT
 		return new global::GObject.CreationData {
 			Handle = handle,
 			Setup = static (obj) => {
-				global::GObject.Internal.InstanceCache.AddToggleRef((global::GObject.Object) obj);
+				global::GObject.Internal.InstanceCache.AddToggleRef(obj);
 				global::GObject.Internal.Object.Unref(obj.Handle.DangerousGetHandle()); // Removing extra ref added by gi
 			},
 		};
@@ -119,16 +119,15 @@ public sealed class FaviconDatabase : global::GObject.Object, global::GObject.GT
 		GLib.Internal.ErrorOwnedHandle errorOwnedHandle;
 		// The cast to GObject.Object gives access to the native handle. An AsyncResult
 		// implementation that is not a GObject.Object throws InvalidCastException here.
-		var gdkPaintableTransferEntity = Internal.FaviconDatabase.GetFaviconFinish(Handle.DangerousGetHandle(), ((GObject.Object) result).Handle.DangerousGetHandle(), out errorOwnedHandle);
+		var retVal = Internal.FaviconDatabase.GetFaviconFinish(Handle.DangerousGetHandle(), ((GObject.Object) result).Handle.DangerousGetHandle(), out errorOwnedHandle);
 		// The error is checked before the return value is wrapped. On failure, a GException
 		// carrying the native error is thrown and nothing is wrapped.
 		if (!errorOwnedHandle.IsInvalid) {
-			var error = new global::GLib.GException(errorOwnedHandle);
-			throw error;
+			throw new global::GLib.GException(errorOwnedHandle);
 		}
 		// Passing true means the wrapper takes over the returned reference. The cast is nullable
 		// because no texture comes back when the icon is not found.
-		return (Gdk.Texture?) global::GObject.Internal.InstanceWrapper.WrapNullableHandle<Gdk.Texture>(gdkPaintableTransferEntity, true);
+		return (Gdk.Texture?) global::GObject.Internal.InstanceWrapper.WrapNullableHandle<Gdk.Texture>(retVal, true);
 	}
 
 	/// <summary>

@@ -73,7 +73,7 @@ public sealed class FileChooserRequest : global::GObject.Object, global::GObject
 		return new global::GObject.CreationData {
 			Handle = handle,
 			Setup = static (obj) => {
-				global::GObject.Internal.InstanceCache.AddToggleRef((global::GObject.Object) obj);
+				global::GObject.Internal.InstanceCache.AddToggleRef(obj);
 				global::GObject.Internal.Object.Unref(obj.Handle.DangerousGetHandle()); // Removing extra ref added by gi
 			},
 		};

@@ -69,7 +69,7 @@ namespace WebKit
         {
             // OwnedCopy gives the returned DateTime its own handle, so it stays valid
             // independently of this record. The time is the user's last interaction, in UTC.
-            var __result = new GLib.DateTime(((GLib.Internal.DateTimeHandle) WebKit.Internal.ITPFirstParty.GetLastUpdateTime(Handle)).OwnedCopy());
+            var __result = new GLib.DateTime(WebKit.Internal.ITPFirstParty.GetLastUpdateTime(Handle).OwnedCopy());
             return __result;
         }
 
