@@ -101,7 +101,7 @@ namespace WebKit.Internal {
 		{
 			var size = Marshal.SizeOf<AuthenticationRequestClassData> ();
 			// Allocated from GLib so that ReleaseHandle's GLib Free matches the allocator.
-			var ptr = GLib.Functions.Malloc ((UIntPtr)(UInt32) size);
+			var ptr = GLib.Functions.Malloc ((UIntPtr) size);
 			// Writes a default struct so fields start zeroed instead of holding leftover heap
 			// bytes. fDeleteOld is false because nothing valid exists there yet.
 			Marshal.StructureToPtr (new AuthenticationRequestClassData (), ptr, false);
@@ -209,16 +209,16 @@ namespace WebKit.Internal {
 		{
 			var size = Marshal.SizeOf<AuthenticationRequestClassData> ();
 			var array = (AuthenticationRequestClassData*) GLib.Functions.MallocN ((UIntPtr)data.Length, (UIntPtr)size);
-			var src = array;
+			var itemPtr = array;
 			for (var i = 0; i < data.Length; i++)
 			{
 				// DangerousGetHandle adds no reference, so data[i] must not be disposed before its
 				// bytes are copied.
-				var dst = (AuthenticationRequestClassData*) data[i].Handle.DangerousGetHandle ();
+				var item = (AuthenticationRequestClassData*) data[i].Handle.DangerousGetHandle ();
 				// Copies size bytes from data[i]'s native struct into the current slot. The buffer
 				// bound equals the copy length.
-				System.Buffer.MemoryCopy(dst, src, size, size);
-				src ++;
+				System.Buffer.MemoryCopy(item, itemPtr, size, size);
+				itemPtr ++;
 			}
 			return new AuthenticationRequestClassArrayOwnedHandle ((nint)array);
 		}

@@ -101,7 +101,7 @@ namespace WebKit.Internal {
 		{
 			var size = Marshal.SizeOf<AutomationSessionClassData> ();
 			// GLib allocation pairs with the GLib Free in ReleaseHandle.
-			var ptr = GLib.Functions.Malloc ((UIntPtr)(UInt32) size);
+			var ptr = GLib.Functions.Malloc ((UIntPtr) size);
 			// Zero-initialises every field through a default struct. fDeleteOld is false because
 			// the fresh block holds nothing to release.
 			Marshal.StructureToPtr (new AutomationSessionClassData (), ptr, false);
@@ -207,16 +207,16 @@ namespace WebKit.Internal {
 		{
 			var size = Marshal.SizeOf<AutomationSessionClassData> ();
 			var array = (AutomationSessionClassData*) GLib.Functions.MallocN ((UIntPtr)data.Length, (UIntPtr)size);
-			var src = array;
+			var itemPtr = array;
 			for (var i = 0; i < data.Length; i++)
 			{
 				// No reference is taken on data[i], so it must stay undisposed until its bytes are
 				// copied.
-				var dst = (AutomationSessionClassData*) data[i].Handle.DangerousGetHandle ();
+				var item = (AutomationSessionClassData*) data[i].Handle.DangerousGetHandle ();
 				// Source is data[i]'s native struct, and the target is the current slot. Exactly
 				// size bytes are copied.
-				System.Buffer.MemoryCopy(dst, src, size, size);
-				src ++;
+				System.Buffer.MemoryCopy(item, itemPtr, size, size);
+				itemPtr ++;
 			}
 			return new AutomationSessionClassArrayOwnedHandle ((nint)array);
 		}

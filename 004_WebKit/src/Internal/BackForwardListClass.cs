@@ -100,7 +100,7 @@ namespace WebKit.Internal {
 		{
 			var size = Marshal.SizeOf<BackForwardListClassData> ();
 			// Taken from GLib so ReleaseHandle can return it with GLib Free.
-			var ptr = GLib.Functions.Malloc ((UIntPtr)(UInt32) size);
+			var ptr = GLib.Functions.Malloc ((UIntPtr) size);
 			// A default struct clears all fields. fDeleteOld is false since the new block holds no
 			// prior content.
 			Marshal.StructureToPtr (new BackForwardListClassData (), ptr, false);
@@ -206,15 +206,15 @@ namespace WebKit.Internal {
 		{
 			var size = Marshal.SizeOf<BackForwardListClassData> ();
 			var array = (BackForwardListClassData*) GLib.Functions.MallocN ((UIntPtr)data.Length, (UIntPtr)size);
-			var src = array;
+			var itemPtr = array;
 			for (var i = 0; i < data.Length; i++)
 			{
 				// DangerousGetHandle holds no reference, so data[i] must stay alive until the copy
 				// finishes.
-				var dst = (BackForwardListClassData*) data[i].Handle.DangerousGetHandle ();
+				var item = (BackForwardListClassData*) data[i].Handle.DangerousGetHandle ();
 				// Copies size bytes from data[i]'s struct into the current slot.
-				System.Buffer.MemoryCopy(dst, src, size, size);
-				src ++;
+				System.Buffer.MemoryCopy(item, itemPtr, size, size);
+				itemPtr ++;
 			}
 			return new BackForwardListClassArrayOwnedHandle ((nint)array);
 		}

@@ -75,8 +75,8 @@ namespace WebKit.Internal {
 	        var ptr = (ContextMenuClassData*) GLib.Functions.MallocN((nuint) data.Length, (nuint) size);
 	        var current = ptr;
 	        for (int i = 0; i < data.Length; i++) {
-	            var current2 = (ContextMenuClassData*) data[i].Handle.DangerousGetHandle ();
-	            Buffer.MemoryCopy(current2, current, size, size);
+	            var item = (ContextMenuClassData*) data[i].Handle.DangerousGetHandle ();
+	            Buffer.MemoryCopy(item, current, size, size);
 	            current++;
 	        }
 	        return new ContextMenuClassArrayOwnedHandle ((IntPtr) ptr);

@@ -18,8 +18,8 @@ namespace WebKit.Internal {
 	        var ptr = (ContextMenuItemClassData*) GLib.Functions.MallocN((nuint) data.Length, (nuint) size);
 	        var current = ptr;
 	        for (int i = 0; i < data.Length; i++) {
-	            var current2 = (ContextMenuItemClassData*) data[i].Handle.DangerousGetHandle ();
-	            Buffer.MemoryCopy(current2, current, size, size);
+	            var item = (ContextMenuItemClassData*) data[i].Handle.DangerousGetHandle ();
+	            Buffer.MemoryCopy(item, current, size, size);
 	            current++;
 	        }
 	        return new ContextMenuItemClassArrayOwnedHandle ((IntPtr) ptr);

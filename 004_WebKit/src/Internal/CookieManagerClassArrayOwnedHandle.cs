@@ -18,8 +18,8 @@ namespace WebKit.Internal {
 	        var ptr = (CookieManagerClassData*) GLib.Functions.MallocN((nuint) data.Length, (nuint) size);
 	        var current = ptr;
 	        for (int i = 0; i < data.Length; i++) {
-	            var current2 = (CookieManagerClassData*) data[i].Handle.DangerousGetHandle ();
-	            Buffer.MemoryCopy(current2, current, size, size);
+	            var item = (CookieManagerClassData*) data[i].Handle.DangerousGetHandle ();
+	            Buffer.MemoryCopy(item, current, size, size);
 	            current++;
 	        }
 	        return new CookieManagerClassArrayOwnedHandle ((IntPtr) ptr);

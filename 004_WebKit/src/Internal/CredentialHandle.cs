@@ -18,11 +18,11 @@ namespace WebKit.Internal {
 	    /// </summary>
 	    public CredentialOwnedHandle OwnedCopy()
 	    {
-	        return new CredentialOwnedHandle(GObject.Internal.Functions.BoxedCopy ((GObject.Type)Credential.GetGType(), handle));
+	        return new CredentialOwnedHandle(GObject.Internal.Functions.BoxedCopy (Credential.GetGType(), handle));
 	    }
 	    public CredentialUnownedHandle UnownedCopy()
 	    {
-	        return new CredentialUnownedHandle(GObject.Internal.Functions.BoxedCopy ((GObject.Type)Credential.GetGType(), handle));
+	        return new CredentialUnownedHandle(GObject.Internal.Functions.BoxedCopy (Credential.GetGType(), handle));
 	    }
 	    public bool Equals(CredentialHandle? other)
 	    {
@@ -77,7 +77,7 @@ namespace WebKit.Internal {
 	    /// </summary>
 	    public static CredentialOwnedHandle FromUnowned(IntPtr ptr)
 	    {
-	        return new CredentialOwnedHandle(GObject.Internal.Functions.BoxedCopy((GObject.Type)Credential.GetGType(), ptr));
+	        return new CredentialOwnedHandle(GObject.Internal.Functions.BoxedCopy(Credential.GetGType(), ptr));
 	    }
 	    internal void SetMemoryPressure()
 	    {
@@ -87,7 +87,7 @@ namespace WebKit.Internal {
 	    /// </summary>
 	    protected override bool ReleaseHandle ()
 	    {
-	        GObject.Internal.Functions.BoxedFree ((GObject.Type)Credential.GetGType(), handle);
+	        GObject.Internal.Functions.BoxedFree (Credential.GetGType(), handle);
 	        return true;
 	    }
 	}

@@ -29,8 +29,8 @@ namespace WebKit.Internal
 			if (TargetLibraryPointer != IntPtr.Zero) {
 				return TargetLibraryPointer;
 			}
-			var osDependentLibary = GetOsDependentLibraryName ();
-			TargetLibraryPointer = NativeLibrary.Load (osDependentLibary, assembly, searchPath);
+			var osDependentLibraryName = GetOsDependentLibraryName ();
+			TargetLibraryPointer = NativeLibrary.Load (osDependentLibraryName, assembly, searchPath);
 			return TargetLibraryPointer;
 		}
 

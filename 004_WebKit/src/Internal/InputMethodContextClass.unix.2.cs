@@ -24,8 +24,7 @@ namespace WebKit.Internal
 		public GObject.Internal.ObjectClassData GetParentClass()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			GObject.Internal.ObjectClassData ret = raw_ret.ParentClass;
-			return ret;
+			return raw_ret.ParentClass;
 		}
 
 		/// <summary>
@@ -36,92 +35,79 @@ namespace WebKit.Internal
 		public InputMethodContextClassData.PreeditStartedCallback GetPreeditStarted()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.PreeditStartedCallback ret = raw_ret.PreeditStarted;
-			return ret;
+			return raw_ret.PreeditStarted;
 		}
 
 		public InputMethodContextClassData.PreeditChangedCallback GetPreeditChanged()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.PreeditChangedCallback ret = raw_ret.PreeditChanged;
-			return ret;
+			return raw_ret.PreeditChanged;
 		}
 
 		public InputMethodContextClassData.PreeditFinishedCallback GetPreeditFinished()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.PreeditFinishedCallback ret = raw_ret.PreeditFinished;
-			return ret;
+			return raw_ret.PreeditFinished;
 		}
 
 		public InputMethodContextClassData.CommittedCallback GetCommitted()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.CommittedCallback ret = raw_ret.Committed;
-			return ret;
+			return raw_ret.Committed;
 		}
 
 		public InputMethodContextClassData.DeleteSurroundingCallback GetDeleteSurrounding()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.DeleteSurroundingCallback ret = raw_ret.DeleteSurrounding;
-			return ret;
+			return raw_ret.DeleteSurrounding;
 		}
 
 		public InputMethodContextClassData.SetEnablePreeditCallback GetSetEnablePreedit()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.SetEnablePreeditCallback ret = raw_ret.SetEnablePreedit;
-			return ret;
+			return raw_ret.SetEnablePreedit;
 		}
 
 		public InputMethodContextClassData.GetPreeditCallback GetGetPreedit()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.GetPreeditCallback ret = raw_ret.GetPreedit;
-			return ret;
+			return raw_ret.GetPreedit;
 		}
 
 		public InputMethodContextClassData.FilterKeyEventCallback GetFilterKeyEvent()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.FilterKeyEventCallback ret = raw_ret.FilterKeyEvent;
-			return ret;
+			return raw_ret.FilterKeyEvent;
 		}
 
 		public InputMethodContextClassData.NotifyFocusInCallback GetNotifyFocusIn()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.NotifyFocusInCallback ret = raw_ret.NotifyFocusIn;
-			return ret;
+			return raw_ret.NotifyFocusIn;
 		}
 
 		public InputMethodContextClassData.NotifyFocusOutCallback GetNotifyFocusOut()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.NotifyFocusOutCallback ret = raw_ret.NotifyFocusOut;
-			return ret;
+			return raw_ret.NotifyFocusOut;
 		}
 
 		public InputMethodContextClassData.NotifyCursorAreaCallback GetNotifyCursorArea()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.NotifyCursorAreaCallback ret = raw_ret.NotifyCursorArea;
-			return ret;
+			return raw_ret.NotifyCursorArea;
 		}
 
 		public InputMethodContextClassData.NotifySurroundingCallback GetNotifySurrounding()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.NotifySurroundingCallback ret = raw_ret.NotifySurrounding;
-			return ret;
+			return raw_ret.NotifySurrounding;
 		}
 
 		public InputMethodContextClassData.ResetCallback GetReset()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.ResetCallback ret = raw_ret.Reset;
-			return ret;
+			return raw_ret.Reset;
 		}
 
 		/// <summary>
@@ -131,113 +117,97 @@ namespace WebKit.Internal
 		public InputMethodContextClassData.WebkitReserved0Callback GetWebkitReserved0()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.WebkitReserved0Callback ret = raw_ret.WebkitReserved0;
-			return ret;
+			return raw_ret.WebkitReserved0;
 		}
 
 		public InputMethodContextClassData.WebkitReserved1Callback GetWebkitReserved1()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.WebkitReserved1Callback ret = raw_ret.WebkitReserved1;
-			return ret;
+			return raw_ret.WebkitReserved1;
 		}
 
 		public InputMethodContextClassData.WebkitReserved2Callback GetWebkitReserved2()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.WebkitReserved2Callback ret = raw_ret.WebkitReserved2;
-			return ret;
+			return raw_ret.WebkitReserved2;
 		}
 
 		public InputMethodContextClassData.WebkitReserved3Callback GetWebkitReserved3()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.WebkitReserved3Callback ret = raw_ret.WebkitReserved3;
-			return ret;
+			return raw_ret.WebkitReserved3;
 		}
 
 		public InputMethodContextClassData.WebkitReserved4Callback GetWebkitReserved4()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.WebkitReserved4Callback ret = raw_ret.WebkitReserved4;
-			return ret;
+			return raw_ret.WebkitReserved4;
 		}
 
 		public InputMethodContextClassData.WebkitReserved5Callback GetWebkitReserved5()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.WebkitReserved5Callback ret = raw_ret.WebkitReserved5;
-			return ret;
+			return raw_ret.WebkitReserved5;
 		}
 
 		public InputMethodContextClassData.WebkitReserved6Callback GetWebkitReserved6()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.WebkitReserved6Callback ret = raw_ret.WebkitReserved6;
-			return ret;
+			return raw_ret.WebkitReserved6;
 		}
 
 		public InputMethodContextClassData.WebkitReserved7Callback GetWebkitReserved7()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.WebkitReserved7Callback ret = raw_ret.WebkitReserved7;
-			return ret;
+			return raw_ret.WebkitReserved7;
 		}
 
 		public InputMethodContextClassData.WebkitReserved8Callback GetWebkitReserved8()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.WebkitReserved8Callback ret = raw_ret.WebkitReserved8;
-			return ret;
+			return raw_ret.WebkitReserved8;
 		}
 
 		public InputMethodContextClassData.WebkitReserved9Callback GetWebkitReserved9()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.WebkitReserved9Callback ret = raw_ret.WebkitReserved9;
-			return ret;
+			return raw_ret.WebkitReserved9;
 		}
 
 		public InputMethodContextClassData.WebkitReserved10Callback GetWebkitReserved10()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.WebkitReserved10Callback ret = raw_ret.WebkitReserved10;
-			return ret;
+			return raw_ret.WebkitReserved10;
 		}
 
 		public InputMethodContextClassData.WebkitReserved11Callback GetWebkitReserved11()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.WebkitReserved11Callback ret = raw_ret.WebkitReserved11;
-			return ret;
+			return raw_ret.WebkitReserved11;
 		}
 
 		public InputMethodContextClassData.WebkitReserved12Callback GetWebkitReserved12()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.WebkitReserved12Callback ret = raw_ret.WebkitReserved12;
-			return ret;
+			return raw_ret.WebkitReserved12;
 		}
 
 		public InputMethodContextClassData.WebkitReserved13Callback GetWebkitReserved13()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.WebkitReserved13Callback ret = raw_ret.WebkitReserved13;
-			return ret;
+			return raw_ret.WebkitReserved13;
 		}
 
 		public InputMethodContextClassData.WebkitReserved14Callback GetWebkitReserved14()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.WebkitReserved14Callback ret = raw_ret.WebkitReserved14;
-			return ret;
+			return raw_ret.WebkitReserved14;
 		}
 
 		public InputMethodContextClassData.WebkitReserved15Callback GetWebkitReserved15()
 				{
 			if (IsClosed || IsInvalid) throw new InvalidOperationException("Handle is closed or invalid");var raw_ret = System.Runtime.InteropServices.Marshal.PtrToStructure<InputMethodContextClassData>(handle);
-			InputMethodContextClassData.WebkitReserved15Callback ret = raw_ret.WebkitReserved15;
-			return ret;
+			return raw_ret.WebkitReserved15;
 		}
 
 				/// <summary>

@@ -17,9 +17,9 @@ namespace WebKit.Internal
 		/// <summary>
 		/// Both copy methods go through g_boxed_copy, so each one returns a new boxed instance.
 		/// </summary>
-		public WebKit.Internal.InputMethodUnderlineOwnedHandle OwnedCopy() => new InputMethodUnderlineOwnedHandle(GObject.Internal.Functions.BoxedCopy((GObject.Type) WebKit.Internal.InputMethodUnderline.GetGType(), handle));
+		public WebKit.Internal.InputMethodUnderlineOwnedHandle OwnedCopy() => new InputMethodUnderlineOwnedHandle(GObject.Internal.Functions.BoxedCopy(WebKit.Internal.InputMethodUnderline.GetGType(), handle));
 
-		public WebKit.Internal.InputMethodUnderlineUnownedHandle UnownedCopy() => new InputMethodUnderlineUnownedHandle(GObject.Internal.Functions.BoxedCopy((GObject.Type) WebKit.Internal.InputMethodUnderline.GetGType(), handle));
+		public WebKit.Internal.InputMethodUnderlineUnownedHandle UnownedCopy() => new InputMethodUnderlineUnownedHandle(GObject.Internal.Functions.BoxedCopy(WebKit.Internal.InputMethodUnderline.GetGType(), handle));
 				/// <summary>
 				/// Equality compares addresses, not underline contents.
 				/// </summary>
@@ -83,14 +83,14 @@ namespace WebKit.Internal
 		/// <summary>
 		/// Copies a borrowed pointer so that the caller's instance stays with its owner.
 		/// </summary>
-		public static InputMethodUnderlineOwnedHandle FromUnowned(IntPtr ptr) => new InputMethodUnderlineOwnedHandle(GObject.Internal.Functions.BoxedCopy((GObject.Type) WebKit.Internal.InputMethodUnderline.GetGType(), ptr));
+		public static InputMethodUnderlineOwnedHandle FromUnowned(IntPtr ptr) => new InputMethodUnderlineOwnedHandle(GObject.Internal.Functions.BoxedCopy(WebKit.Internal.InputMethodUnderline.GetGType(), ptr));
 
 		internal void SetMemoryPressure() {}
 
 
 		protected override bool ReleaseHandle() 
 		{
-			GObject.Internal.Functions.BoxedFree((GObject.Type) WebKit.Internal.InputMethodUnderline.GetGType(), handle);
+			GObject.Internal.Functions.BoxedFree(WebKit.Internal.InputMethodUnderline.GetGType(), handle);
 			return true;
 		}
 	}

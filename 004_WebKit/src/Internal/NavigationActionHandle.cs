@@ -22,7 +22,7 @@ namespace WebKit.Internal {
 		{
 			return new WebKit.Internal.NavigationActionOwnedHandle(
 			GObject.Internal.Functions.BoxedCopy(
-			(GObject.Type)WebKit.Internal.NavigationAction.GetGType(), handle));
+			WebKit.Internal.NavigationAction.GetGType(), handle));
 		}
 		public bool Equals(NavigationActionHandle other)
 		{
@@ -76,14 +76,14 @@ namespace WebKit.Internal {
 		public static NavigationActionOwnedHandle FromUnowned(IntPtr ptr)
 		{
 			return new WebKit.Internal.NavigationActionOwnedHandle(GObject.Internal.Functions.BoxedCopy(
-				(GObject.Type)WebKit.Internal.NavigationAction.GetGType(), ptr));
+				WebKit.Internal.NavigationAction.GetGType(), ptr));
 		}
 		internal void SetMemoryPressure()
 		{
 		}
 		protected override bool ReleaseHandle()
 		{
-			GObject.Internal.Functions.BoxedFree((GObject.Type)WebKit.Internal.NavigationAction.GetGType(), handle);
+			GObject.Internal.Functions.BoxedFree(WebKit.Internal.NavigationAction.GetGType(), handle);
 			return true;
 		}
 	}

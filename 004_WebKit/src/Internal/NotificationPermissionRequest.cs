@@ -22,8 +22,8 @@ namespace WebKit.Internal {
 			if (IsClosed || IsInvalid) throw new InvalidOperationException($"Handle is closed or invalid");
 			// PtrToStructure copies the whole struct into managed memory. ParentClass is therefore
 			// a snapshot, and changing it does not write back.
-			NotificationPermissionRequestClassData me = System.Runtime.InteropServices.Marshal.PtrToStructure<NotificationPermissionRequestClassData>(handle);
-			return me.ParentClass;
+			NotificationPermissionRequestClassData data = System.Runtime.InteropServices.Marshal.PtrToStructure<NotificationPermissionRequestClassData>(handle);
+			return data.ParentClass;
 		}
 		public bool Equals(NotificationPermissionRequestClassHandle? other) {
 			if (other == null) return false;
@@ -139,8 +139,8 @@ namespace WebKit.Internal {
 			NotificationPermissionRequestClassData* ret = (NotificationPermissionRequestClassData*) GLib.Functions.MallocN((nuint)(data.Length), (nuint)structureSize);
 			var currentIterationPtr = ret;
 			for (int i = 0; i < data.Length; i++) {
-				var sizeofStructureHandle = (NotificationPermissionRequestClassData*) data[i].Handle.DangerousGetHandle().ToPointer();
-				Buffer.MemoryCopy(sizeofStructureHandle, currentIterationPtr, structureSize, structureSize);
+				var item = (NotificationPermissionRequestClassData*) data[i].Handle.DangerousGetHandle().ToPointer();
+				Buffer.MemoryCopy(item, currentIterationPtr, structureSize, structureSize);
 				currentIterationPtr++;
 			}
 			return new NotificationPermissionRequestClassArrayOwnedHandle((nint) ret);

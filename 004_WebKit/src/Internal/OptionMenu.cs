@@ -18,8 +18,8 @@ namespace WebKit.Internal {
 			if (IsClosed || IsInvalid) throw new InvalidOperationException($"Handle is closed or invalid");
 			// The struct is copied out in full, so ParentClass is a snapshot that never writes
 			// back.
-			OptionMenuClassData me = System.Runtime.InteropServices.Marshal.PtrToStructure<OptionMenuClassData>(handle);
-			return me.ParentClass;
+			OptionMenuClassData data = System.Runtime.InteropServices.Marshal.PtrToStructure<OptionMenuClassData>(handle);
+			return data.ParentClass;
 		}
 		public bool Equals(OptionMenuClassHandle? other) {
 			if (other == null) return false;
@@ -128,8 +128,8 @@ namespace WebKit.Internal {
 			OptionMenuClassData* ret = (OptionMenuClassData*) GLib.Functions.MallocN((nuint)(data.Length), (nuint)structureSize);
 			var currentIterationPtr = ret;
 			for (int i = 0; i < data.Length; i++) {
-				var sizeofStructureHandle = (OptionMenuClassData*) data[i].Handle.DangerousGetHandle().ToPointer();
-				Buffer.MemoryCopy(sizeofStructureHandle, currentIterationPtr, structureSize, structureSize);
+				var item = (OptionMenuClassData*) data[i].Handle.DangerousGetHandle().ToPointer();
+				Buffer.MemoryCopy(item, currentIterationPtr, structureSize, structureSize);
 				currentIterationPtr++;
 			}
 			return new OptionMenuClassArrayOwnedHandle((nint) ret);

@@ -26,8 +26,8 @@ namespace WebKit.Internal {
 			// released memory.
 			if (IsClosed || IsInvalid) throw new InvalidOperationException($"Handle is closed or invalid");
 			// The struct is copied in full, so the returned parent interface is a snapshot.
-			PermissionRequestInterfaceData me = System.Runtime.InteropServices.Marshal.PtrToStructure<PermissionRequestInterfaceData>(handle);
-			return me.ParentInterface;
+			PermissionRequestInterfaceData data = System.Runtime.InteropServices.Marshal.PtrToStructure<PermissionRequestInterfaceData>(handle);
+			return data.ParentInterface;
 		}
 		/// <summary>
 		/// Each getter re-reads the whole struct, so it reflects what the slot holds at call time.
@@ -35,13 +35,13 @@ namespace WebKit.Internal {
 		/// </summary>
 		public PermissionRequestInterfaceData.AllowCallback GetAllow() {
 			if (IsClosed || IsInvalid) throw new InvalidOperationException($"Handle is closed or invalid");
-			PermissionRequestInterfaceData me = System.Runtime.InteropServices.Marshal.PtrToStructure<PermissionRequestInterfaceData>(handle);
-			return me.Allow;
+			PermissionRequestInterfaceData data = System.Runtime.InteropServices.Marshal.PtrToStructure<PermissionRequestInterfaceData>(handle);
+			return data.Allow;
 		}
 		public PermissionRequestInterfaceData.DenyCallback GetDeny() {
 			if (IsClosed || IsInvalid) throw new InvalidOperationException($"Handle is closed or invalid");
-			PermissionRequestInterfaceData me = System.Runtime.InteropServices.Marshal.PtrToStructure<PermissionRequestInterfaceData>(handle);
-			return me.Deny;
+			PermissionRequestInterfaceData data = System.Runtime.InteropServices.Marshal.PtrToStructure<PermissionRequestInterfaceData>(handle);
+			return data.Deny;
 		}
 		public bool Equals(PermissionRequestInterfaceHandle? other) {
 			if (other == null) return false;
@@ -152,8 +152,8 @@ namespace WebKit.Internal {
 			PermissionRequestInterfaceData* ret = (PermissionRequestInterfaceData*) GLib.Functions.MallocN((nuint)(data.Length), (nuint)structureSize);
 			var currentIterationPtr = ret;
 			for (int i = 0; i < data.Length; i++) {
-				var sizeofStructureHandle = (PermissionRequestInterfaceData*) data[i].Handle.DangerousGetHandle().ToPointer();
-				Buffer.MemoryCopy(sizeofStructureHandle, currentIterationPtr, structureSize, structureSize);
+				var item = (PermissionRequestInterfaceData*) data[i].Handle.DangerousGetHandle().ToPointer();
+				Buffer.MemoryCopy(item, currentIterationPtr, structureSize, structureSize);
 				currentIterationPtr++;
 			}
 			return new PermissionRequestInterfaceArrayOwnedHandle((nint) ret);

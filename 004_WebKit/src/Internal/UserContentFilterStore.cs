@@ -259,8 +259,8 @@ namespace WebKit.Internal {
 			for (int i = 0; i < length; i++)
 			{
 
-				var handle = new UserContentFilterStoreClassUnownedHandle(currentHandle).Copy();
-				managedArray[i] = new WebKit.UserContentFilterStoreClass(handle);
+				var ownedHandle = new UserContentFilterStoreClassUnownedHandle(currentHandle).Copy();
+				managedArray[i] = new WebKit.UserContentFilterStoreClass(ownedHandle);
 				var structSize = Marshal.SizeOf<UserContentFilterStoreClassData>();
 				currentHandle += structSize;
 			}

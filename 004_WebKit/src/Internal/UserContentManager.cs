@@ -250,8 +250,8 @@ namespace WebKit.Internal {
 			for (int i = 0; i < length; i++)
 			{
 
-				var handle = new UserContentManagerClassUnownedHandle(currentHandle).Copy();
-				managedArray[i] = new WebKit.UserContentManagerClass(handle);
+				var ownedHandle = new UserContentManagerClassUnownedHandle(currentHandle).Copy();
+				managedArray[i] = new WebKit.UserContentManagerClass(ownedHandle);
 				var structSize = Marshal.SizeOf<UserContentManagerClassData>();
 				currentHandle += structSize;
 			}

@@ -177,8 +177,8 @@ namespace WebKit.Internal {
 			for (int i = 0; i < length; i++)
 			{
 
-				var handle = new UserMediaPermissionRequestClassUnownedHandle(currentHandle).Copy();
-				managedArray[i] = new WebKit.UserMediaPermissionRequestClass(handle);
+				var ownedHandle = new UserMediaPermissionRequestClassUnownedHandle(currentHandle).Copy();
+				managedArray[i] = new WebKit.UserMediaPermissionRequestClass(ownedHandle);
 				var structSize = Marshal.SizeOf<UserMediaPermissionRequestClassData>();
 				currentHandle += structSize;
 			}

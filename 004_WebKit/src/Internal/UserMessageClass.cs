@@ -185,17 +185,17 @@ namespace WebKit.Internal {
 		}
 		public static UserMessageClassArrayOwnedHandle Create(WebKit.UserMessageClass[] data)
 		{
-			int managedSize = Marshal.SizeOf<UserMessageClassData>();
+			int size = Marshal.SizeOf<UserMessageClassData>();
 			// Allocates Length times SizeOf bytes in one block. For an empty array GLib returns
 			// null, giving an invalid handle.
-			UserMessageClassData* buffer = (UserMessageClassData*)GLib.Functions.MallocN((nuint)data.Length, (nuint)(managedSize));
+			UserMessageClassData* buffer = (UserMessageClassData*)GLib.Functions.MallocN((nuint)data.Length, (nuint)(size));
 			UserMessageClassData* current_ptr = buffer;
 			for (int i = 0; i < data.Length; ++i)
 			{
 				// The raw pointer is read without taking a reference, so each source element's
 				// handle must stay open until its bytes are copied.
 				UserMessageClassData* current_object = (UserMessageClassData*)(data[i].Handle.DangerousGetHandle());
-				System.Buffer.MemoryCopy(current_object, current_ptr, managedSize, managedSize);
+				System.Buffer.MemoryCopy(current_object, current_ptr, size, size);
 				current_ptr++;
 			}
 			return new UserMessageClassArrayOwnedHandle((IntPtr)buffer);

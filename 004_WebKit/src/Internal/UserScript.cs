@@ -103,7 +103,7 @@ namespace WebKit.Internal {
 			// of the same type, so copy and release stay paired.
 			return new WebKit.Internal.UserScriptOwnedHandle(
 			GObject.Internal.Functions.BoxedCopy(
-			(GObject.Type)WebKit.Internal.UserScript.GetGType(), handle));
+			WebKit.Internal.UserScript.GetGType(), handle));
 		}
 		/// <summary>
 		/// 
@@ -117,7 +117,7 @@ namespace WebKit.Internal {
 		{
 			return new WebKit.Internal.UserScriptUnownedHandle(
 			GObject.Internal.Functions.BoxedCopy(
-			(GObject.Type)WebKit.Internal.UserScript.GetGType(), handle));
+			WebKit.Internal.UserScript.GetGType(), handle));
 		}
 		public bool Equals(UserScriptHandle other)
 		{
@@ -179,7 +179,7 @@ namespace WebKit.Internal {
 		public static UserScriptOwnedHandle FromUnowned(IntPtr ptr)
 		{
 			return new WebKit.Internal.UserScriptOwnedHandle(GObject.Internal.Functions.BoxedCopy(
-				(GObject.Type)WebKit.Internal.UserScript.GetGType(), ptr));
+				WebKit.Internal.UserScript.GetGType(), ptr));
 		}
 		internal void SetMemoryPressure()
 		{
@@ -188,7 +188,7 @@ namespace WebKit.Internal {
 		{
 			// Release must use the same boxed type the copy used, so the type's own free function
 			// runs.
-			GObject.Internal.Functions.BoxedFree((GObject.Type)WebKit.Internal.UserScript.GetGType(), handle);
+			GObject.Internal.Functions.BoxedFree(WebKit.Internal.UserScript.GetGType(), handle);
 			return true;
 		}
 	}

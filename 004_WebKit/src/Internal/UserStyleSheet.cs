@@ -104,7 +104,7 @@ namespace WebKit.Internal {
 			// the same type.
 			return new WebKit.Internal.UserStyleSheetOwnedHandle(
 			GObject.Internal.Functions.BoxedCopy(
-			(GObject.Type)WebKit.Internal.UserStyleSheet.GetGType(), handle));
+			WebKit.Internal.UserStyleSheet.GetGType(), handle));
 		}
 		/// <summary>
 		/// 
@@ -118,7 +118,7 @@ namespace WebKit.Internal {
 		{
 			return new WebKit.Internal.UserStyleSheetUnownedHandle(
 			GObject.Internal.Functions.BoxedCopy(
-			(GObject.Type)WebKit.Internal.UserStyleSheet.GetGType(), handle));
+			WebKit.Internal.UserStyleSheet.GetGType(), handle));
 		}
 		public bool Equals(UserStyleSheetHandle other)
 		{
@@ -180,7 +180,7 @@ namespace WebKit.Internal {
 		public static UserStyleSheetOwnedHandle FromUnowned(IntPtr ptr)
 		{
 			return new WebKit.Internal.UserStyleSheetOwnedHandle(GObject.Internal.Functions.BoxedCopy(
-				(GObject.Type)WebKit.Internal.UserStyleSheet.GetGType(), ptr));
+				WebKit.Internal.UserStyleSheet.GetGType(), ptr));
 		}
 		internal void SetMemoryPressure()
 		{
@@ -188,7 +188,7 @@ namespace WebKit.Internal {
 		protected override bool ReleaseHandle()
 		{
 			// Pairs with the boxed copies above; both sides use the style sheet type.
-			GObject.Internal.Functions.BoxedFree((GObject.Type)WebKit.Internal.UserStyleSheet.GetGType(), handle);
+			GObject.Internal.Functions.BoxedFree(WebKit.Internal.UserStyleSheet.GetGType(), handle);
 			return true;
 		}
 	}

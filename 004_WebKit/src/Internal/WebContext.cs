@@ -13,7 +13,7 @@ namespace WebKit.Internal {
 	public class WebContext
 	{
 		/// <summary>
-		/// Returns the GType as a raw UIntPtr; callers cast it to GObject.Type, as the boxed
+		/// Returns the GType as a raw UIntPtr; callers convert it to GObject.Type, as the boxed
 		/// helpers in this namespace do.
 		/// </summary>
 		[DllImport("WebKit", EntryPoint = "webkit_web_context_get_type", CallingConvention = CallingConvention.Cdecl)]
@@ -399,17 +399,17 @@ namespace WebKit.Internal {
 		}
 		public static WebContextClassArrayOwnedHandle Create(WebKit.WebContextClass[] data)
 		{
-			int managedSize = Marshal.SizeOf<WebContextClassData>();
+			int size = Marshal.SizeOf<WebContextClassData>();
 			// One block of Length times SizeOf bytes; a zero-length input yields a null, invalid
 			// handle.
-			WebContextClassData* buffer = (WebContextClassData*)GLib.Functions.MallocN((nuint)data.Length, (nuint)(managedSize));
+			WebContextClassData* buffer = (WebContextClassData*)GLib.Functions.MallocN((nuint)data.Length, (nuint)(size));
 			WebContextClassData* current_ptr = buffer;
 			for (int i = 0; i < data.Length; ++i)
 			{
 				// Reads each element through its raw pointer without a reference, so every element
 				// handle must be open during the copy.
 				WebContextClassData* current_object = (WebContextClassData*)(data[i].Handle.DangerousGetHandle());
-				System.Buffer.MemoryCopy(current_object, current_ptr, managedSize, managedSize);
+				System.Buffer.MemoryCopy(current_object, current_ptr, size, size);
 				current_ptr++;
 			}
 			return new WebContextClassArrayOwnedHandle((IntPtr)buffer);

@@ -149,8 +149,8 @@ namespace WebKit.Internal {
 			var mem = (WebResourceClassData*)GLib.Functions.MallocN((nuint)data!.Length, (nuint)structureSize);
 			var ptr = mem;
 			for (var i = 0; i < data.Length; i++) {
-				var managedObject = (WebResourceClassData*)data[i].Handle.DangerousGetHandle();
-				System.Buffer.MemoryCopy(managedObject, ptr, structureSize, structureSize);
+				var item = (WebResourceClassData*)data[i].Handle.DangerousGetHandle();
+				System.Buffer.MemoryCopy(item, ptr, structureSize, structureSize);
 				ptr++;
 			}
 			return new WebResourceClassArrayOwnedHandle((IntPtr)mem);

@@ -76,13 +76,13 @@ namespace WebKit.Internal {
 			// An empty array gives a null block and so an invalid handle. MallocN checks count
 			// times size for overflow.
 			WebViewBaseClassData* ptr = (WebViewBaseClassData*)GLib.Functions.MallocN ((nuint)data.Length, (nuint)structSize);
-			WebViewBaseClassData* ptri = ptr;
+			WebViewBaseClassData* current = ptr;
 			for (int i = 0; i < data.Length; i++) {
 				// Each source is read through its raw pointer, so it must stay open during the
 				// copy. The bytes are copied shallowly.
-				WebViewBaseClassData* raw = (WebViewBaseClassData*)data [i].Handle.DangerousGetHandle ();
-				System.Buffer.MemoryCopy ((void*)raw, (void*)ptri, structSize, structSize);
-				ptri++;
+				WebViewBaseClassData* item = (WebViewBaseClassData*)data [i].Handle.DangerousGetHandle ();
+				System.Buffer.MemoryCopy (item, current, structSize, structSize);
+				current++;
 			}
 			return new WebViewBaseClassArrayOwnedHandle ((IntPtr)ptr);
 		}

@@ -267,8 +267,8 @@ namespace WebKit.Internal {
 			var mem = (WebsiteDataAccessPermissionRequestClassData*)GLib.Functions.MallocN((nuint)data!.Length, (nuint)structureSize);
 			var ptr = mem;
 			for (var i = 0; i < data.Length; i++) {
-				var managedObject = (WebsiteDataAccessPermissionRequestClassData*)data[i].Handle.DangerousGetHandle();
-				System.Buffer.MemoryCopy(managedObject, ptr, structureSize, structureSize);
+				var item = (WebsiteDataAccessPermissionRequestClassData*)data[i].Handle.DangerousGetHandle();
+				System.Buffer.MemoryCopy(item, ptr, structureSize, structureSize);
 				ptr++;
 			}
 			return new WebsiteDataAccessPermissionRequestClassArrayOwnedHandle((IntPtr)mem);
@@ -302,9 +302,9 @@ namespace WebKit.Internal {
 		/// The copy is released by BoxedFree when the new owned handle is disposed, independently
 		/// of this handle.
 		/// </summary>
-		public WebsiteDataOwnedHandle OwnedCopy() => new WebsiteDataOwnedHandle(GObject.Internal.Functions.BoxedCopy((GObject.Type)WebsiteData.GetGType(), this.handle));
+		public WebsiteDataOwnedHandle OwnedCopy() => new WebsiteDataOwnedHandle(GObject.Internal.Functions.BoxedCopy(WebsiteData.GetGType(), this.handle));
 
-		public WebsiteDataUnownedHandle UnownedCopy() => new WebsiteDataUnownedHandle(GObject.Internal.Functions.BoxedCopy((GObject.Type)WebsiteData.GetGType(), this.handle));
+		public WebsiteDataUnownedHandle UnownedCopy() => new WebsiteDataUnownedHandle(GObject.Internal.Functions.BoxedCopy(WebsiteData.GetGType(), this.handle));
 
 		public bool Equals(WebsiteDataHandle? other)
 		{
@@ -349,7 +349,7 @@ namespace WebKit.Internal {
 		/// Copies rather than adopting ptr, so whoever supplied the pointer keeps its own reference
 		/// and its own duty to release it.
 		/// </summary>
-		public static WebsiteDataOwnedHandle FromUnowned(IntPtr ptr) => new WebsiteDataOwnedHandle(GObject.Internal.Functions.BoxedCopy((GObject.Type)WebsiteData.GetGType(), ptr));
+		public static WebsiteDataOwnedHandle FromUnowned(IntPtr ptr) => new WebsiteDataOwnedHandle(GObject.Internal.Functions.BoxedCopy(WebsiteData.GetGType(), ptr));
 
 		internal void SetMemoryPressure() { }
 
@@ -357,7 +357,7 @@ namespace WebKit.Internal {
 		{
 			// Must use the same GType as the BoxedCopy that produced this handle, or a different
 			// free function runs.
-			GObject.Internal.Functions.BoxedFree((GObject.Type)WebsiteData.GetGType(), this.handle);
+			GObject.Internal.Functions.BoxedFree(WebsiteData.GetGType(), this.handle);
 			return true;
 		}
 	}
@@ -731,8 +731,8 @@ namespace WebKit.Internal {
 			var mem = (WebsiteDataManagerClassData*)GLib.Functions.MallocN((nuint)data!.Length, (nuint)structureSize);
 			var ptr = mem;
 			for (var i = 0; i < data.Length; i++) {
-				var managedObject = (WebsiteDataManagerClassData*)data[i].Handle.DangerousGetHandle();
-				System.Buffer.MemoryCopy(managedObject, ptr, structureSize, structureSize);
+				var item = (WebsiteDataManagerClassData*)data[i].Handle.DangerousGetHandle();
+				System.Buffer.MemoryCopy(item, ptr, structureSize, structureSize);
 				ptr++;
 			}
 			return new WebsiteDataManagerClassArrayOwnedHandle((IntPtr)mem);
