@@ -158,7 +158,7 @@ public sealed class SyncWorker : IDisposable
 		{
 			_wake.Release();
 		}
-		catch (Exception value) when (value is SemaphoreFullException || value is ObjectDisposedException)
+		catch (Exception error) when (error is SemaphoreFullException || error is ObjectDisposedException)
 		{
 		}
 	}
@@ -202,7 +202,7 @@ public sealed class SyncWorker : IDisposable
 			{
 				await _wake.WaitAsync(waits, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
 			}
-			catch (Exception value2) when (value2 is OperationCanceledException || value2 is ObjectDisposedException)
+			catch (Exception error) when (error is OperationCanceledException || error is ObjectDisposedException)
 			{
 				break;
 			}
@@ -212,8 +212,8 @@ public sealed class SyncWorker : IDisposable
 	{
 		ForgetGone();
 		// At most Batch operations are taken per pass.
-		IReadOnlyList<Operation> readOnlyList = _work.Ready(Batch);
-		if (readOnlyList.Count == 0)
+		IReadOnlyList<Operation> batch = _work.Ready(Batch);
+		if (batch.Count == 0)
 		{
 			return default(WorkPass);
 		}
@@ -221,12 +221,12 @@ public sealed class SyncWorker : IDisposable
 		// Structural operations run one at a time and before everything else, in batch order. A
 		// folder created here is then indexed before an upload into it calls FolderAt, which would
 		// otherwise throw parent_unknown.
-		foreach (Operation operation in readOnlyList.Where(Structural))
+		foreach (Operation operation in batch.Where(Structural))
 		{
 			await OneAsync(operation, pass, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
 		}
-		using SemaphoreSlim slots = new SemaphoreSlim(4, 4);
-		await Task.WhenAll(from operation in readOnlyList.Where((Operation o) => !Structural(o))
+		using SemaphoreSlim slots = new SemaphoreSlim(Parallelism, Parallelism);
+		await Task.WhenAll(from operation in batch.Where((Operation o) => !Structural(o))
 			select Lease(operation)).ConfigureAwait(continueOnCapturedContext: false);
 		WorkPass result = pass.Freeze();
 		if (result.Carried > 0)
@@ -253,18 +253,18 @@ public sealed class SyncWorker : IDisposable
 		// a folder, or is superseded, or when their folder no longer exists.
 		foreach (Operation item in _work.Stuck(200))
 		{
-			string text = Read(item).Path;
-			if (string.IsNullOrEmpty(text))
+			string path = Read(item).Path;
+			if (string.IsNullOrEmpty(path))
 			{
 				continue;
 			}
-			bool num = item.Kind switch
+			bool obsolete = item.Kind switch
 			{
-				OperationKind.Upload => _scanner.Inspect(text) is not { } disk || disk.IsDirectory || Superseded(item, disk, text), 
-				OperationKind.CreateFolder => _scanner.Inspect(text) is not { IsDirectory: true }, 
+				OperationKind.Upload => _scanner.Inspect(path) is not { } disk || disk.IsDirectory || Superseded(item, disk, path), 
+				OperationKind.CreateFolder => _scanner.Inspect(path) is not { IsDirectory: true }, 
 				_ => false, 
 			};
-			if (num)
+			if (obsolete)
 			{
 				_work.Complete(item.Id);
 			}
@@ -355,19 +355,19 @@ public sealed class SyncWorker : IDisposable
 			}
 			// The tuple is (Code, Definitive, IsStale, IsNetwork). Only the network flag, not the
 			// stale flag, is passed to Fail; the stale flag only raises FeedStale.
-			var (text, definitive, flag, item) = Classify(e);
-			if (flag)
+			var (code, definitive, stale, network) = Classify(e);
+			if (stale)
 			{
 				FeedStale?.Invoke(this, EventArgs.Empty);
 			}
-			FailureOutcome failureOutcome = _work.Fail(operation, text, definitive, item);
-			DebugTrace.Note("travail", Traced(operation, string.Create(CultureInfo.InvariantCulture, $"échec {text} {failureOutcome} {e.GetType().Name}"), started));
-			if (failureOutcome == FailureOutcome.GivenUp && Describe(operation) is { } activityRecord2)
+			FailureOutcome failureOutcome = _work.Fail(operation, code, definitive, network);
+			DebugTrace.Note("travail", Traced(operation, string.Create(CultureInfo.InvariantCulture, $"échec {code} {failureOutcome} {e.GetType().Name}"), started));
+			if (failureOutcome == FailureOutcome.GivenUp && Describe(operation) is { } line)
 			{
-				Record(activityRecord2 with
+				Record(line with
 				{
 					Succeeded = false,
-					Code = text
+					Code = code
 				});
 			}
 			pass.Failed(failureOutcome);
@@ -460,10 +460,8 @@ public sealed class SyncWorker : IDisposable
 		{
 			return null;
 		}
-		Guid? entryId = operation.EntryId;
-		string path2 = path;
 		long? size = ((indexedEntry != null && indexedEntry.Kind == EntryKind.File) ? new long?(indexedEntry!.Size) : null);
-		return Line(activityKind.Value, entryId, path2, size);
+		return Line(activityKind.Value, operation.EntryId, path, size);
 	}
 	private ActivityRecord Line(ActivityKind kind, Guid? entryId, string path, long? size)
 	{
@@ -506,8 +504,8 @@ public sealed class SyncWorker : IDisposable
 		{
 			throw new DeferredException("remote_changed");
 		}
-		var (text, name) = Split(path);
-		IndexedEntry parent = FolderAt(text);
+		var (parentPath, name) = Split(path);
+		IndexedEntry parent = FolderAt(parentPath);
 		UploadOutcome outcome;
 		using (TransferTicket? ticket = _board?.Start(TransferDirection.Upload, name, path, diskItem.Size))
 		{
@@ -543,19 +541,19 @@ public sealed class SyncWorker : IDisposable
 	{
 		string path = Read(operation).Path;
 		DiskItem diskItem;
-		string parent;
+		string parentPath;
 		string name;
-		IndexedEntry parent2;
+		IndexedEntry parent;
 		DriveEntry mirror;
 		if (string.IsNullOrEmpty(path) || (diskItem = _scanner.Inspect(path)) == null || !diskItem.IsDirectory)
 		{
 			return null;
 		}
-		(parent, name) = Split(path);
-		parent2 = FolderAt(parent);
+		(parentPath, name) = Split(path);
+		parent = FolderAt(parentPath);
 		try
 		{
-			mirror = await _client.CreateFolderAsync(parent2.EntryId, name, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
+			mirror = await _client.CreateFolderAsync(parent.EntryId, name, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
 		}
 		catch (HttpRequestException ex) when (ex.StatusCode == HttpStatusCode.Conflict)
 		{
@@ -582,27 +580,27 @@ public sealed class SyncWorker : IDisposable
 		{
 			return null;
 		}
-		var (text, name) = Split(target);
-		IndexedEntry indexedEntry2 = FolderAt(text);
-		Guid g = indexedEntry2.EntryId;
+		var (parentPath, name) = Split(target);
+		IndexedEntry parent = FolderAt(parentPath);
+		Guid targetParentId = parent.EntryId;
 		Guid? parentId = entry.ParentId;
 		// The parent counts as changed also when the entry has no parent. The name comparison is
 		// ordinal, so a case-only rename still goes to the server.
-		bool flag = !parentId.HasValue || g != parentId.GetValueOrDefault();
-		bool flag2 = !string.Equals(name, entry.Name, StringComparison.Ordinal);
+		bool parentChanged = !parentId.HasValue || targetParentId != parentId.GetValueOrDefault();
+		bool nameChanged = !string.Equals(name, entry.Name, StringComparison.Ordinal);
 		// The server already matches the target, so only the index and placeholder state are
 		// brought in line and no activity is recorded.
-		if (!flag && !flag2)
+		if (!parentChanged && !nameChanged)
 		{
 			Settle(entry, Mirror(entry), target, entry.ContentHash, null, claim: false);
 			MovedHere.Agree(_index, entry, target);
 			return null;
 		}
-		DriveEntry fresh = await _client.UpdateEntryAsync(id, entry.Revision, flag2 ? name : null, flag ? new Guid?(indexedEntry2.EntryId) : null, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
+		DriveEntry fresh = await _client.UpdateEntryAsync(id, entry.Revision, nameChanged ? name : null, parentChanged ? new Guid?(parent.EntryId) : null, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
 		Settle(entry, fresh, target, entry.ContentHash, null, claim: false);
 		MovedHere.Agree(_index, entry, target);
 		// When both parent and name changed, the activity is reported as Moved.
-		return Line(flag ? ActivityKind.Relocated : ActivityKind.Renamed, id, target, (entry.Kind == EntryKind.File) ? new long?(entry.Size) : null);
+		return Line(parentChanged ? ActivityKind.Relocated : ActivityKind.Renamed, id, target, (entry.Kind == EntryKind.File) ? new long?(entry.Size) : null);
 	}
 	private async Task<ActivityRecord?> TrashAsync(Operation operation, CancellationToken cancellationToken)
 	{
@@ -655,7 +653,7 @@ public sealed class SyncWorker : IDisposable
 			}
 			return false;
 		}
-		catch (Exception value) when (value is IOException || value is UnauthorizedAccessException || value is COMException)
+		catch (Exception error) when (error is IOException || error is UnauthorizedAccessException || error is COMException)
 		{
 			return false;
 		}
@@ -666,13 +664,13 @@ public sealed class SyncWorker : IDisposable
 		{
 			return;
 		}
-		string text = indexedEntry.SyncedPath ?? indexedEntry.RemotePath;
-		if (text == null || text.Length <= 0)
+		string path = indexedEntry.SyncedPath ?? indexedEntry.RemotePath;
+		if (path == null || path.Length <= 0)
 		{
 			throw new DeferredException("path_unknown");
 		}
 		// The placeholder is pinned first, so a throw there leaves the index pin state unchanged.
-		_placeholders?.SetPin(text, state, indexedEntry.Kind == EntryKind.Folder);
+		_placeholders?.SetPin(path, state, indexedEntry.Kind == EntryKind.Folder);
 		_index.SetPinState(operation.EntryId.Value, state);
 	}
 	/// <summary>
@@ -681,8 +679,8 @@ public sealed class SyncWorker : IDisposable
 	/// </summary>
 	private void Settle(IndexedEntry? previous, DriveEntry fresh, string diskPath, string contentHash, DiskItem? observed = null, bool claim = true)
 	{
-		DiskItem observed2 = observed ?? _scanner.Inspect(diskPath);
-		string contentHash2 = contentHash ?? previous?.ContentHash;
+		DiskItem onDisk = observed ?? _scanner.Inspect(diskPath);
+		string hash = contentHash ?? previous?.ContentHash;
 		_index.Put(new IndexedEntry
 		{
 			EntryId = fresh.Id,
@@ -691,7 +689,7 @@ public sealed class SyncWorker : IDisposable
 			Kind = fresh.Kind,
 			Revision = fresh.Revision,
 			VersionId = (fresh.CurrentVersionId ?? previous?.VersionId),
-			ContentHash = contentHash2,
+			ContentHash = hash,
 			Size = fresh.Size,
 			RemoteMTime = fresh.MTime,
 			RemoteState = ((!fresh.TrashedAt.HasValue) ? RemoteState.Present : RemoteState.Trashed),
@@ -707,7 +705,7 @@ public sealed class SyncWorker : IDisposable
 		_index.RepairPaths(new[] { fresh.Id });
 		// Size stays at the previous value for directories. The local file id prefers the previous
 		// one over a fresh read.
-		_index.MarkSynced(fresh.Id, fresh.Revision, contentHash2, diskPath, previous?.LocalFileId ?? _scanner.IdentityOf(diskPath), ((observed2 != null) ? new DateTimeOffset?(observed2!.MTime) : previous?.LocalMTime), ((observed2 != null && !observed2!.IsDirectory) ? new long?(observed2!.Size) : previous?.LocalSize));
+		_index.MarkSynced(fresh.Id, fresh.Revision, hash, diskPath, previous?.LocalFileId ?? _scanner.IdentityOf(diskPath), ((onDisk != null) ? new DateTimeOffset?(onDisk!.MTime) : previous?.LocalMTime), ((onDisk != null && !onDisk!.IsDirectory) ? new long?(onDisk!.Size) : previous?.LocalSize));
 		Adopt(fresh, diskPath, claim);
 	}
 	private void Adopt(DriveEntry fresh, string diskPath, bool claim)
@@ -728,24 +726,24 @@ public sealed class SyncWorker : IDisposable
 				_placeholders!.SetInSync(diskPath, inSync: true);
 			}
 		}
-		catch (Exception value) when (value is COMException || value is IOException || value is UnauthorizedAccessException)
+		catch (Exception error) when (error is COMException || error is IOException || error is UnauthorizedAccessException)
 		{
 		}
 		try
 		{
 			// An empty parent is the root, which only the native placeholder implementation can
 			// mark in sync.
-			string text = IndexPaths.Parent(diskPath);
-			if (text != null && text.Length > 0)
+			string parentPath = IndexPaths.Parent(diskPath);
+			if (parentPath != null && parentPath.Length > 0)
 			{
-				_placeholders!.SetInSync(text, inSync: true);
+				_placeholders!.SetInSync(parentPath, inSync: true);
 			}
 			else if (_placeholders is PlaceholdersNative { } placeholdersNative)
 			{
 				placeholdersNative.SetRootInSync();
 			}
 		}
-		catch (Exception value2) when (value2 is COMException || value2 is IOException || value2 is UnauthorizedAccessException)
+		catch (Exception error) when (error is COMException || error is IOException || error is UnauthorizedAccessException)
 		{
 		}
 	}
@@ -777,10 +775,10 @@ public sealed class SyncWorker : IDisposable
 	private static (string Parent, string Name) Split(string relativePath)
 	{
 		// For example, "a\b\c.txt" gives ("a\b", "c.txt"), and "c.txt" gives ("", "c.txt").
-		int num = relativePath.LastIndexOf('\\');
-		if (num >= 0)
+		int cut = relativePath.LastIndexOf('\\');
+		if (cut >= 0)
 		{
-			return (Parent: relativePath.Substring(0, num), Name: relativePath.Substring(num + 1));
+			return (Parent: relativePath.Substring(0, cut), Name: relativePath.Substring(cut + 1));
 		}
 		return (Parent: string.Empty, Name: relativePath);
 	}
@@ -818,10 +816,10 @@ public sealed class SyncWorker : IDisposable
 		{
 			return Quiet;
 		}
-		TimeSpan timeSpan = due.Value - _now();
-		if (timeSpan >= TimeSpan.Zero)
+		TimeSpan left = due.Value - _now();
+		if (left >= TimeSpan.Zero)
 		{
-			return (timeSpan <= Quiet) ? timeSpan : Quiet;
+			return (left <= Quiet) ? left : Quiet;
 		}
 		return TimeSpan.Zero;
 	}
@@ -845,7 +843,7 @@ public sealed class SyncWorker : IDisposable
 			HttpRequestException ex => (Named(ex.StatusCode), true, Stale(ex.StatusCode), Passing(ex.StatusCode)), 
 			UnauthorizedAccessException _ => ("access_denied", true, false, false), 
 			HttpIOException _ => ("unreachable", true, false, true), 
-			IOException ex3 when InUse(ex3) => ("file_in_use", true, false, true), 
+			IOException io when InUse(io) => ("file_in_use", true, false, true), 
 			IOException _ => ("read_error", true, false, false), 
 			OperationCanceledException _ => ("timeout", true, false, true), 
 			JsonException _ => ("unreachable", true, false, true), 
@@ -857,8 +855,8 @@ public sealed class SyncWorker : IDisposable
 		// Only these two HResult values count as the file being in use.
 		return e.HResult switch
 		{
-			-2147024864 => true, 
-			-2147024863 => true, 
+			DiskWriter.SharingViolation => true, 
+			DiskWriter.LockViolation => true, 
 			_ => false, 
 		};
 	}
