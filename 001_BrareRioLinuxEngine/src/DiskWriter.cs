@@ -29,8 +29,8 @@ public sealed class DiskWriter
     private readonly Func<DateTimeOffset> _now;
 
     // HRESULT 0x80070020 and 0x80070021 – somebody has the file open or locked.
-    private const int SharingViolation = unchecked((int)0x80070020);
-    private const int LockViolation = unchecked((int)0x80070021);
+    internal const int SharingViolation = unchecked((int)0x80070020);
+    internal const int LockViolation = unchecked((int)0x80070021);
 
     /// <param name="device">The device name that goes into the names of set-aside copies; the
     /// machine's name when none is given.</param>

@@ -115,7 +115,7 @@ public static class SettingsRules
                 ? "invalid_download_limit_kbps"
                 : !IsLanguage(settings.Language)
                     ? "invalid_language"
-                    : settings.Exclusions is null || settings.Exclusions.Count > 100
+                    : settings.Exclusions is null || settings.Exclusions.Count > ClientSettings.MaxExclusions
                         || !settings.Exclusions.All(IsPattern)
                             ? "invalid_exclusions"
                             : null;
@@ -124,7 +124,7 @@ public static class SettingsRules
     /// <summary>
     /// Accepted values are 0 or 64 through 1,000,000, so 1 to 63 is refused.
     /// </summary>
-    public static bool IsLimit(long kbps) => kbps is 0 or >= 64 and <= 1_000_000;
+    public static bool IsLimit(long kbps) => kbps is 0 or >= ClientSettings.MinLimitKbps and <= ClientSettings.MaxLimitKbps;
 
     public static bool IsLanguage(string? value) => value is "auto" or "fr" or "en";
 
@@ -136,7 +136,7 @@ public static class SettingsRules
     {
         // The length is tested before the whitespace test, so an all-space pattern of valid length
         // is still refused.
-        if (value is not { Length: > 0 and <= 260 }
+        if (value is not { Length: > 0 and <= ClientSettings.MaxPatternLength }
             || string.IsNullOrWhiteSpace(value))
         {
             return false;
@@ -201,7 +201,7 @@ public static class SettingsRules
     {
         result = Array.Empty<string>();
         // The cap of 100 applies to the raw count, before duplicates are removed.
-        if (value is not JsonArray list || list.Count > 100)
+        if (value is not JsonArray list || list.Count > ClientSettings.MaxExclusions)
         {
             return false;
         }

@@ -232,23 +232,23 @@ public sealed class WebBridge
 
     private JsonNode Status()
     {
-        var work = _service.Status;
+        var status = _service.Status;
         // A failing backup database becomes zero counts rather than a failed status frame.
         var backups = BackupTally();
         return JsonSerializer.SerializeToNode(new StatusPayload
         {
-            Activity = Name(work.Activity),
-            Reason = work.Because is { } reason ? TransferConditions.ErrorCode(reason) : null,
+            Activity = Name(status.Activity),
+            Reason = status.Because is { } reason ? TransferConditions.ErrorCode(reason) : null,
             Stage = _service.Stage.ToString().ToLowerInvariant(),
-            Pending = work.Tally.Pending,
-            Missing = work.Tally.Missing,
+            Pending = status.Tally.Pending,
+            Missing = status.Tally.Missing,
             // A name the service refused is this account's failure, not the item's, so it is merged
             // in rather than kept in its own column: one engine code paints the same orange for both.
-            Failed = work.Tally.Failed + _service.RefusedNameCount,
-            Unsyncable = work.Tally.Unsyncable,
-            Queued = work.Tally.Queued,
-            UsedBytes = work.UsedBytes,
-            QuotaBytes = work.QuotaBytes,
+            Failed = status.Tally.Failed + _service.RefusedNameCount,
+            Unsyncable = status.Tally.Unsyncable,
+            Queued = status.Tally.Queued,
+            UsedBytes = status.UsedBytes,
+            QuotaBytes = status.QuotaBytes,
             Paused = _service.Paused,
             PausedUntil = Moment(_service.PausedUntil),
             LastSyncedAt = Moment(_service.LastSyncedAt),
@@ -272,7 +272,7 @@ public sealed class WebBridge
             HeldBytes = _service.HeldBytes,
             AvatarKey = _service.AvatarKey,
             TrashRetentionSeconds = _service.TrashRetentionSeconds,
-            Hold = work.AccountHold is { } hold ? TransferConditions.ErrorCode(hold) : null,
+            Hold = status.AccountHold is { } hold ? TransferConditions.ErrorCode(hold) : null,
             AwaitingBrowser = _service.AwaitingBrowser,
             LongPaths = _service.LongPathCount,
             LongPathsKey = _service.LongPathsKey,
@@ -574,7 +574,7 @@ public sealed class WebBridge
         var status = _service.Status;
         var prefs = _service.Preferences;
         var backups = BackupTally();
-        var state = new DiagnosticState
+        return new DiagnosticState
         {
             ExportedAt = Moment(DateTimeOffset.UtcNow),
             Version = AppVersion.Current,
@@ -614,7 +614,6 @@ public sealed class WebBridge
                 ["exclusions"] = prefs.Exclusions.Count.ToString(CultureInfo.InvariantCulture),
             },
         };
-        return state;
     }
 
     private string OpenUrl(BridgeMessage message)
@@ -720,8 +719,8 @@ public sealed class WebBridge
             StartupState? startup = null;
             // The login switch is touched only when the frame carried that field. A frame with
             // only limits never writes it.
-            if (check.StartOnLogin is { } log)
-                startup = await _startup.SetAsync(log).ConfigureAwait(false);
+            if (check.StartOnLogin is { } startOnLogin)
+                startup = await _startup.SetAsync(startOnLogin).ConfigureAwait(false);
 
             var before = _service.Preferences;                   // re-read now, never the pre-await snapshot
             // The frame is applied again to the preferences as they stand after the wait. An
@@ -991,7 +990,7 @@ public sealed class WebBridge
         if (bytes is null) return Fail(message, "unknown_entry");
         // Unmeasurable is not crowded: the page's own estimate is the one that refuses then, and a
         // refusal here on no number would be this code guessing the page wrong.
-        if (free is { } space && bytes.Value > space - 512L * 1024 * 1024)   // half a gigabyte kept free
+        if (free is { } space && bytes.Value > space - SyncService.LocalMargin)   // half a gigabyte kept free
         {
             // This is the same reserve and the same arithmetic as at first run: the folder's
             // worst-case size must fit in free space minus 512 MiB. When free space is unknown,
@@ -1032,7 +1031,7 @@ public sealed class WebBridge
         // 10,200,547,328 bytes, so a selection of exactly 10 GiB is refused. With less than 512
         // MiB free the ceiling goes negative, and any selection, even one of zero bytes, is
         // refused.
-        if (free is { } space && selected.Value > space - 512L * 1024 * 1024)   // half a gigabyte kept free
+        if (free is { } space && selected.Value > space - SyncService.LocalMargin)   // half a gigabyte kept free
         {
             DebugTrace.Note("dossiers", $"premier choix refusé, place {selected.Value} o sur {space} o");
             return Fail(message, "local_space");

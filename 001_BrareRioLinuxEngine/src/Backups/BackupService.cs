@@ -53,7 +53,7 @@ public sealed class BackupService : IBackupService, IDisposable
     /// <summary>What the computer's language is at the moment the answer is needed — read fresh each
     /// time, because asking once when the list was built answered for everything after, even
     /// twenty minutes later.</summary>
-    public Func<string> Language { get; init; } = KnownFolders.WindowsLanguage;
+    public Func<string> Language { get; init; } = KnownFolders.SessionLanguage;
 
     /// <summary>Calm-down delay for the live watcher, 2 s by default. Still settable from code (a test
     /// that waits on it in real time needs it shorter).</summary>
@@ -212,7 +212,7 @@ public sealed class BackupService : IBackupService, IDisposable
             {
                 Items = [.. _list.Items.Where(r => r.Id != id)],
                 Removed = [.. _list.Removed.Where(t => !BackupPaths.Same(t.LocalPath, record.LocalPath))
-                    .Append(gone).TakeLast(50)],
+                    .Append(gone).TakeLast(BackupList.TombstoneCap)],
             };
             _store.Save(_list);
             _engines.Remove(id, out engine);

@@ -62,7 +62,7 @@ public sealed class HydrationHandler
 
         // Pieces are cut at segment boundaries, so an aligned segment keeps every piece start on a
         // block.
-        if (_tuning.Segment <= 0 || _tuning.Segment % 4096 != 0 || _tuning.MinSplit % 4096 != 0)
+        if (_tuning.Segment <= 0 || _tuning.Segment % Alignment != 0 || _tuning.MinSplit % Alignment != 0)
         {
             throw new ArgumentOutOfRangeException(nameof(tuning), "the segment and the least split must be multiples of 4096");
         }
@@ -221,12 +221,12 @@ public sealed class HydrationHandler
         // Without a record of what is on disk, the whole span up to the owed end is failed.
         foreach (var (from, to) in holes)
         {
-            Quietly(() => _cloud.FailTransfer(request.Handle, from, to - from, unchecked((int)0xC000CF18)));
+            Quietly(() => _cloud.FailTransfer(request.Handle, from, to - from, CloudFileStatus.AccessDenied));
         }
 
         // When nothing is missing, the request is answered with status 0 even though downloads are
         // refused.
-        return new HydrationOutcome(0, holes.Count == 0 ? 0 : unchecked((int)0xC000CF18));
+        return new HydrationOutcome(0, holes.Count == 0 ? 0 : CloudFileStatus.AccessDenied);
     }
 
     /// <summary>Runs a call whose failure must not end the read.</summary>
@@ -361,7 +361,7 @@ public sealed class HydrationHandler
                 // Linked to the fetch's life, so cancelling the fetch also stops this connection.
                 _stop = CancellationTokenSource.CreateLinkedTokenSource(fetch._life.Token);
                 _gate = new Lock();
-                _buffer = new byte[fetch._t.Chunk];
+                _buffer = new byte[fetch._tuning.Chunk];
                 // _to is what was asked of the server, and it never changes. _end can only shrink
                 // when the tail is handed off, and Take stops the stream once it is reached.
                 _end = to;
@@ -522,7 +522,7 @@ public sealed class HydrationHandler
                         fetch._request.Identity.EntryId, _from, _to - _from,
                         (piece, _) => ValueTask.FromResult(Take(piece.Span)),
                         fetch._request.Identity.VersionId == Guid.Empty ? null : fetch._request.Identity.VersionId,
-                        null, fetch._t.Stall, _stop.Token).ConfigureAwait(false);
+                        null, fetch._tuning.Stall, _stop.Token).ConfigureAwait(false);
 
                     // A pass that was refused says so itself, and one that delivered its last byte has already said that.
                     if (!_refused)
@@ -600,7 +600,7 @@ public sealed class HydrationHandler
                     // Held bytes are otherwise only sent when a chunk fills. This sends their
                     // aligned part once they have waited HoldAtMost, so a slow line still shows
                     // progress.
-                    if (aligned > 0 && fetch._time.GetElapsedTime(_handedAt) >= fetch._t.HoldAtMost && !Deliver(aligned))
+                    if (aligned > 0 && fetch._time.GetElapsedTime(_handedAt) >= fetch._tuning.HoldAtMost && !Deliver(aligned))
                     {
                         return false;
                     }
@@ -620,7 +620,7 @@ public sealed class HydrationHandler
 
                     // Take only runs when data arrives, so the coordinator calls this on every
                     // turn to release bytes held on a line that has gone quiet.
-                    if (aligned > 0 && !_refused && Fetch._time.GetElapsedTime(_handedAt) >= Fetch._t.HoldAtMost)
+                    if (aligned > 0 && !_refused && Fetch._time.GetElapsedTime(_handedAt) >= Fetch._tuning.HoldAtMost)
                     {
                         Deliver(aligned);
                     }
@@ -693,7 +693,7 @@ public sealed class HydrationHandler
         private readonly Action<long, long>? _delivered;
         private readonly CancellationToken _withdrawn;
         private readonly CancellationTokenSource _life;
-        private readonly HydrationTuning _t;
+        private readonly HydrationTuning _tuning;
         private readonly TimeProvider _time;
         private readonly long _startedAt;
         /// <summary>
@@ -733,13 +733,13 @@ public sealed class HydrationHandler
         {
             _owner = owner; _request = request; _plan = plan; _progress = progress; _delivered = delivered; _withdrawn = withdrawn;
             _life = CancellationTokenSource.CreateLinkedTokenSource(withdrawn);
-            _t = owner._tuning;
+            _tuning = owner._tuning;
             _time = owner._time;
             _startedAt = _time.GetTimestamp();
             _quietSince = _startedAt;
             _lastDelivery = _startedAt;
             _lastTurn = _startedAt;
-            _blocks = (int)Math.Min(int.MaxValue / 2, (plan.Length + _t.Segment - 1) / _t.Segment);
+            _blocks = (int)Math.Min(int.MaxValue / 2, (plan.Length + _tuning.Segment - 1) / _tuning.Segment);
 
             if (plan.Length <= 0)
             {
@@ -769,7 +769,7 @@ public sealed class HydrationHandler
             // Worked example: a 1 MiB range with a 128 KiB least split halves at 512 KiB. Both
             // halves reach the 256 KiB minimum, so two lanes can start at once.
             if (plan.End <= NextBoundary(plan.Start)
-                && middle - plan.Start >= 2 * _t.MinSplit && plan.End - middle >= 2 * _t.MinSplit)
+                && middle - plan.Start >= 2 * _tuning.MinSplit && plan.End - middle >= 2 * _tuning.MinSplit)
             {
                 // A range that fits in one segment is cut in two, so the halves can be met by separate lanes at the same time.
                 _waiting.Add(new Waiting(plan.Start, middle, 0, 0));
@@ -849,9 +849,9 @@ public sealed class HydrationHandler
             if (FileSize > 0 && _request.Offset >= FileSize)
             {
                 // Reads of an empty file take the empty transfer below instead.
-                Cloud.FailTransfer(_request.Handle, _request.Offset, Math.Max(_request.Length, 1), unchecked((int)0xC000CF0B));
+                Cloud.FailTransfer(_request.Handle, _request.Offset, Math.Max(_request.Length, 1), CloudFileStatus.InvalidRequest);
 
-                return new HydrationOutcome(0, unchecked((int)0xC000CF0B));
+                return new HydrationOutcome(0, CloudFileStatus.InvalidRequest);
             }
 
             Cloud.TransferData(_request.Handle, _plan.Start, []);
@@ -902,7 +902,7 @@ public sealed class HydrationHandler
 
                 // The loop wakes on the tick, on any connection ending, or when the queued first
                 // lane arrives, whichever comes first.
-                var wake = new List<Task> { Task.Delay(_t.Tick, _time, _life.Token) };
+                var wake = new List<Task> { Task.Delay(_tuning.Tick, _time, _life.Token) };
 
                 wake.AddRange(_running.Select(static r => r.Finished));
 
@@ -927,7 +927,7 @@ public sealed class HydrationHandler
 
             // At most three pauses are forgiven per fetch, so repeated long gaps cannot put off
             // giving up forever.
-            if (gap < _t.PauseLongerThan || _pauses >= 3)
+            if (gap < _tuning.PauseLongerThan || _pauses >= 3)
             {
                 return;
             }
@@ -968,7 +968,7 @@ public sealed class HydrationHandler
 
                 _running.RemoveAt(i);
 
-                if (request.Received >= _t.Measurable)
+                if (request.Received >= _tuning.Measurable)
                 {
                     _owner._paces.Observe(request.Id, request.Pace());
                 }
@@ -1106,14 +1106,14 @@ public sealed class HydrationHandler
             }
 
             // A piece has been tried as often as it is allowed to be.
-            if (_waiting.Any(w => w.Failures >= _t.MaxFailures))
+            if (_waiting.Any(w => w.Failures >= _tuning.MaxFailures))
             {
                 return _lastError ?? new IOException("the range failed too many times");
             }
 
             // The network being away is given up on once it has been away for a while and nothing has come down.
-            if (_unreachable >= _t.Offline
-                && _time.GetElapsedTime(_unreachableSince, _lastUnreachable) >= _t.OfflineSpan
+            if (_unreachable >= _tuning.Offline
+                && _time.GetElapsedTime(_unreachableSince, _lastUnreachable) >= _tuning.OfflineSpan
                 && DeliveredTotal() == 0)
             {
                 // _done also holds what was on disk at the start, so when any of the range was
@@ -1122,7 +1122,7 @@ public sealed class HydrationHandler
             }
 
             // The most recent delivery is checked, not how long the current connection has been open.
-            if (Quiet() >= _t.GiveUp)
+            if (Quiet() >= _tuning.GiveUp)
             {
                 return _lastError ?? new TimeoutException("nothing arrived for too long");
             }
@@ -1161,7 +1161,7 @@ public sealed class HydrationHandler
             foreach (var request in _running)
             {
                 // A request that has only come down a few bytes says nothing about the speed of the line.
-                if (request.Received >= _t.Measurable)
+                if (request.Received >= _tuning.Measurable)
                 {
                     var pace = request.Pace();
 
@@ -1197,7 +1197,7 @@ public sealed class HydrationHandler
 
                 // LastByte starts at creation, so a connection that never answered is dropped
                 // after Stall as well.
-                if (Since(request.LastByte) >= _t.Stall)
+                if (Since(request.LastByte) >= _tuning.Stall)
                 {
                     // When the download is limited, the slow part is this machine rather than this connection: nothing is gained by opening
                     // another one to the same limit.
@@ -1212,11 +1212,11 @@ public sealed class HydrationHandler
                 // A connection running markedly behind the best one is put down, so its rest goes out again.
                 if (_restarts < MaxRestarts
                     && request.FirstByte != 0
-                    && !(Since(request.FirstByte) < _t.SlowGrace)
-                    && !(request.Eta() < _t.SplitWorth)
+                    && !(Since(request.FirstByte) < _tuning.SlowGrace)
+                    && !(request.Eta() < _tuning.SplitWorth)
                     && !Limited
                     && best > 0
-                    && request.Pace() * _t.SlowFactor < best)
+                    && request.Pace() * _tuning.SlowFactor < best)
                 {
                     // Restarts are bounded by MaxRestarts, which grows by one for each segment.
                     // Example: with a slow factor of 4 and a best pace of 8 MB/s, 1.5 MB/s is
@@ -1235,16 +1235,16 @@ public sealed class HydrationHandler
         {
             // Explorations share the restart budget and are spaced by ExploreEvery. A non-positive
             // ExploreBelow turns them off.
-            if (_t.ExploreBelow <= 0 || Limited || _explorations >= _t.MaxExplorations + _blocks / 8
-                || _restarts >= MaxRestarts || (_lastExploration != 0 && Since(_lastExploration) < _t.ExploreEvery))
+            if (_tuning.ExploreBelow <= 0 || Limited || _explorations >= _tuning.MaxExplorations + _blocks / 8
+                || _restarts >= MaxRestarts || (_lastExploration != 0 && Since(_lastExploration) < _tuning.ExploreEvery))
             {
                 return;
             }
 
             var slowest = _running
-                .Where(r => !r.Stopping && r.FirstByte != 0 && Since(r.FirstByte) >= _t.SlowGrace && r.Eta() >= _t.ExploreEta)
+                .Where(r => !r.Stopping && r.FirstByte != 0 && Since(r.FirstByte) >= _tuning.SlowGrace && r.Eta() >= _tuning.ExploreEta)
                 .Select(r => (Request: r, Pace: r.Pace()))
-                .Where(x => x.Pace < _t.ExploreBelow)
+                .Where(x => x.Pace < _tuning.ExploreBelow)
                 .OrderBy(x => x.Pace)
                 .Select(x => x.Request)
                 .FirstOrDefault();
@@ -1277,7 +1277,7 @@ public sealed class HydrationHandler
 
         private long Left() => _waiting.Sum(w => w.To - w.From) + _running.Sum(r => r.Remaining);
 
-        private int MaxRestarts => _t.MaxRestarts + _blocks;
+        private int MaxRestarts => _tuning.MaxRestarts + _blocks;
 
         /// <summary>Opens connections for pieces that do not have one and cuts the piece with the longest wait down for a lane that has come idle.</summary>
         private void StartWhatCan()
@@ -1286,7 +1286,7 @@ public sealed class HydrationHandler
 
             // Connections being stopped do not count against the per-file limit, although their
             // lanes are only given back once they are reaped.
-            while (_running.Count(r => !r.Stopping) < _t.LanesPerFile && !_owner.DownloadsRefused)
+            while (_running.Count(r => !r.Stopping) < _tuning.LanesPerFile && !_owner.DownloadsRefused)
             {
                 // Pieces still in backoff are skipped until their NotBefore passes.
                 var available = _waiting.FindIndex(w => w.NotBefore <= now);
@@ -1324,7 +1324,7 @@ public sealed class HydrationHandler
 
             // Splitting is only tried when nothing waits and a lane is free. Kept lanes that go
             // unused this turn are given back rather than held idle.
-            if (_waiting.Count > 0 || _running.Count(r => !r.Stopping) >= _t.LanesPerFile || Limited || _owner.DownloadsRefused)
+            if (_waiting.Count > 0 || _running.Count(r => !r.Stopping) >= _tuning.LanesPerFile || Limited || _owner.DownloadsRefused)
             {
                 ReturnSpares();
 
@@ -1335,10 +1335,10 @@ public sealed class HydrationHandler
             // so silent connections are not stacked up.
             var waitingForAByte = _running.Count(r => !r.Stopping && r.FirstByte == 0);
             var victim = _running
-                .Where(r => !r.Stopping && Since(r.StartedAt) >= _t.SplitAfter && r.Remaining >= 2 * _t.MinSplit)
+                .Where(r => !r.Stopping && Since(r.StartedAt) >= _tuning.SplitAfter && r.Remaining >= 2 * _tuning.MinSplit)
                 .Where(r => r.FirstByte != 0 || waitingForAByte < 2)
                 .Select(r => (Request: r, Eta: r.Eta()))
-                .Where(x => x.Eta >= _t.SplitWorth)
+                .Where(x => x.Eta >= _tuning.SplitWorth)
                 .OrderByDescending(x => x.Eta)
                 .Select(x => x.Request)
                 .FirstOrDefault();
@@ -1366,7 +1366,7 @@ public sealed class HydrationHandler
             // best pace.
             var keep = best > pace && pace > 0 ? pace / (pace + best) : 0.5;
 
-            if (victim.TrySplit(keep, _t.MinSplit) is { } handedOff)
+            if (victim.TrySplit(keep, _tuning.MinSplit) is { } handedOff)
             {
                 Start(handedOff.Start, handedOff.End, 0, extra);
             }
@@ -1451,7 +1451,7 @@ public sealed class HydrationHandler
         }
 
         /// <summary>The next multiple of the segment size above <paramref name="offset"/>.</summary>
-        private long NextBoundary(long offset) => offset - offset % _t.Segment + _t.Segment;
+        private long NextBoundary(long offset) => offset - offset % _tuning.Segment + _tuning.Segment;
 
         private void Start(long from, long to, int failures, HydrationLanes.Lane lane)
         {
@@ -1467,7 +1467,7 @@ public sealed class HydrationHandler
         /// <summary>Reports progress again when nothing has been delivered or reported for a while.</summary>
         private void KeepAlive()
         {
-            if (Since(Math.Max(Interlocked.Read(ref _lastDelivery), Interlocked.Read(ref _lastReport))) >= _t.KeepAlive)
+            if (Since(Math.Max(Interlocked.Read(ref _lastDelivery), Interlocked.Read(ref _lastReport))) >= _tuning.KeepAlive)
             {
                 Report(force: true);
             }
@@ -1519,7 +1519,7 @@ public sealed class HydrationHandler
 
             var now = _time.GetTimestamp();
 
-            if (!force && _time.GetElapsedTime(Interlocked.Read(ref _lastReport), now) < _t.ProgressEvery)
+            if (!force && _time.GetElapsedTime(Interlocked.Read(ref _lastReport), now) < _tuning.ProgressEvery)
             {
                 return;
             }
@@ -1576,7 +1576,7 @@ public sealed class HydrationHandler
             }
 
             // Everything from the first gap on is named as unanswered.
-            return Outcome(unchecked((int)0xC000CF16)) with { UnansweredOffset = holes[0].From, UnansweredLength = _plan.OwedEnd - holes[0].From };
+            return Outcome(CloudFileStatus.RequestAborted) with { UnansweredOffset = holes[0].From, UnansweredLength = _plan.OwedEnd - holes[0].From };
         }
 
         private HydrationOutcome Fail(Exception error)
@@ -1609,7 +1609,7 @@ public sealed class HydrationHandler
         /// <summary>The time to wait after <paramref name="failures"/> failures, with the jitter.</summary>
         private long Backoff(int failures)
         {
-            var seconds = WaitAfter(failures, _t, Random.Shared.NextDouble()).TotalSeconds;
+            var seconds = WaitAfter(failures, _tuning, Random.Shared.NextDouble()).TotalSeconds;
 
             // The wait is in timestamp ticks, to be added to GetTimestamp. One failure gives zero,
             // so the piece starts at once.

@@ -90,7 +90,7 @@ public sealed class CopyLayer(ConfinedRoot root, PendingWork work, CopySelection
                 // repeating Create is harmless.
                 var created = Root.CreateFolder(relative);
                 outcomes.Add(new PlaceholderOutcome(
-                    child.Name, created ? 0 : AlreadyExists));
+                    child.Name, created ? PlaceholderOutcome.Ok : AlreadyExists));
             }
             catch (Exception exception) when (exception is IOException or UnauthorizedAccessException)
             {
