@@ -94,18 +94,18 @@ public sealed partial record ServiceBanner
 
         // A maintenance is the sole way to declare one (a "maintenance" level incident cannot
         // smuggle itself past the stricter field rules below), and the palette agrees with the level.
-        if (Kind is "maintenance" != (Level == "maintenance") || Tone != ToneOf(Level, Phase) || !Moment(StartsAt))
+        if (Kind is "maintenance" != (Level == "maintenance") || Tone != ToneOf(Level, Phase) || !IsMoment(StartsAt))
         {
             return null;
         }
 
         // A maintenance must name its end; any end given must be a valid moment.
-        if (EndsAt is null ? Kind == "maintenance" : !Moment(EndsAt))
+        if (EndsAt is null ? Kind == "maintenance" : !IsMoment(EndsAt))
         {
             return null;
         }
 
-        if (!KeyOf(Key, Id, Phase) || Canonical(Services) is not { } list)
+        if (!IsKeyFor(Key, Id, Phase) || Canonical(Services) is not { } list)
         {
             return null;
         }
@@ -145,7 +145,7 @@ public sealed partial record ServiceBanner
         return [.. Order.Where((_, at) => named[at])];
     }
 
-    private static bool Moment(string text)
+    private static bool IsMoment(string text)
     {
         var match = Rfc3339().Match(text);
         // The parse format has no fraction, so the fraction is cut out before parsing. The parse
@@ -162,7 +162,7 @@ public sealed partial record ServiceBanner
     /// For example, id "ab", phase "ongoing" and key "ab:12:ongoing" give between = 13 - 2 - 1 - 7
     /// - 1 = 2, the length of "12".
     /// </summary>
-    private static bool KeyOf(string key, string id, string phase)
+    private static bool IsKeyFor(string key, string id, string phase)
     {
         // Pin the exact shape: id:<ordinal>:phase.
         var between = key.Length - id.Length - 1 - phase.Length - 1;

@@ -875,7 +875,7 @@ public sealed partial class SyncService : IDisposable
 
         try
         {
-            FreedReport report = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 LocalIndex? index = _index;
                 if (index is null || _placeholders is not { } placeholders)
@@ -890,8 +890,6 @@ public sealed partial class SyncService : IDisposable
                 _space = null;
                 return result;
             }, cancellationToken).ConfigureAwait(false);
-
-            return report;
         }
         finally
         {

@@ -92,7 +92,7 @@ public sealed partial class SyncService : IDisposable
     {
         if (_copy is not { } copy || _index is not { } index)
             return null;
-        var free = copy.Selection.Unchecked.ToHashSet();
+        var off = copy.Selection.Unchecked.ToHashSet();
         long total = 0;
         var queue = new Queue<(IndexedEntry Entry, int Depth)>(
             TopOfDrive(index).Select(entry => (entry, 0)));
@@ -109,7 +109,7 @@ public sealed partial class SyncService : IDisposable
             }
             // Skipping an unchecked folder drops its whole subtree. The 512 cap keeps a
             // parent-link cycle from looping, at the cost of undercounting anything deeper.
-            if (free.Contains(entry.EntryId) || depth >= 512)
+            if (off.Contains(entry.EntryId) || depth >= 512)
                 continue;
             foreach (var child in index.Children(entry.EntryId))
                 queue.Enqueue((child, depth + 1));
@@ -300,8 +300,8 @@ public sealed partial class SyncService : IDisposable
     {
         if (_copy is not { } copy || _index is not { } index || _work is not { } work)
             return;
-        var unchecked_ = copy.Selection.Unchecked;
-        if (unchecked_ is not { Count: > 0 })
+        var off = copy.Selection.Unchecked;
+        if (off is not { Count: > 0 })
             return;
         var scanner = new DiskScanner(Root, _exclusions);
         var removal = new CopyRemoval(
@@ -311,7 +311,7 @@ public sealed partial class SyncService : IDisposable
             copy.Root,
             new DiskWriter(index, scanner, copy, _settings.DeviceName).Aside,
             Remember);
-        foreach (var id in unchecked_)
+        foreach (var id in off)
         {
             cancellationToken.ThrowIfCancellationRequested();
             var before = index.Find(id);
@@ -345,7 +345,7 @@ public sealed partial class SyncService : IDisposable
         },
         null,
         null,
-        AddHeld,
+        ReconsiderReturned,
         () => _held);
 
     /// <summary>Long paths and refused names share one list key, so the key
@@ -483,7 +483,7 @@ public sealed partial class SyncService : IDisposable
             {
                 return await read().ConfigureAwait(false);
             }
-            catch (CatalogRestoredException) when (attempt < 3)
+            catch (CatalogRestoredException) when (attempt < RestoreRestarts)
             {
                 attempt++;
             }

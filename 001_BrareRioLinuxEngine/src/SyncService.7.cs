@@ -313,7 +313,7 @@ public sealed partial class SyncService : IDisposable
     /// Ce que le portillon des suppressions rend : revenu sur le disque, le planificateur le
     /// regarde de nouveau.
     /// </summary>
-    private void AddHeld(IReadOnlyList<Guid> ids) => Guarded(() => Replanned(ids));
+    private void ReconsiderReturned(IReadOnlyList<Guid> ids) => Guarded(() => Replanned(ids));
 
     /// <summary>
     /// Le drive refuse la session alors que la connexion n'a pas pris fin. Passé DriveRefusalLimit

@@ -311,7 +311,7 @@ public sealed partial class SyncService : IDisposable
     /// <summary>The account's own history, at most the limit; defensive by contract.</summary>
     public IReadOnlyList<ActivityRecord> Activity(int limit) =>
         Safely(() => _index?.Activity(limit)
-            ?? (IReadOnlyList<ActivityRecord>)Array.Empty<ActivityRecord>()) ?? Array.Empty<ActivityRecord>();
+            ?? Array.Empty<ActivityRecord>()) ?? Array.Empty<ActivityRecord>();
 
     /// <summary>Sync pauses until the given moment, then resumes on its own.</summary>
     public void PauseUntil(DateTimeOffset until)
@@ -401,13 +401,11 @@ public sealed partial class SyncService : IDisposable
             if (_firstRun.HoldsStart) return Task.CompletedTask;
             // A remembered ending is not reopened by a wake-up — only a start
             // the user asked for proceeds past it.
-            SignedOutBy ending;
             // Only a start the user did not ask for honours the remembered ending. A server ending
             // stops with session_ended. A user ending simply shows signed out.
             if (!byUser && _memory.Read() is { } remembered)
             {
-                ending = remembered;
-                Honour(ending);
+                Honour(remembered);
             }
             else
             {
@@ -524,8 +522,7 @@ public sealed partial class SyncService : IDisposable
             }
             // Taken before the session is opened and passed along with the account it produced.
             var accountSentAt = _now();
-            var opened = await OpenSessionAsync(cancellationToken).ConfigureAwait(false);
-            _session = opened;
+            _session = await OpenSessionAsync(cancellationToken).ConfigureAwait(false);
             signingIn = false;
             _tenant = _session.Account.Tenant.Id;
             _account = _session.Account;
@@ -536,8 +533,7 @@ public sealed partial class SyncService : IDisposable
             {
                 throw new AccountStateException("account_restricted", "the account is suspended");
             }
-            var rootPath = await _firstRun.RootAsync(cancellationToken).ConfigureAwait(false);
-            Root = rootPath;
+            Root = await _firstRun.RootAsync(cancellationToken).ConfigureAwait(false);
             var platform = _settings.CloudFiles
                 && BrareRio.Linux.Engine.CloudFiles.SyncRootRegistration.IsAvailable();
             // The claim comes before the folder is ever used as the account's root:

@@ -33,9 +33,9 @@ internal static class BackupNative
         if (kind == null || device == null) return null;
         if (FileSystems.KeepsIdentities(kind))
         {
-            var windows = WindowsFileId.Read(folder);
-            if (windows != null)
-                return new SourceIdentity($"{kind}:{device}:{windows}", StableIds: true);
+            var fileId = WindowsFileId.Read(folder);
+            if (fileId != null)
+                return new SourceIdentity($"{kind}:{device}:{fileId}", StableIds: true);
         }
         return new SourceIdentity($"{kind}:{device}:", StableIds: false);
     }

@@ -18,7 +18,7 @@ public static class KnownFolders
     ];
 
     /// <summary>The language the user's session speaks, as two letters.</summary>
-    public static string WindowsLanguage() => CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+    public static string SessionLanguage() => CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
 
     /// <summary>The standard folders that exist, by where they really are, labelled in French for
     /// "fr" and in English otherwise. A folder set to the home itself is turned off, and left out.</summary>
@@ -28,11 +28,11 @@ public static class KnownFolders
         var set = Configured(home);
         var french = string.Equals(language, "fr", StringComparison.OrdinalIgnoreCase);
         List<(string Name, string Label, string Path)> result = [];
-        foreach (var (name, xdg, english, label) in Standard)
+        foreach (var (name, xdg, englishLabel, frenchLabel) in Standard)
         {
             var path = set.TryGetValue(xdg, out var chosen) ? chosen : Path.Combine(home, name);
             if (BackupPaths.Same(BackupPaths.Trim(path), BackupPaths.Trim(home)) || !Directory.Exists(path)) continue;
-            result.Add((name, french ? label : english, BackupPaths.Resolved(path)));
+            result.Add((name, french ? frenchLabel : englishLabel, BackupPaths.Resolved(path)));
         }
         return result;
     }

@@ -115,11 +115,11 @@ public sealed class FetchDispatcher : IDisposable
                 var fit = candidate.Fit(handle, offset, length);
                 if (fit is null)
                     continue;
-                var withdrawn = fit.Value;
+                var excess = fit.Value;
                 // A lower score is a tighter fit: fewer bytes of the cancelled range lie outside
                 // what the fetch still owes.
-                if (best is null || withdrawn < score || (withdrawn == score && Before(candidate, best)))
-                    (best, score) = (candidate, withdrawn);
+                if (best is null || excess < score || (excess == score && Before(candidate, best)))
+                    (best, score) = (candidate, excess);
             }
 
             // TryWithdraw is the one gate: it bars the fetch's ride test, its queued answering, and the answering of

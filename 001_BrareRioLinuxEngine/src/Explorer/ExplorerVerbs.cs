@@ -116,13 +116,13 @@ public sealed class ExplorerVerbs
     {
         // Every false return leaves relative empty.
         relative = string.Empty;
-        string base_;
+        string fullRoot;
         string candidate;
         try
         {
             // GetFullPath collapses "..", so "root/a/../../x" resolves outside and fails the
             // prefix test. Trimming makes "root/" and "root" compare equal.
-            base_ = Path.TrimEndingDirectorySeparator(Path.GetFullPath(root));
+            fullRoot = Path.TrimEndingDirectorySeparator(Path.GetFullPath(root));
             candidate = Path.TrimEndingDirectorySeparator(Path.GetFullPath(path));
         }
         catch (Exception exception) when (exception is ArgumentException or NotSupportedException or PathTooLongException)
@@ -132,12 +132,12 @@ public sealed class ExplorerVerbs
 
         // The root itself gives an empty relative path, which AnswerAsync treats as the whole
         // tree.
-        if (string.Equals(candidate, base_, StringComparison.Ordinal))
+        if (string.Equals(candidate, fullRoot, StringComparison.Ordinal))
             return true;
 
         // The separator is appended so a sibling such as "/home/u/DriveX" is not taken as inside
         // "/home/u/Drive".
-        var inside = base_ + Path.DirectorySeparatorChar;
+        var inside = fullRoot + Path.DirectorySeparatorChar;
         if (!candidate.StartsWith(inside, StringComparison.Ordinal))
             return false;
 

@@ -56,7 +56,7 @@ public sealed class CopyRemoval(
         if (subtree.Any(e => _work.Holds(e.EntryId))) return RemovalState.Waiting;
 
         // Ce que l'utilisateur a mis ou changé et que le serveur n'a pas encore retient le retrait.
-        if (folder.SyncedPath is { Length: > 0 } ledger && Unsent(ledger, cancellationToken))
+        if (folder.SyncedPath is { Length: > 0 } folderPath && Unsent(folderPath, cancellationToken))
             return RemovalState.Waiting;
 
         try
