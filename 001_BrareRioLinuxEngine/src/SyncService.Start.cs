@@ -89,7 +89,10 @@ public sealed partial class SyncService : IDisposable
                 _leftOut = new LeftOutCount(_index, _index.Cursor, string.Join(',', off.Order()), _removals, LeftOut(_index, off.ToHashSet()));
             }
         }
+        // This first status is no new sync: the mark stays the one the index holds.
+        var kept = _synced.At;
         Refresh();
+        _synced.Restore(kept);
     }
 
     /// <summary>Takes a remembered ending as a start finds it: a server ending stops with session_ended, a user ending shows signed out.</summary>

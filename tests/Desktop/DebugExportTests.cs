@@ -17,7 +17,10 @@ public class DebugExportTests
         var (tenant, entry) = (Guid.NewGuid(), Guid.NewGuid());
         new RootOwner(Path.Combine(state, "root.json")).Claim(tenant, Path.Combine(state, "root"));
         using (var index = LocalIndex.Open(Path.Combine(Directory.CreateDirectory(Path.Combine(state, tenant.ToString("N"))).FullName, "index.db")))
+        {
             index.Record(new ActivityRecord { At = DateTimeOffset.UtcNow, EntryId = entry, Name = "a.txt", Path = "a.txt" });
+            index.SetState("last_synced_at", "1765000000000");
+        }
 
         var code = DebugExport.Run(folder, output, new SyncSettings
         {
@@ -29,11 +32,12 @@ public class DebugExportTests
         var path = output.ToString().Trim();
         Assert.Equal(folder, Path.GetDirectoryName(path));
         using var zip = ZipFile.OpenRead(path);
-        Assert.NotNull(zip.GetEntry("etat.json"));
+        using var status = JsonDocument.Parse(zip.GetEntry("etat.json")!.Open());
         using var engine = JsonDocument.Parse(zip.GetEntry("moteur.json")!.Open());
         using var activity = JsonDocument.Parse(zip.GetEntry("activite.json")!.Open());
         Assert.Equal(tenant, engine.RootElement.GetProperty("account_id").GetGuid());
         Assert.Equal(entry, activity.RootElement[0].GetProperty("entry_id").GetGuid());
+        Assert.Equal("2025-12-06T05:46:40Z", status.RootElement.GetProperty("last_synced_at").GetString());
     }
 
     [Fact]
